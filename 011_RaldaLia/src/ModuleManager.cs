@@ -316,9 +316,9 @@ namespace RaldaLia
 
         public static string GetLocalizedCuixFilePath(string directory, string menuName)
         {
-            // The whole path is lowercased, e.g. "C:\Menus" and "Road" with Language "Fin" give
-            // "c:\menus\road_fin.cuix".
-            return Path.Combine(directory, GetLocalizedCuixFileName(menuName)).ToLower();
+            // The file name is lowercased, e.g. "C:\Menus" and "Road" with Language "Fin" give
+            // "C:\Menus\road_fin.cuix"; the folder keeps its case, as a case-sensitive file system needs.
+            return Path.Combine(directory, GetLocalizedCuixFileName(menuName));
         }
 
 
@@ -328,7 +328,7 @@ namespace RaldaLia
             var fileNameBase = Path.GetFileNameWithoutExtension(fileName); // Esim valuepackloading
             // Example: "ValuePackLoading.mnl" becomes "valuepackloading_fin.mnl" in the given
             // directory.
-            return Path.Combine(directory, GetLocalizedFileNameBase(fileNameBase) + documentTypeExtensionName).ToLower();
+            return Path.Combine(directory, (GetLocalizedFileNameBase(fileNameBase) + documentTypeExtensionName).ToLower());
         }
 
 

@@ -1,0 +1,3 @@
+; AS Value Pack for Infra start-up, loaded on the first idle after the start-up plug-in.
+(princ "\nAS Value Pack for Infra started")
+(princ)

@@ -1,0 +1,262 @@
+// Stand-in for the CAD host's application and documents: the document collection, Lisp symbols,
+// system variables, the Idle event, preferences and dialogs.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Runtime;
+using Exception = Autodesk.AutoCAD.Runtime.Exception;
+
+namespace Autodesk.AutoCAD.ApplicationServices.Core
+{
+    public static class Application
+    {
+        private static DocumentCollection documents = new DocumentCollection();
+        private static Dictionary<string, object> systemVariables = DefaultSystemVariables();
+
+        public static DocumentCollection DocumentManager => documents;
+
+        public static event EventHandler Idle;
+
+        internal static void RaiseIdle() => Idle?.Invoke(null, EventArgs.Empty);
+
+        private static Dictionary<string, object> DefaultSystemVariables()
+        {
+            var vars = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
+            {
+                ["MENUNAME"] = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Autodesk", "acad"),
+                ["LTSCALE"] = 1.0, ["DIMSCALE"] = 1.0, ["HPSCALE"] = 1.0, ["HPSPACE"] = 1.0, ["TEXTSIZE"] = 2.5,
+                ["CMDECHO"] = (short)1, ["FILEDIA"] = (short)1, ["OSMODE"] = (short)0, ["PDMODE"] = (short)0, ["PDSIZE"] = 0.0,
+                ["CTAB"] = "Model", ["ACADVER"] = "24.0s (stand-in)", ["LOCALE"] = "FIN",
+            };
+            for (int i = 1; i <= 5; i++)
+            {
+                vars["USERR" + i] = 0.0;
+                vars["USERI" + i] = (short)0;
+                vars["USERS" + i] = "";
+            }
+            return vars;
+        }
+
+        public static object GetSystemVariable(string name)
+        {
+            var doc = documents.MdiActiveDocument;
+            switch (name.ToUpperInvariant())
+            {
+                case "CLAYER":
+                    return doc == null ? "0" : ((SymbolTableRecord)doc.Database.Clayer.Target)?.Name;
+                case "DWGNAME":
+                    return doc == null ? "" : Path.GetFileName(doc.Name);
+                case "DWGPREFIX":
+                    return doc == null ? "" : Path.GetDirectoryName(Path.GetFullPath(doc.Name)) + Path.DirectorySeparatorChar;
+            }
+            if (!systemVariables.TryGetValue(name, out var value)) throw new Exception(ErrorStatus.InvalidInput);
+            return value;
+        }
+
+        public static void SetSystemVariable(string name, object value)
+        {
+            if (string.Equals(name, "CLAYER", StringComparison.OrdinalIgnoreCase))
+            {
+                var db = documents.MdiActiveDocument?.Database ?? throw new Exception(ErrorStatus.NoDocument);
+                db.Clayer = ((LayerTable)db.LayerTableId.Target)[(string)value];
+                return;
+            }
+            if (!systemVariables.TryGetValue(name, out var old)) throw new Exception(ErrorStatus.InvalidInput);
+            systemVariables[name] = Convert.ChangeType(value, old.GetType(), System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        public static void ShowAlertDialog(string message) => AcadStub.Host.Output.WriteLine("\n** " + message + " **");
+
+        public static ResultBuffer Invoke(ResultBuffer args) =>
+            (AcadStub.Host.InvokeLisp ?? throw new Exception(ErrorStatus.NotApplicable))(args);
+
+        internal static void Reset()
+        {
+            documents = new DocumentCollection();
+            systemVariables = DefaultSystemVariables();
+            Idle = null;
+            ApplicationServices.Application.Reset();
+        }
+    }
+}
+
+namespace Autodesk.AutoCAD.ApplicationServices
+{
+    using CoreApp = Core.Application;
+
+    public static class Application
+    {
+        private static AcadPreferences preferences = new AcadPreferences();
+        private static readonly List<string> loadedPartialMenus = new List<string>();
+
+        public static DocumentCollection DocumentManager => CoreApp.DocumentManager;
+
+        public static event EventHandler Idle
+        {
+            add => CoreApp.Idle += value;
+            remove => CoreApp.Idle -= value;
+        }
+
+        public static object GetSystemVariable(string name) => CoreApp.GetSystemVariable(name);
+        public static void SetSystemVariable(string name, object value) => CoreApp.SetSystemVariable(name, value);
+        public static void ShowAlertDialog(string message) => CoreApp.ShowAlertDialog(message);
+        public static ResultBuffer Invoke(ResultBuffer args) => CoreApp.Invoke(args);
+
+        /// <summary>The host's options; read and written through dynamic, as the COM object would be.</summary>
+        public static object Preferences => preferences;
+
+        /// <summary>Unloads a partial menu from the session and takes it off the main menu.</summary>
+        public static void UnloadPartialMenu(string partialMenuFile)
+        {
+            var main = new Customization.CustomizationSection(CoreApp.GetSystemVariable("MENUNAME") + ".cuix");
+            if (main.PartialCuiFiles.Contains(partialMenuFile))
+            {
+                main.RemovePartialMenu(partialMenuFile, Path.GetFileNameWithoutExtension(partialMenuFile));
+                main.Save();
+            }
+        }
+
+        public static DialogResult ShowModalDialog(Form formToShow) => formToShow.ShowDialog();
+        public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow) => formToShow.ShowDialog(owner);
+        public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => formToShow.ShowDialog(owner);
+        public static void ShowModelessDialog(Form formToShow) => formToShow.Show();
+        public static void ShowModelessDialog(IWin32Window owner, Form formToShow) => formToShow.Show(owner);
+        public static void ShowModelessDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => formToShow.Show(owner);
+
+        internal static void Reset() => preferences = new AcadPreferences();
+    }
+
+    public class AcadPreferences
+    {
+        public AcadPreferencesFiles Files { get; } = new AcadPreferencesFiles();
+    }
+
+    public class AcadPreferencesFiles
+    {
+        /// <summary>The support file search path, entries separated by ';'.</summary>
+        public string SupportPath { get; set; } =
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Autodesk", "Support");
+    }
+
+    public enum DocumentLockMode { NotLocked = 0, Write = 1, Read = 2, ProtectedAutoWrite = 4, AutoWrite = 8, ExclusiveWrite = 16 }
+
+    public sealed class DocumentLock : IDisposable
+    {
+        public void Dispose() { }
+    }
+
+    public class DocumentCollectionEventArgs : EventArgs
+    {
+        public DocumentCollectionEventArgs(Document document) { Document = document; }
+        public Document Document { get; }
+    }
+
+    public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
+
+    public sealed class DocumentCollection : IEnumerable
+    {
+        private readonly List<Document> documents = new List<Document>();
+
+        public Document MdiActiveDocument { get; set; }
+        public Document CurrentDocument => MdiActiveDocument;
+        public int Count => documents.Count;
+        public bool IsApplicationContext => false;
+
+        public event DocumentCollectionEventHandler DocumentCreated;
+        public event DocumentCollectionEventHandler DocumentActivated;
+        public event DocumentCollectionEventHandler DocumentToBeDestroyed;
+
+        internal Document AddDocument(Database db, string name)
+        {
+            var doc = new Document(db, name);
+            documents.Add(doc);
+            MdiActiveDocument = doc;
+            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(doc));
+            DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(doc));
+            return doc;
+        }
+
+        /// <summary>Opens a drawing in the stand-in's text format as the active document.</summary>
+        public Document Open(string fileName) => Open(fileName, false);
+
+        public Document Open(string fileName, bool forReadOnly)
+        {
+            var db = new Database(false, false);
+            db.ReadDwgFile(fileName, FileShare.Read, true, null);
+            return AddDocument(db, Path.GetFullPath(fileName));
+        }
+
+        public Document Add(string templateFileName) =>
+            AddDocument(new Database(true, false), "Drawing" + (documents.Count + 1) + ".dwg");
+
+        public Document GetDocument(Database db) => documents.FirstOrDefault(d => d.Database == db);
+
+        internal void Close(Document doc)
+        {
+            DocumentToBeDestroyed?.Invoke(this, new DocumentCollectionEventArgs(doc));
+            documents.Remove(doc);
+            if (MdiActiveDocument == doc) MdiActiveDocument = documents.LastOrDefault();
+        }
+
+        public IEnumerator GetEnumerator() => documents.ToList().GetEnumerator();
+    }
+
+    public sealed class Document
+    {
+        private readonly Dictionary<string, object> lispSymbols = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
+        internal Document(Database database, string name)
+        {
+            Database = database;
+            Name = name;
+            Editor = new Editor(this);
+        }
+
+        public Database Database { get; }
+        public Editor Editor { get; }
+        public string Name { get; internal set; }
+        public Hashtable UserData { get; } = new Hashtable();
+        public bool IsReadOnly => false;
+        public bool IsActive => Application.DocumentManager.MdiActiveDocument == this;
+        public TransactionManager TransactionManager => (TransactionManager)Database.TransactionManager;
+
+        /// <summary>The value of a Lisp symbol: a string, a number, true for T, or null when it is nil or unset.</summary>
+        public object GetLispSymbol(string name) => lispSymbols.TryGetValue(name, out var v) ? v : null;
+
+        public void SetLispSymbol(string name, object value)
+        {
+            if (value is TypedValue tv)
+            {
+                switch ((LispDataType)tv.TypeCode)
+                {
+                    case LispDataType.Nil: value = null; break;
+                    case LispDataType.T_atom: value = true; break;
+                    default: value = tv.Value; break;
+                }
+            }
+            if (value == null) lispSymbols.Remove(name);
+            else lispSymbols[name] = value;
+        }
+
+        /// <summary>Queues text for the command line; it runs when the current command has ended.</summary>
+        public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand) =>
+            AcadStub.Host.Queue(command);
+
+        public DocumentLock LockDocument() => new DocumentLock();
+        public DocumentLock LockDocument(DocumentLockMode lockMode, string globalCommandName, string localCommandName, bool promptIfFails) =>
+            new DocumentLock();
+
+        public void CloseAndDiscard() => Application.DocumentManager.Close(this);
+
+        public void CloseAndSave(string fileName)
+        {
+            Database.SaveAs(fileName, DwgVersion.Current);
+            Application.DocumentManager.Close(this);
+        }
+    }
+}

@@ -1,0 +1,105 @@
+// Stand-in for the CAD host's dictionaries and Xrecords: named entries kept in key order, keys
+// without regard to case.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AutoCAD.Runtime;
+using Exception = Autodesk.AutoCAD.Runtime.Exception;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public struct DBDictionaryEntry
+    {
+        public DBDictionaryEntry(string key, ObjectId value) { Key = key; Value = value; }
+        public string Key { get; }
+        public ObjectId Value { get; }
+        public string m_key => Key;
+        public ObjectId m_value => Value;
+    }
+
+    [DxfName("DICTIONARY")]
+    public class DBDictionary : DBObject, IEnumerable<DBDictionaryEntry>
+    {
+        private List<string> keys = new List<string>();
+        private List<ObjectId> values = new List<ObjectId>();
+
+        public int Count => Live().Count();
+
+        private IEnumerable<int> Live() => Enumerable.Range(0, keys.Count).Where(i => !values[i].IsErased);
+
+        private int IndexOf(string key) =>
+            Live().Where(i => string.Equals(keys[i], key, StringComparison.OrdinalIgnoreCase)).DefaultIfEmpty(-1).First();
+
+        public bool Contains(string key) => IndexOf(key) >= 0;
+        public bool Contains(ObjectId id) => Live().Any(i => values[i] == id);
+
+        public ObjectId GetAt(string key)
+        {
+            int i = IndexOf(key);
+            if (i < 0) throw new Exception(ErrorStatus.KeyNotFound);
+            return values[i];
+        }
+
+        public string NameAt(ObjectId id)
+        {
+            foreach (var i in Live()) if (values[i] == id) return keys[i];
+            throw new Exception(ErrorStatus.KeyNotFound);
+        }
+
+        /// <summary>Adds or replaces an entry; a replaced object is erased. The object joins this dictionary's database.</summary>
+        public ObjectId SetAt(string searchKey, DBObject newValue)
+        {
+            if (database == null) throw new Exception(ErrorStatus.NotInDatabase);
+            int i = IndexOf(searchKey);
+            if (i >= 0 && values[i].Target == newValue) return newValue.ObjectId;
+            var id = newValue.database == null ? database.AddObject(newValue, ObjectId) : newValue.ObjectId;
+            newValue.ownerId = ObjectId;
+            if (i >= 0)
+            {
+                values[i].Target.erased = true;
+                keys.RemoveAt(i);
+                values.RemoveAt(i);
+            }
+            int at = 0;
+            while (at < keys.Count && string.Compare(keys[at], searchKey, StringComparison.OrdinalIgnoreCase) < 0) at++;
+            keys.Insert(at, searchKey);
+            values.Insert(at, id);
+            return id;
+        }
+
+        public ObjectId Remove(string key)
+        {
+            int i = IndexOf(key);
+            if (i < 0) throw new Exception(ErrorStatus.KeyNotFound);
+            var id = values[i];
+            keys.RemoveAt(i);
+            values.RemoveAt(i);
+            return id;
+        }
+
+        public void Remove(ObjectId id)
+        {
+            foreach (var i in Live().ToList()) if (values[i] == id) Remove(keys[i]);
+        }
+
+        public IEnumerator<DBDictionaryEntry> GetEnumerator() =>
+            Live().Select(i => new DBDictionaryEntry(keys[i], values[i])).ToList().GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    [DxfName("XRECORD")]
+    public class Xrecord : DBObject
+    {
+        private List<TypedValue> data = new List<TypedValue>();
+
+        public ResultBuffer Data
+        {
+            get => new ResultBuffer(data.ToArray());
+            set => data = value == null ? new List<TypedValue>() : value.AsArray().ToList();
+        }
+
+        public bool XlateReferences { get; set; } = true;
+    }
+}

@@ -1,0 +1,76 @@
+// Stand-in for the CAD host's typed value lists: TypedValue, ResultBuffer and the DXF group codes.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public enum DxfCode
+    {
+        Invalid = -9999, XDictionary = -6, PReactors = -5, Operator = -4, XDataStart = -3, FirstEntityId = -2, Start = 0,
+        Text = 1, XRefPath = 1, ShapeName = 2, BlockName = 2, AttributeTag = 2, SymbolTableName = 2, AttributePrompt = 3,
+        Description = 3, TextBigFontFile = 4, Handle = 5, LinetypeName = 6, TextStyleName = 7, LayerName = 8, CLShapeText = 9,
+        XCoordinate = 10, YCoordinate = 20, ZCoordinate = 30, Elevation = 38, Thickness = 39, Real = 40, TxtSize = 40,
+        Angle = 50, Visibility = 60, LayerLinetype = 61, Color = 62, HasSubentities = 66, Int16 = 70, Int32 = 90,
+        Subclass = 100, ControlString = 102, XReal = 140, Int64 = 160, XInt16 = 170, NormalX = 210, Int8 = 280, Bool = 290,
+        XTextString = 300, BinaryChunk = 310, ArbitraryHandle = 320, SoftPointerId = 330, HardPointerId = 340,
+        SoftOwnershipId = 350, HardOwnershipId = 360, LineWeight = 370, ColorRgb = 420, ColorName = 430, Comment = 999,
+        ExtendedDataAsciiString = 1000, ExtendedDataRegAppName = 1001, ExtendedDataControlString = 1002,
+        ExtendedDataLayerName = 1003, ExtendedDataBinaryChunk = 1004, ExtendedDataHandle = 1005,
+        ExtendedDataXCoordinate = 1010, ExtendedDataWorldXCoordinate = 1011, ExtendedDataWorldXDisp = 1012,
+        ExtendedDataWorldXDir = 1013, ExtendedDataYCoordinate = 1020, ExtendedDataZCoordinate = 1030,
+        ExtendedDataReal = 1040, ExtendedDataDist = 1041, ExtendedDataScale = 1042, ExtendedDataInteger16 = 1070,
+        ExtendedDataInteger32 = 1071
+    }
+
+    public struct TypedValue : IEquatable<TypedValue>
+    {
+        public TypedValue(int typeCode) : this(typeCode, null) { }
+
+        public TypedValue(int typeCode, object value)
+        {
+            TypeCode = (short)typeCode;
+            Value = value;
+        }
+
+        public short TypeCode { get; }
+        public object Value { get; }
+
+        public bool Equals(TypedValue other) => TypeCode == other.TypeCode && Equals(Value, other.Value);
+        public override bool Equals(object obj) => obj is TypedValue other && Equals(other);
+        public override int GetHashCode() => TypeCode ^ (Value?.GetHashCode() ?? 0);
+        public static bool operator ==(TypedValue a, TypedValue b) => a.Equals(b);
+        public static bool operator !=(TypedValue a, TypedValue b) => !a.Equals(b);
+
+        public override string ToString() =>
+            "(" + TypeCode + "," + Convert.ToString(Value, CultureInfo.InvariantCulture) + ")";
+    }
+
+    public class ResultBuffer : IEnumerable<TypedValue>, IDisposable
+    {
+        private List<TypedValue> values = new List<TypedValue>();
+
+        public ResultBuffer() { }
+
+        public ResultBuffer(params TypedValue[] values)
+        {
+            this.values.AddRange(values);
+        }
+
+        public void Add(TypedValue value) => values.Add(value);
+
+        public void Add(object value) => values.Add((TypedValue)value);
+
+        public TypedValue[] AsArray() => values.ToArray();
+
+        public IEnumerator<TypedValue> GetEnumerator() => values.GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => values.GetEnumerator();
+
+        public void Dispose() { }
+
+        public override string ToString() => "(" + string.Join(",", values.Select(v => v.ToString())) + ")";
+    }
+}

@@ -1,0 +1,48 @@
+// Test helper: a fresh session of the CAD host stand-in in this process, with the user's application
+// data folder (XDG_CONFIG_HOME, which Mono reads on each call) pointed at a new temporary folder.
+using System;
+using System.IO;
+using AcadHost;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TestSupport
+{
+    public sealed class HostSession : IDisposable
+    {
+        private readonly string oldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        private readonly string oldDir = Directory.GetCurrentDirectory();
+
+        public HostSession()
+        {
+            Home = Path.Combine(Path.GetTempPath(), "acadtest-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Home);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Home);
+            Output = new StringWriter();
+            Runner = new ScriptRunner(Output);
+        }
+
+        public string Home { get; }
+        public StringWriter Output { get; }
+        public ScriptRunner Runner { get; }
+
+        /// <summary>The folder the plug-ins and AcadHost.exe were built into.</summary>
+        public static string BinDirectory => Path.GetDirectoryName(typeof(ScriptRunner).Assembly.Location);
+
+        /// <summary>Runs script lines and returns what the command line printed for them.</summary>
+        public string Run(params string[] lines)
+        {
+            int start = Output.GetStringBuilder().Length;
+            Runner.Run(new StringReader(string.Join("\n", lines) + "\n"));
+            return Output.ToString().Substring(start);
+        }
+
+        public void Dispose()
+        {
+            Directory.SetCurrentDirectory(oldDir);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfig);
+            try { Directory.Delete(Home, true); } catch (IOException) { }
+        }
+    }
+}
