@@ -559,6 +559,11 @@ namespace BurialServiceReader
 
                         TallennaForDebug(parametriarvot, currentSectionTreatments, parametrit, metodi);
                 }
+                else
+                {
+                    currentSectionTreatments = null;
+                    this.errorviesti = "Virhe tietojen haussa.";
+                }
             }
             return currentSectionTreatments;
         }
@@ -594,6 +599,11 @@ namespace BurialServiceReader
                         string metodi = "GetDeceased";
 
                         TallennaForDebug(parametriarvot, currentSectionDeceased, parametrit, metodi);
+                }
+                else
+                {
+                    currentSectionDeceased = null;
+                    this.errorviesti = "Virhe tietojen haussa.";
                 }
             }
             return currentSectionDeceased;
