@@ -1094,13 +1094,12 @@ namespace Cyvovo.Beldalio.KuntaGml.LayerMappingEditor
 		}
 
 		/// <summary>
-		/// Returns null for the root node or when the parent's Tag is not an element.
+		/// The parent is read from the XML, so the sub tree's top node, which has no parent in its
+		/// tree, inherits as well. Returns null for the root element.
 		/// </summary>
 		private XmlElement GetParentXmlElement(TreeNode tn)
 		{
-			if (tn.Parent == null) return null;
-			TreeNode tnParent = tn.Parent;
-			XmlNode xnParent = (XmlNode)tnParent.Tag;
+			XmlNode xnParent = ((XmlNode)tn.Tag).ParentNode;
 			if (xnParent is XmlElement)
 			{
 				XmlElement xe = (XmlElement)xnParent;
@@ -1433,7 +1432,8 @@ namespace Cyvovo.Beldalio.KuntaGml.LayerMappingEditor
 
 		/// <summary>
 		/// Builds the inverse of SetBlockTranslationTexts. A row is written only when both of its
-		/// boxes are filled. A filled second row with an empty first row gives ";c,d".
+		/// boxes are filled. A filled second row with an empty first row gives "c,d", which
+		/// SetBlockTranslationTexts can read back.
 		/// </summary>
 		private string GetBlockTranslationStringFromTexts()
 		{
@@ -1444,7 +1444,7 @@ namespace Cyvovo.Beldalio.KuntaGml.LayerMappingEditor
 			}
 			if (textBoxBlockTranslationKuntaGml2.Text != "" && textBoxBlockTranslationBeldalio2.Text != "")
 			{
-				bTrans += ";" + textBoxBlockTranslationKuntaGml2.Text + "," + textBoxBlockTranslationBeldalio2.Text;
+				bTrans += (bTrans != "" ? ";" : "") + textBoxBlockTranslationKuntaGml2.Text + "," + textBoxBlockTranslationBeldalio2.Text;
 			}
 			return bTrans;
 		}
@@ -1487,9 +1487,9 @@ namespace Cyvovo.Beldalio.KuntaGml.LayerMappingEditor
                 form.ShowDialog();
                 if (form.DialogResult == DialogResult.OK)
                 {
-                    // The duplicate check goes through ContainsKey on the selected node's
+                    // The duplicate check compares the names shown by the selected node's
                     // children.
-                    if (!treeViewMain.SelectedNode.Nodes.ContainsKey(form.textBoxNodeName.Text))
+                    if (GetSubNode(treeViewMain.SelectedNode, form.textBoxNodeName.Text) == null)
                     {
                         TreeNode tnNew = new TreeNode(form.textBoxNodeName.Text);
                         XmlNode xnParent = (XmlNode)treeViewMain.SelectedNode.Tag;
