@@ -1,5 +1,5 @@
 // Part of the CAD host stand-in: the little Lisp of its command line. It reads forms, evaluates
-// quote, setq, load, command, princ, list, setenv and getenv, and calls the Lisp functions that
+// quote, setq, load, command, princ, list, setenv, getenv and handent, and calls the Lisp functions that
 // plug-ins register, passing values as the host does (ResultBuffer of TypedValue).
 using System;
 using System.Collections.Generic;
@@ -178,6 +178,9 @@ namespace AcadHost
                     return args[1];
                 case "getenv":
                     return GetEnv(Text(args, 0));
+                case "handent":
+                    return long.TryParse(Text(args, 0), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var handle) &&
+                        CoreApp.DocumentManager.MdiActiveDocument.Database.TryGetObjectId(new Handle(handle), out var id) && !id.IsErased ? (object)id : null;
             }
             var function = findFunction(head.Name) ?? throw new LispException("no function definition: " + head.Name.ToUpperInvariant());
             // The function gets its arguments without its name, and null when there are none.

@@ -1,0 +1,279 @@
+// Stand-in for Oracle's managed data provider (Oracle.ManagedDataAccess.Client): connections,
+// commands, transactions, readers and the data adapter hand on to PostgreSQL through Npgsql. The
+// Oracle connect string becomes PostgreSQL's, the Oracle session statements the parts send are
+// translated, values come back as Oracle's provider-specific types when asked for, and every error
+// of the server or the login is an OracleException.
+using System;
+using System.Collections;
+using System.Data;
+using System.Data.Common;
+using System.Globalization;
+using System.Text.RegularExpressions;
+using Npgsql;
+using Oracle.ManagedDataAccess.Types;
+
+namespace Oracle.ManagedDataAccess.Client
+{
+    public sealed class OracleConnection : DbConnection
+    {
+        private readonly NpgsqlConnection inner = new NpgsqlConnection();
+        private string connectionString = "";
+
+        public OracleConnection(string connectionString) { ConnectionString = connectionString; }
+
+        internal NpgsqlConnection Inner => inner;
+
+        public override string ConnectionString
+        {
+            get => connectionString;
+            set => inner.ConnectionString = ToPostgres(connectionString = value ?? "");
+        }
+
+        public override string Database => inner.Database;
+        public override string DataSource => new DbConnectionStringBuilder { ConnectionString = connectionString }.TryGetValue("Data Source", out var v) ? (string)v : "";
+        public override string ServerVersion => inner.ServerVersion;
+        public override ConnectionState State => inner.State;
+
+        /// <summary>
+        /// "User Id=u;Password=p;Data Source=host[:port]/db" logs in to PostgreSQL as u on database db at
+        /// host (a Data Source without '/' names a database on this machine). "Integrated
+        /// Security=SSPI" logs in as the user of this process through the server's local socket.
+        /// Names are folded to lower case, as PostgreSQL folds the unquoted names that Oracle folds to
+        /// upper case.
+        /// </summary>
+        internal static string ToPostgres(string oracle)
+        {
+            var given = new DbConnectionStringBuilder { ConnectionString = oracle };
+            string Get(string key) => given.TryGetValue(key, out var v) ? Convert.ToString(v, CultureInfo.InvariantCulture).Trim() : "";
+            var pg = new NpgsqlConnectionStringBuilder();
+            var source = Get("Data Source").TrimStart('/');
+            int slash = source.IndexOf('/');
+            var host = slash < 0 ? "localhost" : source.Substring(0, slash);
+            pg.Database = source.Substring(slash + 1).ToLowerInvariant();
+            int colon = host.LastIndexOf(':');
+            if (colon >= 0)
+            {
+                pg.Port = int.Parse(host.Substring(colon + 1), CultureInfo.InvariantCulture);
+                host = host.Substring(0, colon);
+            }
+            pg.Host = host;
+            var integrated = Get("Integrated Security").ToLowerInvariant();
+            if (integrated == "sspi" || integrated == "true" || integrated == "yes")
+            {
+                pg.Host = "/var/run/postgresql";
+                pg.Username = Environment.UserName;
+            }
+            else
+            {
+                pg.Username = Get("User Id").ToLowerInvariant();
+                pg.Password = Get("Password");
+            }
+            if (Get("Pooling") != "") pg.Pooling = bool.Parse(Get("Pooling"));
+            return pg.ConnectionString;
+        }
+
+        public override void Open() => OracleException.Run(() => { inner.Open(); return 0; });
+        public override void Close() => inner.Close();
+        public override void ChangeDatabase(string databaseName) => inner.ChangeDatabase(databaseName);
+
+        public new OracleTransaction BeginTransaction() => (OracleTransaction)base.BeginTransaction();
+
+        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) =>
+            OracleException.Run(() => new OracleTransaction(this, inner.BeginTransaction(isolationLevel)));
+
+        public new OracleCommand CreateCommand() => new OracleCommand { Connection = this };
+        protected override DbCommand CreateDbCommand() => CreateCommand();
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) inner.Dispose();
+            base.Dispose(disposing);
+        }
+    }
+
+    public sealed class OracleTransaction : DbTransaction
+    {
+        private readonly OracleConnection connection;
+
+        internal OracleTransaction(OracleConnection connection, NpgsqlTransaction inner)
+        {
+            this.connection = connection;
+            Inner = inner;
+        }
+
+        internal NpgsqlTransaction Inner { get; }
+        protected override DbConnection DbConnection => connection;
+        public override IsolationLevel IsolationLevel => Inner.IsolationLevel;
+        public override void Commit() => OracleException.Run(() => { Inner.Commit(); return 0; });
+        public override void Rollback() => OracleException.Run(() => { Inner.Rollback(); return 0; });
+    }
+
+    public sealed class OracleCommand : DbCommand
+    {
+        private readonly NpgsqlCommand inner = new NpgsqlCommand();
+
+        public OracleCommand() { }
+        public OracleCommand(string commandText) { CommandText = commandText; }
+
+        public override string CommandText { get; set; } = "";
+        public override int CommandTimeout { get => inner.CommandTimeout; set => inner.CommandTimeout = value; }
+        public override CommandType CommandType { get; set; } = CommandType.Text;
+        public override bool DesignTimeVisible { get; set; }
+        public override UpdateRowSource UpdatedRowSource { get; set; }
+        protected override DbConnection DbConnection { get; set; }
+        protected override DbTransaction DbTransaction { get; set; }
+        protected override DbParameterCollection DbParameterCollection => inner.Parameters;
+
+        protected override DbParameter CreateDbParameter() => inner.CreateParameter();
+        public override void Cancel() => inner.Cancel();
+        public override void Prepare() { }
+
+        public override int ExecuteNonQuery() => OracleException.Run(() => Prepared().ExecuteNonQuery());
+        public override object ExecuteScalar() => OracleException.Run(() => Prepared().ExecuteScalar());
+
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) =>
+            OracleException.Run(() => new OracleDataReader(Prepared().ExecuteReader(behavior)));
+
+        private NpgsqlCommand Prepared()
+        {
+            inner.Connection = ((OracleConnection)DbConnection)?.Inner;
+            inner.Transaction = ((OracleTransaction)DbTransaction)?.Inner;
+            inner.CommandType = CommandType;
+            inner.CommandText = Translate(CommandText);
+            return inner;
+        }
+
+        /// <summary>The Oracle session statements the parts send, in PostgreSQL's words; other statements go as they are.</summary>
+        private static string Translate(string sql)
+        {
+            var m = Regex.Match(sql, @"^\s*ALTER\s+SESSION\s+SET\s+(\w+)\s*=\s*(.*?)\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            if (!m.Success) return sql;
+            switch (m.Groups[1].Value.ToUpperInvariant())
+            {
+                // Unqualified names then resolve in that schema first, as in Oracle; orafce's
+                // Oracle functions stay in reach.
+                case "CURRENT_SCHEMA": return "SET search_path TO " + m.Groups[2].Value + ", public, oracle";
+                // '.' as the decimal separator in number conversions, as '. ' asks.
+                case "NLS_NUMERIC_CHARACTERS": return "SET lc_numeric TO 'C'";
+                default: return sql;
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) inner.Dispose();
+            base.Dispose(disposing);
+        }
+    }
+
+    /// <summary>
+    /// Rows from the server. Asked for provider-specific values, text comes as OracleString, numbers
+    /// as OracleDecimal and dates as OracleDate, null ones included; other values keep their .NET type.
+    /// </summary>
+    public sealed class OracleDataReader : DbDataReader
+    {
+        private readonly NpgsqlDataReader inner;
+
+        internal OracleDataReader(NpgsqlDataReader inner) { this.inner = inner; }
+
+        public override object this[int ordinal] => inner[ordinal];
+        public override object this[string name] => inner[name];
+        public override int Depth => inner.Depth;
+        public override int FieldCount => inner.FieldCount;
+        public override bool HasRows => inner.HasRows;
+        public override bool IsClosed => inner.IsClosed;
+        public override int RecordsAffected => inner.RecordsAffected;
+
+        public override bool Read() => OracleException.Run(inner.Read);
+        public override bool NextResult() => OracleException.Run(inner.NextResult);
+        public override void Close() => inner.Close();
+        public override IEnumerator GetEnumerator() => new DbEnumerator(this);
+
+        public override bool GetBoolean(int ordinal) => inner.GetBoolean(ordinal);
+        public override byte GetByte(int ordinal) => inner.GetByte(ordinal);
+        public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) => inner.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length);
+        public override char GetChar(int ordinal) => inner.GetChar(ordinal);
+        public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length) => inner.GetChars(ordinal, dataOffset, buffer, bufferOffset, length);
+        public override string GetDataTypeName(int ordinal) => inner.GetDataTypeName(ordinal);
+        public override DateTime GetDateTime(int ordinal) => inner.GetDateTime(ordinal);
+        public override decimal GetDecimal(int ordinal) => inner.GetDecimal(ordinal);
+        public override double GetDouble(int ordinal) => inner.GetDouble(ordinal);
+        public override Type GetFieldType(int ordinal) => inner.GetFieldType(ordinal);
+        public override float GetFloat(int ordinal) => inner.GetFloat(ordinal);
+        public override Guid GetGuid(int ordinal) => inner.GetGuid(ordinal);
+        public override short GetInt16(int ordinal) => inner.GetInt16(ordinal);
+        public override int GetInt32(int ordinal) => inner.GetInt32(ordinal);
+        public override long GetInt64(int ordinal) => inner.GetInt64(ordinal);
+        public override string GetName(int ordinal) => inner.GetName(ordinal);
+        public override int GetOrdinal(string name) => inner.GetOrdinal(name);
+        public override string GetString(int ordinal) => inner.GetString(ordinal);
+        public override object GetValue(int ordinal) => inner.GetValue(ordinal);
+        public override int GetValues(object[] values) => inner.GetValues(values);
+        public override bool IsDBNull(int ordinal) => inner.IsDBNull(ordinal);
+
+        public override Type GetProviderSpecificFieldType(int ordinal)
+        {
+            var type = inner.GetFieldType(ordinal);
+            if (type == typeof(string) || type == typeof(char)) return typeof(OracleString);
+            if (type == typeof(DateTime)) return typeof(OracleDate);
+            switch (Type.GetTypeCode(type))
+            {
+                case TypeCode.Byte: case TypeCode.Int16: case TypeCode.Int32: case TypeCode.Int64:
+                case TypeCode.Single: case TypeCode.Double: case TypeCode.Decimal:
+                    return typeof(OracleDecimal);
+            }
+            return type;
+        }
+
+        public override object GetProviderSpecificValue(int ordinal)
+        {
+            var type = GetProviderSpecificFieldType(ordinal);
+            bool isNull = inner.IsDBNull(ordinal);
+            if (type == typeof(OracleString)) return isNull ? OracleString.Null : new OracleString(Convert.ToString(inner.GetValue(ordinal), CultureInfo.InvariantCulture));
+            if (type == typeof(OracleDecimal)) return isNull ? OracleDecimal.Null : new OracleDecimal(Convert.ToDecimal(inner.GetValue(ordinal), CultureInfo.InvariantCulture));
+            if (type == typeof(OracleDate)) return isNull ? OracleDate.Null : new OracleDate(inner.GetDateTime(ordinal));
+            return inner.GetValue(ordinal);
+        }
+
+        public override int GetProviderSpecificValues(object[] values)
+        {
+            int n = Math.Min(values.Length, FieldCount);
+            for (int i = 0; i < n; i++) values[i] = GetProviderSpecificValue(i);
+            return n;
+        }
+
+        /// <summary>The server's schema table, with the provider-specific type of each column that a data adapter asks for.</summary>
+        public override DataTable GetSchemaTable()
+        {
+            var table = inner.GetSchemaTable();
+            if (table == null) return null;
+            var column = table.Columns["ProviderSpecificDataType"] ?? table.Columns.Add("ProviderSpecificDataType", typeof(Type));
+            column.ReadOnly = false;
+            foreach (DataRow row in table.Rows) row[column] = GetProviderSpecificFieldType((int)row["ColumnOrdinal"]);
+            return table;
+        }
+    }
+
+    public sealed class OracleDataAdapter : DbDataAdapter
+    {
+        public OracleDataAdapter(OracleCommand selectCommand) { SelectCommand = selectCommand; }
+    }
+
+    /// <summary>An error the server, or the login to it, reported.</summary>
+    public sealed class OracleException : DbException
+    {
+        private OracleException(Exception inner) : base(inner.Message, inner) { }
+
+        internal static T Run<T>(Func<T> action)
+        {
+            try
+            {
+                return action();
+            }
+            catch (NpgsqlException e)
+            {
+                throw new OracleException(e);
+            }
+        }
+    }
+}
