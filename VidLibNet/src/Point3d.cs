@@ -1,0 +1,79 @@
+using System;
+
+namespace VidLibNet
+{
+    /// <summary>
+    /// A point in space. It is a class, so a point may be null where none is given.
+    /// </summary>
+    public class Point3d : Geometry
+    {
+        private double x;
+        private double y;
+        private double z;
+
+        public Point3d()
+        {
+        }
+
+        public Point3d(Point3d p)
+            : this(p.X, p.Y, p.Z)
+        {
+        }
+
+        public Point3d(double x, double y, double z)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+        }
+
+        public double X { get { return x; } }
+
+        public double Y { get { return y; } }
+
+        public double Z { get { return z; } }
+
+        public virtual object Clone()
+        {
+            return new Point3d(this);
+        }
+
+        /// <summary>
+        /// True when all three coordinates are exactly the same.
+        /// </summary>
+        internal bool SameAs(Point3d p)
+        {
+            return x == p.x && y == p.y && z == p.z;
+        }
+
+        /// <summary>
+        /// This point turned by angle (radians, counter-clockwise) in the XY plane about centre;
+        /// Z is kept.
+        /// </summary>
+        internal Point3d RotatedXY(Point3d centre, double angle)
+        {
+            double cos = Math.Cos(angle);
+            double sin = Math.Sin(angle);
+            double dx = x - centre.x;
+            double dy = y - centre.y;
+            return new Point3d(centre.x + dx * cos - dy * sin, centre.y + dx * sin + dy * cos, z);
+        }
+
+        /// <summary>
+        /// This point turned by angle (radians, right-handed) about the axis through the origin in
+        /// the direction of axis.
+        /// </summary>
+        internal Point3d RotatedAboutAxis(Point3d axis, double angle)
+        {
+            double len = Math.Sqrt(axis.x * axis.x + axis.y * axis.y + axis.z * axis.z);
+            double kx = axis.x / len, ky = axis.y / len, kz = axis.z / len;
+            double cos = Math.Cos(angle);
+            double sin = Math.Sin(angle);
+            double dot = (kx * x + ky * y + kz * z) * (1 - cos);
+            return new Point3d(
+                x * cos + (ky * z - kz * y) * sin + kx * dot,
+                y * cos + (kz * x - kx * z) * sin + ky * dot,
+                z * cos + (kx * y - ky * x) * sin + kz * dot);
+        }
+    }
+}

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+
+namespace VidLibNet
+{
+    /// <summary>
+    /// A chain of spans through its vertices, each span straight or a circular arc. Every vertex
+    /// holds the bulge of the span that starts at it (see Arc); the last vertex's is 0.
+    /// </summary>
+    public class PolyArc : Geometry
+    {
+        private List<Point3d> vertices = new List<Point3d>();
+        private List<double> bulges = new List<double>();
+
+        public PolyArc()
+        {
+        }
+
+        public PolyArc(PolyArc pa)
+        {
+            foreach (Point3d p in pa.vertices)
+                vertices.Add(new Point3d(p));
+            bulges.AddRange(pa.bulges);
+        }
+
+        public PolyArc(Arc arc)
+        {
+            Merge(arc, false);
+        }
+
+        public virtual object Clone()
+        {
+            return new PolyArc(this);
+        }
+
+        /// <summary>
+        /// The number of vertices.
+        /// </summary>
+        public int Count { get { return vertices.Count; } }
+
+        public double Length
+        {
+            get
+            {
+                double length = 0;
+                for (uint i = 0; i + 1 < vertices.Count; i++)
+                    length += ArcAt(i).Length;
+                return length;
+            }
+        }
+
+        public bool HasCurves { get { return bulges.Exists(b => b != 0); } }
+
+        /// <summary>
+        /// Appends the first vertex again unless the last one already equals it.
+        /// </summary>
+        public void MakeClosed()
+        {
+            if (vertices.Count > 0 && !vertices[vertices.Count - 1].SameAs(vertices[0]))
+                Append(vertices[0]);
+        }
+
+        public void Append(Point3d p)
+        {
+            Append(p, 0.0, false);
+        }
+
+        /// <summary>
+        /// Appends p as the end of a span with the given bulge from the last vertex. With
+        /// skipSame, a point equal to the last vertex is not appended again.
+        /// </summary>
+        public void Append(Point3d p, double bulge, bool skipSame)
+        {
+            if (vertices.Count > 0)
+            {
+                if (skipSame && vertices[vertices.Count - 1].SameAs(p))
+                    return;
+                bulges[vertices.Count - 1] = bulge;
+            }
+            vertices.Add(p);
+            bulges.Add(0.0);
+        }
+
+        /// <summary>
+        /// Appends the arc as the next span: its start (with skipSame, only when it is not the last
+        /// vertex already; otherwise joined by a straight span) and its end.
+        /// </summary>
+        public void Merge(Arc arc, bool skipSame)
+        {
+            Append(arc.Point1, 0.0, skipSame);
+            Append(arc.Point2, arc.Bulge, false);
+        }
+
+        /// <summary>
+        /// The span from vertex index to the next one.
+        /// </summary>
+        public Arc ArcAt(uint index)
+        {
+            return new Arc(vertices[(int)index], vertices[(int)index + 1], bulges[(int)index]);
+        }
+
+        /// <summary>
+        /// The chord of the span from vertex index to the next one.
+        /// </summary>
+        public Line get_LineAt(int index)
+        {
+            return new Line(vertices[index], vertices[index + 1]);
+        }
+
+        public override void SetZ(double z)
+        {
+            for (int i = 0; i < vertices.Count; i++)
+                vertices[i] = new Point3d(vertices[i].X, vertices[i].Y, z);
+        }
+
+        /// <summary>
+        /// Turns the vertices by angle (radians, counter-clockwise) in the XY plane about centre;
+        /// the arcs keep their bulges. The meaning of the last argument is not known from the
+        /// callers, who pass 0; it is not used.
+        /// </summary>
+        public void Rotate(Point3d centre, double angle, double unused)
+        {
+            for (int i = 0; i < vertices.Count; i++)
+                vertices[i] = vertices[i].RotatedXY(centre, angle);
+        }
+
+        /// <summary>
+        /// Turns the vertices by angle (radians) about the axis through the origin in the
+        /// direction of axis. A turn that sets the XY plane upside down reverses every arc's
+        /// direction.
+        /// </summary>
+        public void RotateAboutAxis(Point3d axis, double angle)
+        {
+            for (int i = 0; i < vertices.Count; i++)
+                vertices[i] = vertices[i].RotatedAboutAxis(axis, angle);
+            if (new Point3d(0, 0, 1).RotatedAboutAxis(axis, angle).Z < 0)
+                for (int i = 0; i < bulges.Count; i++)
+                    bulges[i] = -bulges[i];
+        }
+    }
+}
