@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace VidLibNet
@@ -9,7 +8,8 @@ namespace VidLibNet
     /// </summary>
     public class PolyArc : Geometry
     {
-        private List<Point3d> vertices = new List<Point3d>();
+        // The vertices, turned as a polyline is.
+        private PolyLine line = new PolyLine();
         private List<double> bulges = new List<double>();
 
         public PolyArc()
@@ -18,8 +18,7 @@ namespace VidLibNet
 
         public PolyArc(PolyArc pa)
         {
-            foreach (Point3d p in pa.vertices)
-                vertices.Add(new Point3d(p));
+            line = new PolyLine(pa.line);
             bulges.AddRange(pa.bulges);
         }
 
@@ -36,14 +35,14 @@ namespace VidLibNet
         /// <summary>
         /// The number of vertices.
         /// </summary>
-        public int Count { get { return vertices.Count; } }
+        public int Count { get { return line.Count; } }
 
         public double Length
         {
             get
             {
                 double length = 0;
-                for (uint i = 0; i + 1 < vertices.Count; i++)
+                for (uint i = 0; i + 1 < line.vertices.Count; i++)
                     length += ArcAt(i).Length;
                 return length;
             }
@@ -56,8 +55,8 @@ namespace VidLibNet
         /// </summary>
         public void MakeClosed()
         {
-            if (vertices.Count > 0 && !vertices[vertices.Count - 1].SameAs(vertices[0]))
-                Append(vertices[0]);
+            if (line.vertices.Count > 0 && !line.vertices[line.vertices.Count - 1].SameAs(line.vertices[0]))
+                Append(line.vertices[0]);
         }
 
         public void Append(Point3d p)
@@ -71,13 +70,13 @@ namespace VidLibNet
         /// </summary>
         public void Append(Point3d p, double bulge, bool skipSame)
         {
-            if (vertices.Count > 0)
+            if (line.vertices.Count > 0)
             {
-                if (skipSame && vertices[vertices.Count - 1].SameAs(p))
+                if (skipSame && line.vertices[line.vertices.Count - 1].SameAs(p))
                     return;
-                bulges[vertices.Count - 1] = bulge;
+                bulges[line.vertices.Count - 1] = bulge;
             }
-            vertices.Add(p);
+            line.vertices.Add(p);
             bulges.Add(0.0);
         }
 
@@ -96,7 +95,7 @@ namespace VidLibNet
         /// </summary>
         public Arc ArcAt(uint index)
         {
-            return new Arc(vertices[(int)index], vertices[(int)index + 1], bulges[(int)index]);
+            return new Arc(line.vertices[(int)index], line.vertices[(int)index + 1], bulges[(int)index]);
         }
 
         /// <summary>
@@ -104,35 +103,30 @@ namespace VidLibNet
         /// </summary>
         public Line get_LineAt(int index)
         {
-            return new Line(vertices[index], vertices[index + 1]);
+            return new Line(line.vertices[index], line.vertices[index + 1]);
         }
 
         public override void SetZ(double z)
         {
-            for (int i = 0; i < vertices.Count; i++)
-                vertices[i] = new Point3d(vertices[i].X, vertices[i].Y, z);
+            for (int i = 0; i < line.vertices.Count; i++)
+                line.vertices[i] = new Point3d(line.vertices[i].X, line.vertices[i].Y, z);
         }
 
         /// <summary>
-        /// Turns the vertices by angle (radians, counter-clockwise) in the XY plane about centre;
-        /// the arcs keep their bulges. The meaning of the last argument is not known from the
-        /// callers, who pass 0; it is not used.
+        /// As PolyLine.Rotate; the arcs keep their bulges.
         /// </summary>
         public void Rotate(Point3d centre, double angle, double unused)
         {
-            for (int i = 0; i < vertices.Count; i++)
-                vertices[i] = vertices[i].RotatedXY(centre, angle);
+            line.Rotate(centre, angle, unused);
         }
 
         /// <summary>
-        /// Turns the vertices by angle (radians) about the axis through the origin in the
-        /// direction of axis. A turn that sets the XY plane upside down reverses every arc's
-        /// direction.
+        /// As PolyLine.RotateAboutAxis. A turn that sets the XY plane upside down reverses every
+        /// arc's direction.
         /// </summary>
         public void RotateAboutAxis(Point3d axis, double angle)
         {
-            for (int i = 0; i < vertices.Count; i++)
-                vertices[i] = vertices[i].RotatedAboutAxis(axis, angle);
+            line.RotateAboutAxis(axis, angle);
             if (new Point3d(0, 0, 1).RotatedAboutAxis(axis, angle).Z < 0)
                 for (int i = 0; i < bulges.Count; i++)
                     bulges[i] = -bulges[i];

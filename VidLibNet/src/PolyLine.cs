@@ -7,7 +7,7 @@ namespace VidLibNet
     /// </summary>
     public class PolyLine : Geometry
     {
-        private List<Point3d> vertices = new List<Point3d>();
+        internal List<Point3d> vertices = new List<Point3d>();
 
         public PolyLine()
         {
