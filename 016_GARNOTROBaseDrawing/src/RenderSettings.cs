@@ -1,15 +1,28 @@
 namespace GARNOTRO.Base.Drawing
 {
     /// <summary>
-    /// How a geometry is drawn: the layer it goes on.
+    /// How a geometry is drawn: the layer it goes on, and its colour when it has its own.
     /// </summary>
     public class RenderSettings
     {
         // A drawing's own default layer.
         private string layer = "0";
+        // Null: the layer's colour.
+        private RenderColor color = null;
 
         public RenderSettings()
         {
+        }
+
+        public RenderSettings(string layer)
+        {
+            this.layer = layer;
+        }
+
+        public RenderSettings(string layer, RenderColor color)
+        {
+            this.layer = layer;
+            this.color = color;
         }
 
         public string Layer

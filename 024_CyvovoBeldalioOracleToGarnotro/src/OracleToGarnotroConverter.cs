@@ -315,7 +315,7 @@ namespace Cyvovo.Beldalio.OracleToGarnotro
         public void CheckIfSupportedEpsg(string epsg)
         {
             if (OracleCoordinateSystems.ContainsKey(epsg) == false)
-                throw new Exception("The server doesn't support the requested coordinate system: EPSG:" + RequestedEpsg);
+                throw new Exception("The server doesn't support the requested coordinate system: EPSG:" + epsg);
         }
 
         internal void SetOracleSrId(string srid) { oracleSrId = srid; }

@@ -288,7 +288,8 @@ namespace Cyvovo.Beldalio.OracleToGarnotro
 
         private string BuildWhere(List<string> limitations, string andAlso)
         {
-            List<string> limitationsCopy = new List<string>(limitations);
+            // Parts with no limit ("*" layers, an empty box or batch name) are left out.
+            List<string> limitationsCopy = limitations.FindAll(l => !string.IsNullOrEmpty(l));
             if (!string.IsNullOrEmpty(andAlso))
             {
                 limitationsCopy.Add(andAlso);

@@ -48,6 +48,11 @@ namespace VidLibNet
         internal double Bulge { get { return bulge; } }
 
         /// <summary>
+        /// The bulge with the opposite sign: positive when the arc turns clockwise.
+        /// </summary>
+        public double Curvature { get { return -bulge; } }
+
+        /// <summary>
         /// The point at the fraction t of the way along the arc from Point1 (0) to Point2 (1).
         /// </summary>
         public Point3d Interpolate(double t)

@@ -27,15 +27,21 @@ namespace VidLibNet
             this.z = z;
         }
 
-        public double X { get { return x; } }
+        public double X { get { return x; } set { x = value; } }
 
-        public double Y { get { return y; } }
+        public double Y { get { return y; } set { y = value; } }
 
-        public double Z { get { return z; } }
+        public double Z { get { return z; } set { z = value; } }
 
         public virtual object Clone()
         {
             return new Point3d(this);
+        }
+
+        public double DistanceTo(Point3d p)
+        {
+            double dx = p.x - x, dy = p.y - y, dz = p.z - z;
+            return Math.Sqrt(dx * dx + dy * dy + dz * dz);
         }
 
         /// <summary>

@@ -27,6 +27,12 @@ namespace VidLibNet
             Merge(arc, false);
         }
 
+        public PolyArc(Line l)
+        {
+            Append(l.Point1);
+            Append(l.Point2);
+        }
+
         public virtual object Clone()
         {
             return new PolyArc(this);
@@ -46,6 +52,24 @@ namespace VidLibNet
                     length += ArcAt(i).Length;
                 return length;
             }
+        }
+
+        /// <summary>
+        /// True when the last vertex equals the first.
+        /// </summary>
+        public bool IsClosed { get { return line.vertices.Count > 1 && line.vertices[line.vertices.Count - 1].SameAs(line.vertices[0]); } }
+
+        /// <summary>
+        /// True when the span from vertex index to the next one is an arc.
+        /// </summary>
+        public bool IsBent(uint index)
+        {
+            return bulges[(int)index] != 0;
+        }
+
+        public Point3d get_VertexAt(int index)
+        {
+            return line.get_VertexAt(index);
         }
 
         public bool HasCurves { get { return bulges.Exists(b => b != 0); } }

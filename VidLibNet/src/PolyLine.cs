@@ -21,6 +21,20 @@ namespace VidLibNet
 
         public int Count { get { return vertices.Count; } }
 
+        /// <summary>
+        /// The length along the segments.
+        /// </summary>
+        public double Length
+        {
+            get
+            {
+                double length = 0;
+                for (int i = 0; i + 1 < vertices.Count; i++)
+                    length += vertices[i].DistanceTo(vertices[i + 1]);
+                return length;
+            }
+        }
+
         public Point3d get_VertexAt(int index)
         {
             return vertices[index];

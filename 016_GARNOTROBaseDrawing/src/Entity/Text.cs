@@ -8,9 +8,26 @@ namespace GARNOTRO.Base.Drawing.Entity
     /// </summary>
     public class Text : Geometry
     {
+        /// <summary>
+        /// A justification is a vertical and a horizontal half: its number is 3 * VerJustify +
+        /// HorJustify.
+        /// </summary>
         public enum JustifyType
         {
-            BottomLeft,
+            BottomLeft = 0,
+            Middle = 4
+        }
+
+        public enum VerJustifyType
+        {
+            Bottom,
+            Middle,
+            Top
+        }
+
+        public enum HorJustifyType
+        {
+            Left,
             Middle
         }
 
@@ -45,6 +62,24 @@ namespace GARNOTRO.Base.Drawing.Entity
         {
             get { return justify; }
             set { justify = value; }
+        }
+
+        /// <summary>
+        /// The vertical half of Justify.
+        /// </summary>
+        public VerJustifyType VerJustify
+        {
+            get { return (VerJustifyType)((int)justify / 3); }
+            set { justify = (JustifyType)(3 * (int)value + (int)HorJustify); }
+        }
+
+        /// <summary>
+        /// The horizontal half of Justify.
+        /// </summary>
+        public HorJustifyType HorJustify
+        {
+            get { return (HorJustifyType)((int)justify % 3); }
+            set { justify = (JustifyType)(3 * (int)VerJustify + (int)value); }
         }
 
         /// <summary>

@@ -10,9 +10,16 @@ using System.Data.Common;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using Npgsql;
+#if DATAACCESS
+using Oracle.DataAccess.Types;
+
+// Built a second time as Oracle.DataAccess (DataAccess/): the unmanaged provider has the same classes.
+namespace Oracle.DataAccess.Client
+#else
 using Oracle.ManagedDataAccess.Types;
 
 namespace Oracle.ManagedDataAccess.Client
+#endif
 {
     public sealed class OracleConnection : DbConnection
     {
@@ -114,6 +121,7 @@ namespace Oracle.ManagedDataAccess.Client
 
         public OracleCommand() { }
         public OracleCommand(string commandText) { CommandText = commandText; }
+        public OracleCommand(string commandText, OracleConnection connection) { CommandText = commandText; Connection = connection; }
 
         public override string CommandText { get; set; } = "";
         public override int CommandTimeout { get => inner.CommandTimeout; set => inner.CommandTimeout = value; }
@@ -128,11 +136,38 @@ namespace Oracle.ManagedDataAccess.Client
         public override void Cancel() => inner.Cancel();
         public override void Prepare() { }
 
-        public override int ExecuteNonQuery() => OracleException.Run(() => Prepared().ExecuteNonQuery());
-        public override object ExecuteScalar() => OracleException.Run(() => Prepared().ExecuteScalar());
+        public override int ExecuteNonQuery() => Statement(() => Prepared().ExecuteNonQuery(), true);
+        public override object ExecuteScalar() => Statement(() => Prepared().ExecuteScalar(), true);
+        public new OracleDataReader ExecuteReader() => (OracleDataReader)base.ExecuteReader();
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) =>
-            OracleException.Run(() => new OracleDataReader(Prepared().ExecuteReader(behavior)));
+            Statement(() => new OracleDataReader(Prepared().ExecuteReader(behavior)), false);
+
+        /// <summary>
+        /// Runs one statement. In a transaction a failing statement is undone alone, as Oracle
+        /// does, and the transaction goes on (PostgreSQL would abort all of it): each statement runs
+        /// under a savepoint, released after it unless a reader still reads its rows.
+        /// </summary>
+        private T Statement<T>(Func<T> run, bool release)
+        {
+            var transaction = ((OracleTransaction)DbTransaction)?.Inner;
+            if (transaction == null) return OracleException.Run(run);
+            return OracleException.Run(() =>
+            {
+                transaction.Save("oracle_statement");
+                try
+                {
+                    T result = run();
+                    if (release) transaction.Release("oracle_statement");
+                    return result;
+                }
+                catch (PostgresException)
+                {
+                    transaction.Rollback("oracle_statement");
+                    throw;
+                }
+            });
+        }
 
         private NpgsqlCommand Prepared()
         {
@@ -143,11 +178,11 @@ namespace Oracle.ManagedDataAccess.Client
             return inner;
         }
 
-        /// <summary>The Oracle session statements the parts send, in PostgreSQL's words; other statements go as they are.</summary>
+        /// <summary>The Oracle session statements the parts send, in PostgreSQL's words; other statements go as TranslateQuery makes them.</summary>
         private static string Translate(string sql)
         {
             var m = Regex.Match(sql, @"^\s*ALTER\s+SESSION\s+SET\s+(\w+)\s*=\s*(.*?)\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-            if (!m.Success) return sql;
+            if (!m.Success) return TranslateQuery(sql);
             switch (m.Groups[1].Value.ToUpperInvariant())
             {
                 // Unqualified names then resolve in that schema first, as in Oracle; orafce's
@@ -157,6 +192,37 @@ namespace Oracle.ManagedDataAccess.Client
                 case "NLS_NUMERIC_CHARACTERS": return "SET lc_numeric TO 'C'";
                 default: return sql;
             }
+        }
+
+        /// <summary>
+        /// The Oracle forms in the parts' queries that PostgreSQL lacks: the object method call
+        /// expr.get_gtype() becomes get_gtype(expr) (the schema's function), and the condition
+        /// "rownum &lt; N" of a WHERE becomes LIMIT N-1 at the end of its (sub)query.
+        /// </summary>
+        private static string TranslateQuery(string sql)
+        {
+            Match call;
+            while ((call = Regex.Match(sql, @"\.(get_gtype)\(\)", RegexOptions.IgnoreCase)).Success)
+            {
+                // The object is the name (a.GEOM) or the call (f(...)) just before the dot.
+                int start = call.Index;
+                if (start > 0 && sql[start - 1] == ')')
+                    for (int depth = 0; --start >= 0 && (depth += sql[start] == ')' ? 1 : sql[start] == '(' ? -1 : 0) > 0;) { }
+                while (start > 0 && (char.IsLetterOrDigit(sql[start - 1]) || sql[start - 1] == '_' || sql[start - 1] == '.' || sql[start - 1] == '$')) start--;
+                sql = sql.Substring(0, start) + call.Groups[1].Value + "(" + sql.Substring(start, call.Index - start) + ")" + sql.Substring(call.Index + call.Length);
+            }
+            Match rownum;
+            while ((rownum = Regex.Match(sql, @"\b(where\s+)?rownum\s*<\s*(\d+)(\s+and\b)?|\s+and\s+rownum\s*<\s*(\d+)", RegexOptions.IgnoreCase)).Success)
+            {
+                string limit = rownum.Groups[2].Success ? rownum.Groups[2].Value : rownum.Groups[4].Value;
+                // "where rownum < N and x" keeps "where x"; "where rownum < N" and "and rownum < N" go.
+                string kept = rownum.Groups[1].Success && rownum.Groups[3].Success ? rownum.Groups[1].Value : "";
+                int end = rownum.Index + rownum.Length;
+                for (int depth = 0; end < sql.Length && (depth += sql[end] == '(' ? 1 : sql[end] == ')' ? -1 : 0) >= 0; end++) { }
+                sql = sql.Substring(0, rownum.Index) + kept + sql.Substring(rownum.Index + rownum.Length, end - rownum.Index - rownum.Length)
+                    + " LIMIT " + (long.Parse(limit, CultureInfo.InvariantCulture) - 1) + sql.Substring(end);
+            }
+            return sql;
         }
 
         protected override void Dispose(bool disposing)

@@ -3,7 +3,11 @@
 using System;
 using System.Globalization;
 
+#if DATAACCESS
+namespace Oracle.DataAccess.Types
+#else
 namespace Oracle.ManagedDataAccess.Types
+#endif
 {
     public struct OracleString
     {
