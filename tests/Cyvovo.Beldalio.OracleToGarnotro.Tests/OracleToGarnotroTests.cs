@@ -66,7 +66,7 @@ public class OracleToGarnotroTests
 
         // The same in another coordinate system: the arc comes densified.
         link.Defs.RequestedEpsg = "3879";
-        border = (PolyArc)link.ReadObjects(new List<string> { "RAJAT" }).Single().Geometry;
+        border = (PolyArc)link.ReadObjects(Centre).Single(p => p.RenderSettings.Layer == "RAJAT").Geometry;
         Assert.False(border.HasCurves);
         Assert.True(border.Count > 4);
         Assert.InRange(border.get_VertexAt(0).X, 25490000, 25510000);
@@ -106,5 +106,132 @@ public class OracleToGarnotroTests
         Assert.Equal("Liikennejärjestelyt", lupapiste.ReadConditionObjectsMainDataSet().Tables[0].Rows[0]["TYPE"]);
         Assert.Single(lupapiste.ReadAttachmentObjectsMainDataSet().Tables[0].Rows);
         Assert.Equal("YAK-2024-2", lupapiste.ReadLinkedPermitsObjectsMainDataSet().Tables[0].Rows[0]["LINK2"]);
+    }
+
+    [Fact]
+    public void WriteReplacesTheBatchAndLeavesOutWhatItCannotWrite()
+    {
+        var link = Connected();
+        link.BatchName = "testi";
+        var border = new PolyArc();
+        border.Append(new Point3d(385500, 6673000, 1));
+        border.Append(new Point3d(385510, 6673000, 1));
+        border.Merge(new Arc(new Line(new Point3d(385510, 6673000, 1), new Point3d(385530, 6673000, 1)), new Point3d(385520, 6673010, 1)), true);
+        var tags = new List<Xdata> { new Xdata("KuntaGml", "TUNNUS", Xdata.Types.String, "T1") };
+        var packets = new List<GeometryPacket>
+        {
+            new GeometryPacket(new Block(new Point3d(385501, 6673001, 2), "KAIVO", 1, 1, 0.25), new RenderSettings("KAIVOT"), tags),
+            new GeometryPacket(new Text("Testikatu", new Point3d(385502, 6673002, 0), 2), new RenderSettings("NIMET")),
+            new GeometryPacket(border, new RenderSettings("RAJAT")),
+            new GeometryPacket(new Line(new Point3d(385500, 6673020, 0), new Point3d(385540, 6673020, 0)), new RenderSettings("VIIVAT")),
+            new GeometryPacket(new Geometry(), new RenderSettings("TUNTEMATON")),
+            new GeometryPacket(new Point3d(385503, 6673003, 0), new RenderSettings(new string('L', 300))),
+        };
+        int errors = ErrorHandler.Errors.Count;
+        Assert.True(link.WriteObjects(packets));
+        Assert.True(link.WriteObjects(packets));
+        // The too long layer name fails alone, each time; the packet without geometry is not sent.
+        Assert.Equal(2, ErrorHandler.Errors.Count - errors);
+
+        var back = link.ReadObjects("testi");
+        Assert.Equal(new[] { "KAIVOT", "NIMET", "RAJAT", "VIIVAT" }, back.Select(p => p.RenderSettings.Layer).OrderBy(l => l));
+        var block = (Block)back.Single(p => p.RenderSettings.Layer == "KAIVOT").Geometry;
+        Assert.Equal(new object[] { "KAIVO", 0.25, 385501.0, 2.0, "T1" }, new object[] { block.Name, block.RotRad, block.InsertPt.X, block.InsertPt.Z, back[0].Xdata.Single().Value });
+        Assert.Equal("Testikatu", ((Text)back.Single(p => p.RenderSettings.Layer == "NIMET").Geometry).TextString);
+        var arc = (PolyArc)back.Single(p => p.RenderSettings.Layer == "RAJAT").Geometry;
+        Assert.Equal(new object[] { 3, false, true }, new object[] { arc.Count, arc.IsBent(0), arc.IsBent(1) });
+        Assert.Equal(6673010, arc.ArcAt(1).Interpolate(0.5).Y, 6);
+        Assert.Equal(2, ((PolyArc)back.Single(p => p.RenderSettings.Layer == "VIIVAT").Geometry).Count);
+
+        link.BatchName = "testi-kuvattu";
+        var mapped = new MappedGeometryPacket(packets[0], "kanta:Testikaivo", new Dictionary<string, string> { { "tunnus", "T1" } });
+        Assert.True(link.WriteObjects(new List<MappedGeometryPacket> { mapped }));
+        Assert.Single(link.ReadObjectsLike(null, new List<string> { "Testikaivo" }, "properties like '%tunnus¤T1#%'"));
+    }
+
+    [Fact]
+    public void BoundsArePerTypeAndQuotesEscaped()
+    {
+        var link = Connected();
+        link.UpdateSimpleBounds(new List<string> { "kanta:O'Brien", "kanta:Kaivo" });
+        link.UpdateSimpleBounds(new List<string> { "kanta:O'Brien" });
+        var rows = link.GetCapabilityDataSet().Tables["BOUNDS"].Rows.Cast<DataRow>().ToList();
+        Assert.Equal("385000,6672000,390000,6680000", rows.Single(r => (string)r["MAPPING"] == "kanta:O'Brien")["BOX"]);
+        Assert.Single(rows, r => (string)r["MAPPING"] == "kanta:Kaivo");
+
+        link.Defs.RequestedEpsg = "3879";
+        Assert.Contains("SDO_CS.TRANSFORM(mdsys.sdo_aggr_mbr(GEOM), 3879)", link.BuildSimpleBoundingBoxQuery());
+        Assert.True(link.UpdateBoundingBoxes(link.BuildSimpleBoundingBoxInsertQueries(new List<string> { "kanta:Raja" })));
+        var box = (string)link.GetCapabilityDataSet().Tables["BOUNDS"].Rows.Cast<DataRow>().Single()["BOX"];
+        Assert.StartsWith("2549", box);
+    }
+
+    [Fact]
+    public void PlainSqlRunsAndAFailedUpdateRollsAllBack()
+    {
+        var ol = Connected().OracleLink;
+        ol.UpdateDepth("P1", "1", "TU");
+        Assert.Equal("7.25", ol.SelectSingleValue("select AL_SYVYYS from SO_ALLCOMMON where SNR = 1"));
+        Assert.True(ol.ExecuteNonQueryWithoutTransaction("delete from SO_ALLCOMMON where SNR = 2"));
+        Assert.True(ol.ExecuteUpdateQuery("insert into SO_ALLCOMMON values ('P1', 2, NULL)"));
+        Assert.Equal("9", ol.ExecuteFunction("checkdepth('TU', 'P1', '2')", "(select AL_SYVYYS from SO_ALLCOMMON where SNR = 2)"));
+        Assert.Equal("9", ol.SelectSingleValueWithReader("select AL_SYVYYS from SO_ALLCOMMON where SNR = 2"));
+        var both = ol.SelectMany(new List<string> { "select * from TU_MEASURE", "select * from SO_ALLCOMMON" }, new List<string> { "m", "c" });
+        Assert.Equal(new[] { 3, 2 }, new[] { both.Tables["m"].Rows.Count, both.Tables["c"].Rows.Count });
+
+        int errors = ErrorHandler.Errors.Count;
+        Assert.False(ol.UpdateDataSet(new ArrayList { "update SO_ALLCOMMON set AL_SYVYYS = 1" }, new ArrayList(), new ArrayList { "insert into NO_SUCH_TABLE values (1)" }));
+        Assert.Contains("NO_SUCH_TABLE", ErrorHandler.Errors.Last());
+        Assert.Equal(errors + 1, ErrorHandler.Errors.Count);
+        Assert.Equal("7.25", ol.SelectSingleValue("select AL_SYVYYS from SO_ALLCOMMON where SNR = 1"));
+        Assert.Empty(ol.Select("select * from NO_SUCH_TABLE", "t").Tables);
+
+        var tr = new OracleLinkSingleTransactionObject(ref ol);
+        tr.Start();
+        Assert.Equal(1, tr.ExecuteNonQuery(new List<string> { "update SO_ALLCOMMON set AL_SYVYYS = 3", "update NO_SUCH_TABLE set x = 1" }));
+        Assert.Equal("3", tr.SelectSingleValue("select AL_SYVYYS from SO_ALLCOMMON where SNR = 1"));
+        tr.Rollback();
+        Assert.Equal("7.25", ol.SelectSingleValue("select AL_SYVYYS from SO_ALLCOMMON where SNR = 1"));
+    }
+
+    [Fact]
+    public void SdoGeometryTextIsBuiltAndPointsParsed()
+    {
+        var defs = new TableDefs { OracleCoordinateSystems = new Dictionary<string, CoordinateSystem> { { "3067", new CoordinateSystem("3067", "0") } } };
+        var conv = new OracleConversions(defs);
+        string point = conv.PointToOracleMdsysString(new Point3d(1.5, -2, 3));
+        Assert.Equal("MDSYS.SDO_GEOMETRY(3001,NULL,MDSYS.SDO_POINT_TYPE(1.5,-2,3),NULL,NULL)", point);
+        var p = (Point3d)OracleConversions.OracleMdsysStringToGeometry(point);
+        Assert.Equal(new[] { 1.5, -2, 3 }, new[] { p.X, p.Y, p.Z });
+        string line = conv.LineToOracleMdsysString(new Line(new Point3d(0, 0, 0), new Point3d(1, 1, 0)));
+        Assert.Equal("MDSYS.SDO_GEOMETRY(3002,NULL,NULL,MDSYS.SDO_ELEM_INFO_ARRAY(1,2,1),MDSYS.SDO_ORDINATE_ARRAY(0,0,0,1,1,0))", line);
+        Assert.Null(OracleConversions.OracleMdsysStringToGeometry(line));
+        Assert.Equal("MDSYS.SDO_GEOMETRY(2003,NULL,NULL,MDSYS.SDO_ELEM_INFO_ARRAY(1,1003,3),MDSYS.SDO_ORDINATE_ARRAY(0,0,2,1))",
+            conv.RectangleFToOracleMdsysString(new BoundingBox(2, 1, 0, 0, "EPSG:3067")));
+        string arc = conv.ArcToOracleMdsysString(new Arc(new Line(new Point3d(-1, 0, 0), new Point3d(1, 0, 0)), new Point3d(0, 1, 0)));
+        Assert.StartsWith("MDSYS.SDO_GEOMETRY(3002,NULL,NULL,MDSYS.SDO_ELEM_INFO_ARRAY(1,2,2),MDSYS.SDO_ORDINATE_ARRAY(-1,0,0,", arc);
+        Assert.EndsWith(",1,0,1,0,0))", arc);
+        var ring = new PolyArc();
+        ring.Append(new Point3d(0, 0, 0));
+        ring.Append(new Point3d(2, 0, 0));
+        ring.Merge(new Arc(new Line(new Point3d(2, 0, 0), new Point3d(0, 0, 0)), new Point3d(1, 1, 0)), true);
+        Assert.Equal("MDSYS.SDO_GEOMETRY(3003,NULL,NULL,MDSYS.SDO_ELEM_INFO_ARRAY(1,4,2,1,3,1,4,3,2),MDSYS.SDO_ORDINATE_ARRAY(0,0,0,2,0,0,1,1,0,0,0,0))",
+            conv.PolyArcToOracleMdsysString(ring));
+
+        var props = conv.OracleStringToProperties(conv.PropertiesToOracleString(new Dictionary<string, string> { { "a", "1" }, { "b", "2" } }));
+        Assert.Equal("2", props["b"]);
+
+        var table = new DataTable("KAIVO");
+        table.Columns.Add("NIMI", typeof(string));
+        table.Columns.Add("SYVYYS", typeof(decimal));
+        table.Columns.Add("PVM", typeof(DateTime));
+        table.Columns.Add("GEOM", typeof(string));
+        var row = table.Rows.Add("O'Neil", 2.5m, new DateTime(2024, 5, 17, 8, 30, 0), point);
+        Assert.Equal("INSERT INTO KAIVO (NIMI,SYVYYS,PVM,GEOM) VALUES ('O''Neil',2.5,to_date('05/17/2024 08:30:00', 'mm/dd/yyyy hh24:mi:ss')," + point + ")",
+            OracleConversions.BuildInsertQuery(row, "geom"));
+        Assert.StartsWith("UPDATE KAIVO SET NIMI='O''Neil',SYVYYS=2.5,", OracleConversions.BuildUpdateQuery(row, "GEOM", "where ID=1"));
+        table.Columns.Add("N", typeof(int));
+        row["N"] = 1;
+        Assert.Throws<Exception>(() => OracleConversions.BuildInsertQuery(row, "GEOM"));
     }
 }
