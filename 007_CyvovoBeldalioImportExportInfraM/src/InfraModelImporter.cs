@@ -74,7 +74,7 @@ namespace Cyvovo.Beldalio.ImportExport.InfraModel
                 _log.Info("Importing pipe networks");
                 // The total counts every structure and pipe in the file. A skipped item never
                 // calls PerformStep, so after any failure progress ends short of the total.
-                _progressItem.StartProcess(pipeNetworks.Structures.LongCount() + pipeNetworks.Pipes.LongCount());
+                _progressItem.StartProcess(pipeNetworks.Structures.Values.Sum(s => s.LongCount()) + pipeNetworks.Pipes.Values.Sum(p => p.LongCount()));
                 _progressItem.SetMessage("Importing pipe networks");
 
                 var name = pipeNetworks.Name;
