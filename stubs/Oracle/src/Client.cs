@@ -26,6 +26,7 @@ namespace Oracle.ManagedDataAccess.Client
         private readonly NpgsqlConnection inner = new NpgsqlConnection();
         private string connectionString = "";
 
+        public OracleConnection() { }
         public OracleConnection(string connectionString) { ConnectionString = connectionString; }
 
         internal NpgsqlConnection Inner => inner;
@@ -132,7 +133,8 @@ namespace Oracle.ManagedDataAccess.Client
         protected override DbTransaction DbTransaction { get; set; }
         protected override DbParameterCollection DbParameterCollection => inner.Parameters;
 
-        protected override DbParameter CreateDbParameter() => inner.CreateParameter();
+        protected override DbParameter CreateDbParameter() => CreateParameter();
+        public new OracleParameter CreateParameter() => new OracleParameter();
         public override void Cancel() => inner.Cancel();
         public override void Prepare() { }
 
@@ -175,6 +177,10 @@ namespace Oracle.ManagedDataAccess.Client
             inner.Transaction = ((OracleTransaction)DbTransaction)?.Inner;
             inner.CommandType = CommandType;
             inner.CommandText = Translate(CommandText);
+            // Text goes to the server untyped, so that it is converted to the type of what it
+            // meets, as Oracle converts it.
+            foreach (NpgsqlParameter parameter in inner.Parameters)
+                if (parameter is OracleParameter && parameter.Value is string) parameter.NpgsqlDbType = NpgsqlTypes.NpgsqlDbType.Unknown;
             return inner;
         }
 
@@ -182,7 +188,7 @@ namespace Oracle.ManagedDataAccess.Client
         private static string Translate(string sql)
         {
             var m = Regex.Match(sql, @"^\s*ALTER\s+SESSION\s+SET\s+(\w+)\s*=\s*(.*?)\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-            if (!m.Success) return TranslateQuery(sql);
+            if (!m.Success) return TranslateStatement(TranslateQuery(sql));
             switch (m.Groups[1].Value.ToUpperInvariant())
             {
                 // Unqualified names then resolve in that schema first, as in Oracle; orafce's
@@ -223,6 +229,34 @@ namespace Oracle.ManagedDataAccess.Client
                     + " LIMIT " + (long.Parse(limit, CultureInfo.InvariantCulture) - 1) + sql.Substring(end);
             }
             return sql;
+        }
+
+        /// <summary>
+        /// Oracle's forms that PostgreSQL lacks, outside quoted text: a number run into a keyword
+        /// ("1AND", which Oracle reads as "1 AND"), seq.NEXTVAL, SYSDATE, the VARRAY constructors of
+        /// MDSYS (past PostgreSQL's 100 arguments), and the (+) outer join of two tables.
+        /// </summary>
+        private static string TranslateStatement(string sql)
+        {
+            var parts = Regex.Split(sql, "('(?:[^']|'')*')");
+            for (int i = 0; i < parts.Length; i += 2)
+            {
+                var part = Regex.Replace(parts[i], @"(\d)(AND)\b", "$1 $2", RegexOptions.IgnoreCase);
+                part = Regex.Replace(part, @"\b(\w+)\.NEXTVAL\b", "nextval('$1')", RegexOptions.IgnoreCase);
+                part = Regex.Replace(part, @"\bSYSDATE\b", "LOCALTIMESTAMP(0)", RegexOptions.IgnoreCase);
+                part = Regex.Replace(part, @"\b(SDO_\w+_ARRAY)\s*\(([^()]*)\)", "$1(VARIADIC ARRAY[$2])", RegexOptions.IgnoreCase);
+                var join = Regex.Match(part, @"\bFROM\s+(\w+)\s+(\w+)\s*,\s*(\w+)\s+(\w+)\s+WHERE\s+(\w+)\.(\w+)\s*\(\+\)\s*=\s*(\w+)\.(\w+)\s*(AND\b)?", RegexOptions.IgnoreCase);
+                if (join.Success)
+                {
+                    // FROM t1 a, t2 b WHERE a.x(+) = b.y: every row of b, with a's row where there is one.
+                    Func<string, string> table = alias => string.Equals(alias, join.Groups[2].Value, StringComparison.OrdinalIgnoreCase) ? join.Groups[1].Value : join.Groups[3].Value;
+                    string outer = join.Groups[5].Value, kept = join.Groups[7].Value;
+                    part = part.Substring(0, join.Index) + "FROM " + table(kept) + " " + kept + " LEFT JOIN " + table(outer) + " " + outer + " ON " + outer + "." + join.Groups[6].Value
+                        + " = " + kept + "." + join.Groups[8].Value + (join.Groups[9].Success ? " WHERE " : " ") + part.Substring(join.Index + join.Length);
+                }
+                parts[i] = part;
+            }
+            return string.Concat(parts);
         }
 
         protected override void Dispose(bool disposing)
@@ -318,6 +352,13 @@ namespace Oracle.ManagedDataAccess.Client
             foreach (DataRow row in table.Rows) row[column] = GetProviderSpecificFieldType((int)row["ColumnOrdinal"]);
             return table;
         }
+    }
+
+    /// <summary>A value bound to a :name of a command's text, or an argument of a stored procedure.</summary>
+    public sealed class OracleParameter : NpgsqlParameter
+    {
+        public OracleParameter() { }
+        public OracleParameter(string parameterName, object value) : base(parameterName, value) { }
     }
 
     public sealed class OracleDataAdapter : DbDataAdapter
