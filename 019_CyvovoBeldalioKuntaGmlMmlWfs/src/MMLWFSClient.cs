@@ -464,9 +464,24 @@ namespace Cyvovo.Beldalio.KuntaGml.MmlWfs
             {
                 // Only the first exception text in an OWS ExceptionReport is shown. Normal feature
                 // responses do not match the path and show nothing.
-                MessageBox.Show(errorText.InnerText);
+                ShowMessage(errorText.InnerText);
             }
             return;
+        }
+
+        // Apart, so that WPF is loaded only when a message is shown: Mono has none, and there the
+        // call throws, which RequestFeatures catches.
+        private static void ShowMessage(string text)
+        {
+            MessageBox.Show(text);
+        }
+
+        /// <summary>
+        /// One packet on the layer for each ring of each polygon, with the ring's own Xdata.
+        /// </summary>
+        private void AddGeomsToGpList(List<GeometryPacket> gpList, List<IGmlGeometry> gmls, string layer)
+        {
+            gmls.ForEach(gml => gml.GetBaseGeometriesWithXdata().ForEach(g => gpList.Add(new GeometryPacket(g.Key, new RenderSettings(layer), g.Value))));
         }
 
         /// <summary>

@@ -36,8 +36,8 @@ namespace Cyvovo.Beldalio.KuntaGml.MmlWfs
             client = new MmlWfsClient();
             mainGrid.DataContext = client;
             // No query string here: RequestCapabilities appends "?SERVICE=..." directly to this
-            // address.
-            client.ServiceUrl = "https://ws.nls.fi/ktjkii/wfs-2015/wfs";
+            // address. The registry value ServiceUrl beside User points it elsewhere.
+            client.ServiceUrl = (string)Registry.GetValue(@"HKEY_CURRENT_USER\Software\Cyvovo\Beldalio\FinnishValuePack\MMLWFSClient", "ServiceUrl", null) ?? "https://ws.nls.fi/ktjkii/wfs-2015/wfs";
             // Only the user name is kept in the registry; SaveUser never writes the password.
             LoadUser();
         }
