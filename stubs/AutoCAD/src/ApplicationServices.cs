@@ -20,6 +20,14 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
 
         public static DocumentCollection DocumentManager => documents;
 
+        private static Windows.Window mainWindow = new Windows.Window();
+
+        /// <summary>The host's main window: a plain stand-in that keeps its state.</summary>
+        public static Windows.Window MainWindow => mainWindow;
+
+        /// <summary>Shows a WPF window without waiting (WPF does not run under Mono).</summary>
+        public static void ShowModelessWindow(System.Windows.Window window) => window.Show();
+
         public static event EventHandler Idle;
 
         internal static void RaiseIdle() => Idle?.Invoke(null, EventArgs.Empty);
@@ -80,6 +88,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             documents = new DocumentCollection();
             systemVariables = DefaultSystemVariables();
             Idle = null;
+            mainWindow = new Windows.Window();
             ApplicationServices.Application.Reset();
         }
     }
@@ -121,6 +130,14 @@ namespace Autodesk.AutoCAD.ApplicationServices
             }
         }
 
+        public static Windows.Window MainWindow => CoreApp.MainWindow;
+
+        /// <summary>The host's automation object, read through dynamic: its Path is the folder of the host program.</summary>
+        public static object AcadApplication => new AcadApplicationObject();
+
+        /// <summary>Shows a WPF window and waits for it (WPF does not run under Mono).</summary>
+        public static bool? ShowModalWindow(IntPtr owner, System.Windows.Window formToShow, bool persistSizeAndPosition) => formToShow.ShowDialog();
+
         public static DialogResult ShowModalDialog(Form formToShow) => formToShow.ShowDialog();
         public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow) => formToShow.ShowDialog(owner);
         public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => formToShow.ShowDialog(owner);
@@ -130,6 +147,19 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         internal static void Reset() => preferences = new AcadPreferences();
     }
+
+    public class AcadApplicationObject
+    {
+        public string Path => System.IO.Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\'));
+    }
+
+    public class CommandEventArgs : EventArgs
+    {
+        public CommandEventArgs(string globalCommandName) { GlobalCommandName = globalCommandName; }
+        public string GlobalCommandName { get; }
+    }
+
+    public delegate void CommandEventHandler(object sender, CommandEventArgs e);
 
     public class AcadPreferences
     {
@@ -170,11 +200,13 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public event DocumentCollectionEventHandler DocumentCreated;
         public event DocumentCollectionEventHandler DocumentActivated;
         public event DocumentCollectionEventHandler DocumentToBeDestroyed;
+        public event DocumentCollectionEventHandler DocumentToBeDeactivated;
 
         internal Document AddDocument(Database db, string name)
         {
             var doc = new Document(db, name);
             documents.Add(doc);
+            if (MdiActiveDocument != null) DocumentToBeDeactivated?.Invoke(this, new DocumentCollectionEventArgs(MdiActiveDocument));
             MdiActiveDocument = doc;
             DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(doc));
             DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(doc));
@@ -219,6 +251,15 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public Database Database { get; }
         public Editor Editor { get; }
+        public Windows.Window Window { get; } = new Windows.Window();
+
+        public event EventHandler ImpliedSelectionChanged;
+        public event CommandEventHandler CommandWillStart;
+        public event CommandEventHandler CommandEnded;
+
+        internal void RaiseImpliedSelectionChanged() => ImpliedSelectionChanged?.Invoke(this, EventArgs.Empty);
+        internal void RaiseCommandWillStart(string name) => CommandWillStart?.Invoke(this, new CommandEventArgs(name));
+        internal void RaiseCommandEnded(string name) => CommandEnded?.Invoke(this, new CommandEventArgs(name));
         public string Name { get; internal set; }
         public Hashtable UserData { get; } = new Hashtable();
         public bool IsReadOnly => false;

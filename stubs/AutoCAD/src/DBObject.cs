@@ -12,6 +12,10 @@ namespace Autodesk.AutoCAD.Runtime
     {
         public bool IsDisposed { get; private set; }
         public virtual void Dispose() { IsDisposed = true; }
+
+        /// <summary>A managed wrapper for a native object: there are no native objects here (the native modules are absent).</summary>
+        public static DisposableWrapper Create(Type type, IntPtr unmanagedPointer, bool autoDelete) =>
+            throw new Exception(ErrorStatus.NotApplicable, "No native object at " + unmanagedPointer);
     }
 
     public class RXObject : DisposableWrapper
@@ -139,6 +143,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId OwnerId => ownerId;
         public bool IsErased => erased;
         public bool IsNewObject => database == null;
+        public bool IsUndoing => false;
         public bool IsWriteEnabled => openMode == OpenMode.ForWrite;
         public bool IsReadEnabled => true;
         public ObjectId ExtensionDictionary => extensionDictionary;
@@ -153,6 +158,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (database == null) throw new Exception(ErrorStatus.NotInDatabase);
             erased = erasing;
+            database.RaiseErased(this, erasing);
         }
 
         public void CreateExtensionDictionary()
@@ -201,6 +207,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             return groups;
         }
+
+        /// <summary>Called when the object has joined a database, to bring in what it owns.</summary>
+        internal virtual void AddedToDatabase() { }
 
         /// <summary>A copy of this object that is not in any database.</summary>
         public virtual object Clone()

@@ -14,7 +14,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum FileOpenMode { OpenForReadAndReadShare = 1, OpenForReadAndWriteNoShare = 2, OpenForReadAndAllShare = 3, OpenTryForReadShare = 4 }
 
-    public sealed class Database : DisposableWrapper
+    public sealed partial class Database : DisposableWrapper
     {
         internal long handseed = 1;
         internal readonly Dictionary<long, DBObject> objects = new Dictionary<long, DBObject>();
@@ -47,6 +47,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             ((RegAppTable)regAppTableId.Target).AddRecord(new RegAppTableRecord { Name = "ACAD" });
             ((DimStyleTable)dimStyleTableId.Target).AddRecord(new DimStyleTableRecord { Name = "Standard" });
             Clayer = ((LayerTable)layerTableId.Target)["0"];
+            Layout.AddDefaults(this);
         }
 
         public TransactionManager TransactionManager { get; }
@@ -70,6 +71,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             obj.ownerId = owner;
             objects[obj.handle] = obj;
             (TransactionManager.TopTransaction)?.Created(obj);
+            obj.AddedToDatabase();
             return obj.ObjectId;
         }
 
@@ -187,7 +189,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (created.Contains(obj) || !openedSet.Add(obj)) return;
             opened.Add(new KeyValuePair<DBObject, object[]>(obj, ObjectState.Snapshot(obj)));
+            if (obj.database.WatchesModifications) before[obj] = DrawingFile.Line(obj);
         }
+
+        /// <summary>The saved form of objects when first opened, kept while someone watches for modifications.</summary>
+        private readonly Dictionary<DBObject, string> before = new Dictionary<DBObject, string>();
 
         internal void Created(DBObject obj)
         {
@@ -206,7 +212,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             End();
             // What a nested transaction opened or made becomes part of the one around it.
             var outer = manager.TopTransaction;
-            if (outer == null) return;
+            if (outer == null)
+            {
+                foreach (var b in before)
+                    if (b.Key.database != null && DrawingFile.Line(b.Key) != b.Value) b.Key.database.RaiseModified(b.Key);
+                return;
+            }
+            foreach (var b in before) if (!outer.created.Contains(b.Key) && !outer.before.ContainsKey(b.Key)) outer.before[b.Key] = b.Value;
             foreach (var o in opened) if (!outer.created.Contains(o.Key) && outer.openedSet.Add(o.Key)) outer.opened.Add(o);
             foreach (var c in created) outer.Created(c);
         }

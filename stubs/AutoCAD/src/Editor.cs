@@ -304,7 +304,9 @@ namespace Autodesk.AutoCAD.EditorInput
         }
 
         /// <summary>Wildcard match as the host's wcmatch: * ? # @ ~ [..] and comma-separated alternatives, case ignored.</summary>
-        public static bool WildcardMatch(string text, string pattern)
+        public static bool WildcardMatch(string text, string pattern) => WildcardMatch(text, pattern, true);
+
+        internal static bool WildcardMatch(string text, string pattern, bool ignoreCase)
         {
             if (text == null || pattern == null) return false;
             foreach (var alt in pattern.Split(','))
@@ -313,7 +315,7 @@ namespace Autodesk.AutoCAD.EditorInput
                 var p = negate ? alt.Substring(1) : alt;
                 var rx = "^" + Regex.Escape(p).Replace(@"\*", ".*").Replace(@"\?", ".").Replace("#", "[0-9]").Replace("@", "[A-Za-z]")
                     .Replace(@"\[", "[").Replace(@"\]", "]").Replace("[~", "[^") + "$";
-                if (Regex.IsMatch(text, rx, RegexOptions.IgnoreCase) != negate) return true;
+                if (Regex.IsMatch(text, rx, ignoreCase ? RegexOptions.IgnoreCase : RegexOptions.None) != negate) return true;
             }
             return false;
         }
@@ -338,6 +340,48 @@ namespace Autodesk.AutoCAD.EditorInput
         public void UpdateTiledViewportsFromDatabase() { }
         public void PostCommandPrompt() { }
         public Matrix3d CurrentUserCoordinateSystem { get; set; } = Matrix3d.Identity;
+
+        private ViewTableRecord currentView = new ViewTableRecord();
+
+        /// <summary>What the drawing window shows; a copy is handed out.</summary>
+        public ViewTableRecord GetCurrentView() => (ViewTableRecord)currentView.Clone();
+
+        public void SetCurrentView(ViewTableRecord value) => currentView = (ViewTableRecord)value.Clone();
+
+        /// <summary>Told of each point typed at a point or entity prompt, with the entity that point picks.</summary>
+        public event PointMonitorEventHandler PointMonitor;
+
+        private void Monitor(Point3d point)
+        {
+            if (PointMonitor == null) return;
+            var p = point;
+            var picked = ModelSpaceEntities().Select(e => new { e, n = e.NearestPoint(p) }).Where(x => x.n.HasValue)
+                .OrderBy(x => x.n.Value.DistanceTo(p)).Select(x => x.e.ObjectId).FirstOrDefault();
+            var args = new PointMonitorEventArgs(new InputPointContext(point, picked));
+            PointMonitor(this, args);
+            foreach (var tip in args.ToolTips) WriteMessage("\n" + tip);
+        }
+
+        /// <summary>Runs a jig: its sampler takes one point from the command line and the entity is updated with it.</summary>
+        public PromptResult Drag(Jig jig)
+        {
+            var prompts = new JigPrompts(this);
+            var status = jig.Sampler(prompts);
+            var last = prompts.Last;
+            if (last == null) return new PromptResult(status == SamplerStatus.Cancel ? PromptStatus.Cancel : PromptStatus.OK, null);
+            if (last.Status == PromptStatus.OK && status == SamplerStatus.OK) jig.Update();
+            return new PromptResult(last.Status, last.StringResult);
+        }
+
+        /// <summary>Runs a command as (command ...) does; it has ended when the result is handed out.</summary>
+        public CommandResult CommandAsync(params object[] parameter)
+        {
+            RunCommand(parameter);
+            return new CommandResult();
+        }
+
+        /// <summary>Hands the input back to the command line while a modeless dialog is open.</summary>
+        public IDisposable StartUserInteraction(IntPtr hwnd) => new DocumentLock();
 
         private static string Read(string prompt) => AcadStub.Host.ReadInput(prompt);
 
@@ -398,7 +442,11 @@ namespace Autodesk.AutoCAD.EditorInput
                     if (options.AllowNone) return new PromptPointResult(PromptStatus.None, "", Point3d.Origin);
                     continue;
                 }
-                if (TryParsePoint(line, out var p)) return new PromptPointResult(PromptStatus.OK, null, p);
+                if (TryParsePoint(line, out var p))
+                {
+                    Monitor(p);
+                    return new PromptPointResult(PromptStatus.OK, null, p);
+                }
                 var k = options.Keywords.Match(line);
                 if (k != null) return new PromptPointResult(PromptStatus.Keyword, k.GlobalName, Point3d.Origin);
                 if (options.AllowArbitraryInput) return new PromptPointResult(PromptStatus.Keyword, line, Point3d.Origin);
@@ -483,6 +531,7 @@ namespace Autodesk.AutoCAD.EditorInput
                 var k = options.Keywords.Match(line);
                 if (k != null) return new PromptEntityResult(PromptStatus.Keyword, k.GlobalName, ObjectId.Null, Point3d.Origin);
                 var picked = Pick(line.Trim(), out var point);
+                if (TryParsePoint(line.Trim(), out var typed)) Monitor(typed);
                 if (picked == null)
                 {
                     WriteMessage("\nNothing selected.");
@@ -564,7 +613,11 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptSelectionResult SelectImplied() =>
             new PromptSelectionResult(implied.Length == 0 ? PromptStatus.Error : PromptStatus.OK, new SelectionSet(implied));
 
-        public void SetImpliedSelection(ObjectId[] selectedObjects) => implied = selectedObjects ?? new ObjectId[0];
+        public void SetImpliedSelection(ObjectId[] selectedObjects)
+        {
+            implied = selectedObjects ?? new ObjectId[0];
+            document.RaiseImpliedSelectionChanged();
+        }
 
         /// <summary>Runs a command with the given inputs, as (command ...) does.</summary>
         public void Command(params object[] parameter) => RunCommand(parameter);

@@ -30,6 +30,7 @@ namespace Autodesk.AutoCAD.Geometry
         public double this[int i] => i == 0 ? X : Y;
 
         public double DistanceTo(Point2d p) => GetVectorTo(p).Length;
+        public double GetDistanceTo(Point2d p) => DistanceTo(p);
         public Vector2d GetVectorTo(Point2d p) => new Vector2d(p.X - X, p.Y - Y);
         public Vector2d GetAsVector() => new Vector2d(X, Y);
         public Point2d Add(Vector2d v) => this + v;

@@ -48,7 +48,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             "(" + TypeCode + "," + Convert.ToString(Value, CultureInfo.InvariantCulture) + ")";
     }
 
-    public class ResultBuffer : IEnumerable<TypedValue>, IDisposable
+    public class ResultBuffer : Runtime.DisposableWrapper, IEnumerable<TypedValue>
     {
         private List<TypedValue> values = new List<TypedValue>();
 
@@ -65,12 +65,29 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public TypedValue[] AsArray() => values.ToArray();
 
-        public IEnumerator<TypedValue> GetEnumerator() => values.GetEnumerator();
+        public ResultBufferEnumerator GetEnumerator() => new ResultBufferEnumerator(values.ToArray());
 
-        IEnumerator IEnumerable.GetEnumerator() => values.GetEnumerator();
+        IEnumerator<TypedValue> IEnumerable<TypedValue>.GetEnumerator() => GetEnumerator();
 
-        public void Dispose() { }
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        /// <summary>The native list behind this one: there is none here (the native modules are absent).</summary>
+        public IntPtr UnmanagedObject => IntPtr.Zero;
 
         public override string ToString() => "(" + string.Join(",", values.Select(v => v.ToString())) + ")";
+    }
+
+    public sealed class ResultBufferEnumerator : IEnumerator<TypedValue>
+    {
+        private readonly TypedValue[] values;
+        private int index = -1;
+
+        internal ResultBufferEnumerator(TypedValue[] values) { this.values = values; }
+
+        public TypedValue Current => values[index];
+        object IEnumerator.Current => Current;
+        public bool MoveNext() => ++index < values.Length;
+        public void Reset() => index = -1;
+        public void Dispose() { }
     }
 }

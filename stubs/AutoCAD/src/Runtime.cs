@@ -66,14 +66,53 @@ namespace Autodesk.AutoCAD.Runtime
     {
         None = 5000, Double = 5001, Point2d = 5002, Int16 = 5003, Angle = 5004, Text = 5005, ObjectId = 5006,
         SelectionSet = 5007, Orientation = 5008, Point3d = 5009, Int32 = 5010, Void = 5014, ListBegin = 5016,
-        ListEnd = 5017, DottedPair = 5018, Nil = 5019, DxfCode0 = 5020, T_atom = 5021
+        ListEnd = 5017, DottedPair = 5018, Nil = 5019, DxfCode0 = 5020, T_atom = 5021, Real = Double
+    }
+
+    /// <summary>The host's progress meter on the status bar: here it writes how far it has come to the command line.</summary>
+    public class ProgressMeter : DisposableWrapper
+    {
+        private int limit = 100, done, shownPercent;
+
+        public void SetLimit(int max) => limit = Math.Max(1, max);
+
+        public void Start(string displayString)
+        {
+            done = 0;
+            shownPercent = 0;
+            AcadStub.Host.Output.Write("\n" + displayString);
+        }
+
+        /// <summary>One more step; every tenth of the way is shown.</summary>
+        public void MeterProgress()
+        {
+            done++;
+            int percent = (int)(100L * Math.Min(done, limit) / limit) / 10 * 10;
+            if (percent <= shownPercent) return;
+            shownPercent = percent;
+            AcadStub.Host.Output.Write(" " + percent + "%");
+        }
+
+        public void Stop() => AcadStub.Host.Output.WriteLine();
+    }
+
+    public static class SystemObjects
+    {
+        public static DynamicLinker DynamicLinker { get; } = new DynamicLinker();
+    }
+
+    /// <summary>Loads native modules (ObjectARX): there are none here, so loading one fails as for a missing file.</summary>
+    public class DynamicLinker
+    {
+        public bool LoadModule(string fileName, bool printit, bool asCmd) => throw new Exception(ErrorStatus.FileNotFound, fileName);
     }
 
     public enum ErrorStatus
     {
         OK = 0, NotImplementedYet, InvalidInput, InvalidIndex, KeyNotFound, DuplicateKey, NullObjectId,
         NotOpenForWrite, WasErased, InvalidKey, DuplicateRecordName, NotInDatabase, AlreadyInDb, RegappIdNotFound,
-        InvalidXDataInput, FileNotFound, NoDocument, NotApplicable, UserBreak, BadDwgFile, InvalidDxfCode
+        InvalidXDataInput, FileNotFound, NoDocument, NotApplicable, UserBreak, BadDwgFile, InvalidDxfCode,
+        InvalidExtents, UnknownHandle, UndefinedLineType
     }
 
     public class Exception : System.Exception
