@@ -22,12 +22,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class ObjectErasedEventArgs : EventArgs
     {
-        public ObjectErasedEventArgs(DBObject dbObject, bool erased) { DBObject = dbObject; Erased = erased; }
+        public ObjectErasedEventArgs(DBObject dbObject) { DBObject = dbObject; }
         public DBObject DBObject { get; }
-        public bool Erased { get; }
     }
 
     public delegate void ObjectErasedEventHandler(object sender, ObjectErasedEventArgs e);
+
+    /// <summary>Password and signature settings a drawing is saved with; the stand-in's drawings have none.</summary>
+    public sealed class SecurityParameters { }
 
     public sealed partial class Database
     {
@@ -41,7 +43,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal bool WatchesModifications => ObjectModified != null;
         internal void RaiseModified(DBObject obj) => ObjectModified?.Invoke(this, new ObjectEventArgs(obj));
-        internal void RaiseErased(DBObject obj, bool erased) => ObjectErased?.Invoke(this, new ObjectErasedEventArgs(obj, erased));
+        internal void RaiseErased(DBObject obj, bool erased) => ObjectErased?.Invoke(this, new ObjectErasedEventArgs(obj));
+
+        /// <summary>How the drawing is protected when saved: not at all here.</summary>
+        public SecurityParameters SecurityParameters => new SecurityParameters();
 
         public int Pdmode { get => pdmode; set => pdmode = (short)value; }
         public double Pdsize { get => pdsize; set => pdsize = value; }
@@ -170,7 +175,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (ltName != "*" && !EditorInput.SelectionFilter.WildcardMatch(name, ltName)) continue;
                 any = true;
                 if (table.Has(name)) continue;
-                var rec = new LinetypeTableRecord { Name = name, AsciiDescription = comma < 0 ? "" : line.Substring(comma + 1).Trim() };
+                var rec = new LinetypeTableRecord { Name = name };
                 var pattern = i + 1 < lines.Length ? lines[i + 1].Trim() : "";
                 foreach (var part in SplitPattern(pattern).Skip(1))
                 {

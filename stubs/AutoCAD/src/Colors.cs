@@ -41,18 +41,10 @@ namespace Autodesk.AutoCAD.Colors
 
         public ColorMethod ColorMethod => method;
         public short ColorIndex => index;
-        public byte Red => method == ColorMethod.ByColor ? red : (byte)Basic(1);
-        public byte Green => method == ColorMethod.ByColor ? green : (byte)Basic(2);
-        public byte Blue => method == ColorMethod.ByColor ? blue : (byte)Basic(3);
-        public bool IsByLayer => method == ColorMethod.ByLayer;
-        public bool IsByBlock => method == ColorMethod.ByBlock;
-        public bool IsByAci => method == ColorMethod.ByAci;
-        public bool IsByColor => method == ColorMethod.ByColor;
-
-        private int Basic(int channel) => basic.FirstOrDefault(b => b[0] == index)?[channel] ?? 0;
+        internal bool IsByColor => method == ColorMethod.ByColor;
 
         public override bool Equals(object obj) => obj is Color c && c.method == method && c.index == index && c.red == red && c.green == green && c.blue == blue;
         public override int GetHashCode() => (int)method ^ index << 8 ^ red << 16 ^ green << 20 ^ blue << 24;
-        public override string ToString() => IsByColor ? red + "," + green + "," + blue : IsByLayer ? "BYLAYER" : IsByBlock ? "BYBLOCK" : index.ToString();
+        public override string ToString() => IsByColor ? red + "," + green + "," + blue : method == ColorMethod.ByLayer ? "BYLAYER" : method == ColorMethod.ByBlock ? "BYBLOCK" : index.ToString();
     }
 }

@@ -18,8 +18,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum Vertex3dType { SimpleVertex = 0, ControlVertex = 1, FitVertex = 2 }
 
-    public enum Poly2dType { SimplePoly = 0, FitCurvePoly = 1, QuadSplinePoly = 2, CubicSplinePoly = 3 }
-
     public enum Poly3dType { SimplePoly = 0, QuadSplinePoly = 1, CubicSplinePoly = 2 }
 
     /// <summary>One straight or circular piece of a curve, with the curve's parameters at its ends.</summary>
@@ -267,7 +265,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return s;
         }
 
-        public virtual Point3d GetPointAtParameter(double value) => At(Segments(), value, out _, out var t).PointAt(t);
+        internal Point3d GetPointAtParameter(double value) => At(Segments(), value, out _, out var t).PointAt(t);
 
         public virtual double GetDistanceAtParameter(double value)
         {
@@ -276,7 +274,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return segs.Take(index).Sum(x => x.Length) + s.Length * t;
         }
 
-        public virtual double GetParameterAtDistance(double dist)
+        private double GetParameterAtDistance(double dist)
         {
             var segs = Segments();
             if (dist < -1e-9 || segs.Count == 0 || dist > segs.Sum(s => s.Length) + 1e-9) throw new Exception(ErrorStatus.InvalidInput);
@@ -300,14 +298,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public virtual double GetDistAtPoint(Point3d point) => GetDistanceAtParameter(GetParameterAtPoint(point));
-
-        public virtual Vector3d GetFirstDerivative(double value)
-        {
-            var s = At(Segments(), value, out _, out var t);
-            return s.TangentAt(t) / (s.P1 - s.P0);
-        }
-
-        public virtual Vector3d GetFirstDerivative(Point3d point) => GetFirstDerivative(GetParameterAtPoint(point));
 
         /// <summary>The point of the curve nearest to the given one; with extend, the curve's end pieces run on past its ends.</summary>
         public virtual Point3d GetClosestPointTo(Point3d givenPoint, bool extend) => Closest(givenPoint, extend, false);
@@ -420,9 +410,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public override Point3d StartPoint { get => start; set => start = value; }
         public override Point3d EndPoint { get => end; set => end = value; }
-        public double Length => start.DistanceTo(end);
-        public Vector3d Delta => end - start;
-        public double Angle => new Vector2d(end.X - start.X, end.Y - start.Y).Angle;
 
         public override void TransformBy(Matrix3d transform)
         {
@@ -439,7 +426,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private Point3d center;
         private double radius, startAngle, endAngle;
-        private Vector3d normal = Vector3d.ZAxis;
 
         public Arc() { }
 
@@ -449,11 +435,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             this.radius = radius;
             this.startAngle = Norm(startAngle);
             this.endAngle = Norm(endAngle);
-        }
-
-        public Arc(Point3d center, Vector3d normal, double radius, double startAngle, double endAngle) : this(center, radius, startAngle, endAngle)
-        {
-            this.normal = normal;
         }
 
         private static double Norm(double a)
@@ -471,9 +452,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Radius { get => radius; set => radius = value; }
         public double StartAngle { get => startAngle; set => startAngle = Norm(value); }
         public double EndAngle { get => endAngle; set => endAngle = Norm(value); }
-        public Vector3d Normal { get => normal; set => normal = value; }
-        public double TotalAngle => Sweep;
-        public double Length => radius * Sweep;
         public override double Area => radius * radius * (Sweep - Math.Sin(Sweep)) / 2;
 
         public override void TransformBy(Matrix3d transform)
@@ -493,7 +471,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal override Entity OffsetResult(Polyline offset, double distance)
         {
             double r = radius + distance;
-            return new Arc(center, normal, r, startAngle, endAngle) { Layer = Layer, ColorIndex = ColorIndex, Linetype = Linetype };
+            return new Arc(center, r, startAngle, endAngle) { Layer = Layer, ColorIndex = ColorIndex, Linetype = Linetype };
         }
     }
 
@@ -518,8 +496,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d Center { get => center; set => center = value; }
         public double Radius { get => radius; set => radius = value; }
         public double Diameter { get => 2 * radius; set => radius = value / 2; }
-        public Vector3d Normal { get => normal; set => normal = value; }
-        public double Circumference => 2 * Math.PI * radius;
         internal override bool IsClosed => true;
         public override double Area => Math.PI * radius * radius;
 
@@ -564,11 +540,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Elevation { get => elevation; set => elevation = value; }
         public Vector3d Normal { get => normal; set => normal = value; }
         public bool Plinegen { get => plinegen; set => plinegen = value; }
-        public bool HasBulges => bulges.Any(b => b != 0);
         public bool HasWidth => startWidths.Any(w => w != 0) || endWidths.Any(w => w != 0);
-        public bool IsOnlyLines => !HasBulges;
-        public double Length => Segments().Sum(s => s.Length);
-
         public double ConstantWidth
         {
             get => startWidths.Count == 0 ? 0 : startWidths[0];
@@ -624,8 +596,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void SetBulgeAt(int index, double bulge) { Check(index, points.Count); bulges[index] = bulge; }
         public double GetStartWidthAt(int index) { Check(index, points.Count); return startWidths[index]; }
         public double GetEndWidthAt(int index) { Check(index, points.Count); return endWidths[index]; }
-        public void SetStartWidthAt(int index, double width) { Check(index, points.Count); startWidths[index] = width; }
-        public void SetEndWidthAt(int index, double width) { Check(index, points.Count); endWidths[index] = width; }
 
         public override void TransformBy(Matrix3d transform)
         {
@@ -665,7 +635,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     [DxfName("VERTEX")]
     public class Vertex2d : Vertex
     {
-        private double bulge, startWidth, endWidth, tangent;
+        private double bulge, startWidth, endWidth;
         private Vertex2dType vertexType;
 
         public Vertex2d() { }
@@ -676,13 +646,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
             this.bulge = bulge;
             this.startWidth = startWidth;
             this.endWidth = endWidth;
-            this.tangent = tangent;
         }
 
         public double Bulge { get => bulge; set => bulge = value; }
         public double StartWidth { get => startWidth; set => startWidth = value; }
         public double EndWidth { get => endWidth; set => endWidth = value; }
-        public double Tangent { get => tangent; set => tangent = value; }
         public Vertex2dType VertexType { get => vertexType; set => vertexType = value; }
     }
 
@@ -779,15 +747,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Polyline2d : VertexPolyline
     {
         private double elevation;
-        private Vector3d normal = Vector3d.ZAxis;
-        private Poly2dType polyType;
 
         public Polyline2d() { }
 
         public new bool Closed { get => IsClosed; set => SetClosed(value); }
         public double Elevation { get => elevation; set => elevation = value; }
-        public Vector3d Normal { get => normal; set => normal = value; }
-        public Poly2dType PolyType { get => polyType; set => polyType = value; }
 
         public void AppendVertex(Vertex2d vertexToAppend)
         {
@@ -825,7 +789,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public new bool Closed { get => IsClosed; set => SetClosed(value); }
-        public Poly3dType PolyType { get => polyType; set => polyType = value; }
 
         public ObjectId AppendVertex(PolylineVertex3d vertexToAppend)
         {

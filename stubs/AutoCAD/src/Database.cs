@@ -137,7 +137,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return tr;
         }
 
-        public virtual Transaction StartOpenCloseTransaction()
+        public virtual OpenCloseTransaction StartOpenCloseTransaction()
         {
             var tr = new OpenCloseTransaction(this);
             active.Add(tr);

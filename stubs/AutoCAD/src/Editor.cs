@@ -357,7 +357,7 @@ namespace Autodesk.AutoCAD.EditorInput
             var p = point;
             var picked = ModelSpaceEntities().Select(e => new { e, n = e.NearestPoint(p) }).Where(x => x.n.HasValue)
                 .OrderBy(x => x.n.Value.DistanceTo(p)).Select(x => x.e.ObjectId).FirstOrDefault();
-            var args = new PointMonitorEventArgs(new InputPointContext(point, picked));
+            var args = new PointMonitorEventArgs(new InputPointContext(picked));
             PointMonitor(this, args);
             foreach (var tip in args.ToolTips) WriteMessage("\n" + tip);
         }

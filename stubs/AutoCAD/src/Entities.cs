@@ -23,29 +23,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void AddExtents(Extents3d src)
         {
             if (MinPoint == Point3d.Origin && MaxPoint == Point3d.Origin) { this = src; return; }
-            AddPoint(src.MinPoint);
-            AddPoint(src.MaxPoint);
-        }
-
-        public void AddPoint(Point3d pt)
-        {
-            MinPoint = new Point3d(Math.Min(MinPoint.X, pt.X), Math.Min(MinPoint.Y, pt.Y), Math.Min(MinPoint.Z, pt.Z));
-            MaxPoint = new Point3d(Math.Max(MaxPoint.X, pt.X), Math.Max(MaxPoint.Y, pt.Y), Math.Max(MaxPoint.Z, pt.Z));
+            MinPoint = new Point3d(Math.Min(MinPoint.X, src.MinPoint.X), Math.Min(MinPoint.Y, src.MinPoint.Y), Math.Min(MinPoint.Z, src.MinPoint.Z));
+            MaxPoint = new Point3d(Math.Max(MaxPoint.X, src.MaxPoint.X), Math.Max(MaxPoint.Y, src.MaxPoint.Y), Math.Max(MaxPoint.Z, src.MaxPoint.Z));
         }
 
         public override string ToString() => "(" + MinPoint + "," + MaxPoint + ")";
     }
 
-    public class DBObjectCollection : List<DBObject>, IDisposable
-    {
-        public void Dispose() { }
-    }
+    public class DBObjectCollection : List<DBObject> { }
 
     public class HyperLink
     {
         public string Name { get; set; } = "";
         public string Description { get; set; } = "";
-        public string SubLocation { get; set; } = "";
     }
 
     /// <summary>The hyperlinks of an entity: what is added here is added to the entity.</summary>
@@ -58,9 +48,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public int Count => links.Count;
         public HyperLink this[int index] => links[index];
         public void Add(HyperLink value) => links.Add(value);
-        public void Insert(int index, HyperLink value) => links.Insert(index, value);
-        public void RemoveAt(int index) => links.RemoveAt(index);
-        public void Clear() => links.Clear();
         public IEnumerator<HyperLink> GetEnumerator() => links.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -90,7 +77,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private Point3d position, alignmentPoint;
         private string textString = "";
-        private double height, rotation, widthFactor = 1, oblique;
+        private double height, rotation;
         private TextHorizontalMode horizontalMode;
         private TextVerticalMode verticalMode;
         private ObjectId textStyleId;
@@ -100,12 +87,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string TextString { get => textString; set => textString = value ?? ""; }
         public double Height { get => height; set => height = value; }
         public double Rotation { get => rotation; set => rotation = value; }
-        public double WidthFactor { get => widthFactor; set => widthFactor = value; }
-        public double Oblique { get => oblique; set => oblique = value; }
         public TextHorizontalMode HorizontalMode { get => horizontalMode; set => horizontalMode = value; }
         public TextVerticalMode VerticalMode { get => verticalMode; set => verticalMode = value; }
         public TextHorizontalMode Justify => horizontalMode;
-        public bool IsDefaultAlignment => horizontalMode == TextHorizontalMode.TextLeft && verticalMode == TextVerticalMode.TextBase;
+        private bool IsDefaultAlignment => horizontalMode == TextHorizontalMode.TextLeft && verticalMode == TextVerticalMode.TextBase;
         public Point3d AlignmentPoint { get => alignmentPoint; set => alignmentPoint = value; }
 
         public ObjectId TextStyleId
@@ -113,8 +98,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get => textStyleId.IsNull && database != null ? ((TextStyleTable)database.TextStyleTableId.Target)["Standard"] : textStyleId;
             set => textStyleId = value;
         }
-
-        public string TextStyleName => ((SymbolTableRecord)TextStyleId.Target)?.Name;
 
         /// <summary>The start of the baseline; for justified text worked out from the alignment point.</summary>
         public Point3d Position
@@ -129,7 +112,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set => position = value;
         }
 
-        internal double Width => textString.Length * height * widthFactor * 0.8;
+        internal double Width => textString.Length * height * 0.8;
 
         public void AdjustAlignment(Database alignmentDatabase) => position = Position;
 
@@ -169,7 +152,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private Point3d location;
         private string contents = "";
-        private double textHeight = 2.5, rotation, width, lineSpacingFactor = 1;
+        private double textHeight = 2.5, rotation, lineSpacingFactor = 1;
         private AttachmentPoint attachment = AttachmentPoint.TopLeft;
         private ObjectId textStyleId;
 
@@ -177,13 +160,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Point3d Location { get => location; set => location = value; }
         public string Contents { get => contents; set => contents = value ?? ""; }
-        public double TextHeight { get => textHeight; set => textHeight = value; }
-        public double Height => Lines().Count * textHeight * 5 / 3 * lineSpacingFactor;
         public double Rotation { get => rotation; set => rotation = value; }
-        public double Width { get => width; set => width = value; }
-        public double LineSpacingFactor { get => lineSpacingFactor; set => lineSpacingFactor = value; }
-        public AttachmentPoint Attachment { get => attachment; set => attachment = value; }
-        public string Text => string.Join("\r\n", Lines());
 
         public ObjectId TextStyleId
         {
@@ -201,8 +178,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         private double LineWidth(string line) => line.Length * textHeight * 0.8;
-
-        public double ActualWidth => Lines().Select(LineWidth).DefaultIfEmpty(0).Max();
 
         /// <summary>Where each line's baseline starts, with its text.</summary>
         private IEnumerable<KeyValuePair<string, Point3d>> Placed()
@@ -251,7 +226,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var x = Vector3d.XAxis.TransformBy(transform);
             rotation += Math.Atan2(x.Y, x.X);
             textHeight *= x.Length;
-            width *= x.Length;
             location = location.TransformBy(transform);
         }
 
@@ -261,24 +235,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
     [DxfName("ATTDEF")]
     public class AttributeDefinition : DBText
     {
-        private string tag = "", prompt = "";
-        private bool invisible, constant;
+        private string tag = "";
+        private bool invisible;
 
         public AttributeDefinition() { }
 
-        public AttributeDefinition(Point3d position, string text, string tag, string prompt, ObjectId style)
-        {
-            Position = position;
-            TextString = text;
-            this.tag = tag;
-            this.prompt = prompt;
-            TextStyleId = style;
-        }
-
         public string Tag { get => tag; set => tag = value; }
-        public string Prompt { get => prompt; set => prompt = value; }
-        public bool Invisible { get => invisible; set => invisible = value; }
-        public bool Constant { get => constant; set => constant = value; }
+        internal bool Invisible => invisible;
     }
 
     /// <summary>An attribute of a block reference; the reference owns it.</summary>
@@ -301,7 +264,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             TextString = attDef.TextString;
             Height = attDef.Height;
             Rotation = attDef.Rotation;
-            WidthFactor = attDef.WidthFactor;
             HorizontalMode = attDef.HorizontalMode;
             VerticalMode = attDef.VerticalMode;
             TextStyleId = attDef.TextStyleId;
@@ -341,7 +303,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private ObjectId blockTableRecord;
         private double rotation;
         private Scale3d scaleFactors = new Scale3d(1, 1, 1);
-        private Vector3d normal = Vector3d.ZAxis;
         private List<ObjectId> attributes = new List<ObjectId>();
 
         public BlockReference(Point3d position, ObjectId blockTableRecord)
@@ -355,20 +316,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d Position { get => position; set => position = value; }
         public double Rotation { get => rotation; set => rotation = value; }
         public Scale3d ScaleFactors { get => scaleFactors; set => scaleFactors = value; }
-        public Vector3d Normal { get => normal; set => normal = value; }
         public ObjectId BlockTableRecord { get => blockTableRecord; set => blockTableRecord = value; }
-        public ObjectId DynamicBlockTableRecord => blockTableRecord;
-        public bool IsDynamicBlock => false;
         public string Name => ((SymbolTableRecord)blockTableRecord.Target)?.Name;
         public AttributeCollection AttributeCollection => new AttributeCollection(this);
 
         /// <summary>From block definition coordinates to the drawing: scale, then turn, then move to the position.</summary>
         public Matrix3d BlockTransform =>
-            Matrix3d.Displacement(position.GetAsVector()) * Matrix3d.Rotation(rotation, normal, Point3d.Origin) *
-            new Matrix3d(new double[] { scaleFactors.X, 0, 0, 0, 0, scaleFactors.Y, 0, 0, 0, 0, scaleFactors.Z, 0, 0, 0, 0, 1 }) *
-            Matrix3d.Displacement(Origin.GetAsVector().Negate());
-
-        private Point3d Origin => (blockTableRecord.Target as BlockTableRecord)?.Origin ?? Point3d.Origin;
+            Matrix3d.Displacement(position.GetAsVector()) * Matrix3d.Rotation(rotation, Vector3d.ZAxis, Point3d.Origin) *
+            new Matrix3d(new double[] { scaleFactors.X, 0, 0, 0, 0, scaleFactors.Y, 0, 0, 0, 0, scaleFactors.Z, 0, 0, 0, 0, 1 });
 
         private IEnumerable<Entity> Definition() =>
             blockTableRecord.Target is BlockTableRecord btr ? btr.Cast<ObjectId>().Select(id => id.Target as Entity).Where(e => e != null) : Enumerable.Empty<Entity>();
@@ -405,9 +360,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private Matrix3d Inverse(Matrix3d m)
         {
             double sx = scaleFactors.X == 0 ? 1 : scaleFactors.X, sy = scaleFactors.Y == 0 ? 1 : scaleFactors.Y, sz = scaleFactors.Z == 0 ? 1 : scaleFactors.Z;
-            return Matrix3d.Displacement(Origin.GetAsVector()) *
-                new Matrix3d(new double[] { 1 / sx, 0, 0, 0, 0, 1 / sy, 0, 0, 0, 0, 1 / sz, 0, 0, 0, 0, 1 }) *
-                Matrix3d.Rotation(-rotation, normal, Point3d.Origin) * Matrix3d.Displacement(position.GetAsVector().Negate());
+            return new Matrix3d(new double[] { 1 / sx, 0, 0, 0, 0, 1 / sy, 0, 0, 0, 0, 1 / sz, 0, 0, 0, 0, 1 }) *
+                Matrix3d.Rotation(-rotation, Vector3d.ZAxis, Point3d.Origin) * Matrix3d.Displacement(position.GetAsVector().Negate());
         }
 
         public override void TransformBy(Matrix3d transform)
@@ -453,14 +407,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return vertices[index];
         }
 
-        public void SetVertexAt(short index, Point3d point)
-        {
-            if (index < 0 || index > 3) throw new Exception(ErrorStatus.InvalidIndex);
-            vertices[index] = point;
-        }
-
-        public bool IsEdgeVisibleAt(short index) => edgeVisible[index];
-
         private List<Segment> Edges() => Enumerable.Range(0, 4).Select(i => Segment.Straight(vertices[i], vertices[(i + 1) % 4], i, i + 1)).ToList();
 
         internal override Point3d? NearestPoint(Point3d p) => CurveGeometry.Nearest(Edges(), p);
@@ -488,8 +434,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (index < 0 || index > 3) throw new Exception(ErrorStatus.InvalidIndex);
             return points[index];
         }
-
-        public void SetPointAt(short index, Point3d value) => points[index] = value;
 
         private List<Segment> Edges()
         {

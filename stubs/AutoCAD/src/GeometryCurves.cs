@@ -23,16 +23,12 @@ namespace Autodesk.AutoCAD.Geometry
         public DoubleCollection(double[] values) : base(values) { }
     }
 
-    public abstract class Entity3d { }
-
-    public class LineSegment3d : Entity3d
+    public class LineSegment3d
     {
         public LineSegment3d(Point3d point1, Point3d point2) { StartPoint = point1; EndPoint = point2; }
 
         public Point3d StartPoint { get; }
         public Point3d EndPoint { get; }
-        public double Length => StartPoint.DistanceTo(EndPoint);
-        public Point3d MidPoint => StartPoint + (EndPoint - StartPoint) / 2;
 
         /// <summary>Distance from a point to the nearest point of the segment.</summary>
         public double GetDistanceTo(Point3d point)
@@ -44,10 +40,8 @@ namespace Autodesk.AutoCAD.Geometry
         }
     }
 
-    public abstract class Entity2d { }
-
     /// <summary>A 2D curve piece of a hatch loop.</summary>
-    public abstract class Curve2d : Entity2d
+    public abstract class Curve2d
     {
         internal abstract Point2d PointAt(double t);
 
@@ -72,39 +66,32 @@ namespace Autodesk.AutoCAD.Geometry
         public bool HasEndPoint => bounded;
         public Point2d StartPoint => start;
         public Point2d EndPoint => end;
-        public Vector2d Direction => (end - start).GetNormal();
         internal override Point2d PointAt(double t) => start + (end - start) * t;
     }
 
     public class LineSegment2d : Line2d
     {
         public LineSegment2d(Point2d point1, Point2d point2) : base(point1, point2, true) { }
-        public double Length => StartPoint.DistanceTo(EndPoint);
     }
 
     public class CircularArc2d : Curve2d
     {
-        public CircularArc2d(Point2d center, double radius, double startAngle, double endAngle, Vector2d referenceVector, bool isClockWise)
-        {
-            Center = center;
-            Radius = radius;
-            StartAngle = startAngle;
-            EndAngle = endAngle;
-            IsClockWise = isClockWise;
-        }
+        private readonly Point2d center;
+        private readonly double radius, startAngle, endAngle;
 
-        public Point2d Center { get; }
-        public double Radius { get; }
-        public double StartAngle { get; }
-        public double EndAngle { get; }
-        public bool IsClockWise { get; }
-        public Point2d StartPoint => PointAt(0);
-        public Point2d EndPoint => PointAt(1);
+        /// <summary>The arc from the start angle to the end angle (clockwise when the end angle is the smaller).</summary>
+        internal CircularArc2d(Point2d center, double radius, double startAngle, double endAngle)
+        {
+            this.center = center;
+            this.radius = radius;
+            this.startAngle = startAngle;
+            this.endAngle = endAngle;
+        }
 
         internal override Point2d PointAt(double t)
         {
-            var a = StartAngle + (EndAngle - StartAngle) * t;
-            return new Point2d(Center.X + Radius * Math.Cos(a), Center.Y + Radius * Math.Sin(a));
+            var a = startAngle + (endAngle - startAngle) * t;
+            return new Point2d(center.X + radius * Math.Cos(a), center.Y + radius * Math.Sin(a));
         }
     }
 

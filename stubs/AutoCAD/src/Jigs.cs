@@ -14,12 +14,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly ObjectId[] ids;
 
-        public FullSubentityPath(ObjectId[] objectIds, SubentityId subentId) { ids = objectIds ?? new ObjectId[0]; }
+        internal FullSubentityPath(ObjectId[] objectIds) { ids = objectIds; }
 
         public ObjectId[] GetObjectIds() => (ids ?? new ObjectId[0]).ToArray();
     }
-
-    public struct SubentityId { }
 }
 
 namespace Autodesk.AutoCAD.EditorInput
@@ -96,18 +94,10 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         private readonly ObjectId picked;
 
-        internal InputPointContext(Point3d point, ObjectId picked)
-        {
-            RawPoint = point;
-            ComputedPoint = point;
-            this.picked = picked;
-        }
-
-        public Point3d RawPoint { get; }
-        public Point3d ComputedPoint { get; }
+        internal InputPointContext(ObjectId picked) { this.picked = picked; }
 
         public FullSubentityPath[] GetPickedEntities() =>
-            picked.IsNull ? new FullSubentityPath[0] : new[] { new FullSubentityPath(new[] { picked }, new SubentityId()) };
+            picked.IsNull ? new FullSubentityPath[0] : new[] { new FullSubentityPath(new[] { picked }) };
     }
 
     /// <summary>The awaitable result of Editor.CommandAsync; the command has run when it is handed out.</summary>

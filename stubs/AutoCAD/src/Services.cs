@@ -28,10 +28,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private ObjectId blockTableRecordId;
         private int tabOrder;
 
-        public string LayoutName { get => layoutName; set => layoutName = value; }
         public ObjectId BlockTableRecordId => blockTableRecordId;
-        public int TabOrder { get => tabOrder; set => tabOrder = value; }
-        public bool ModelType => tabOrder == 0;
 
         internal static void AddDefaults(Database db)
         {
@@ -51,13 +48,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private Point2d centerPoint;
         private double height = 1, width = 1;
         private Vector3d viewDirection = Vector3d.ZAxis;
-        private Point3d target;
 
         public Point2d CenterPoint { get => centerPoint; set => centerPoint = value; }
         public double Height { get => height; set => height = value; }
         public double Width { get => width; set => width = value; }
         public Vector3d ViewDirection { get => viewDirection; set => viewDirection = value; }
-        public Point3d Target { get => target; set => target = value; }
     }
 
     public enum FindFileHint { Default = 0, FontFile = 1, CompiledShapeFile = 2, TrueTypeFontFile = 3, EmbeddedImageFile = 4, XRefDrawing = 5, PatternFile = 6, ArxApplication = 7, FontMapFile = 8, UnderlayFile = 9 }
@@ -106,7 +101,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public static class SymbolUtilityServices
     {
         public static ObjectId GetBlockModelSpaceId(Database db) => BlockTableRecord.GetBlockModelSpaceId(db);
-        public static ObjectId GetBlockPaperSpaceId(Database db) => BlockTableRecord.GetBlockPaperSpaceId(db);
 
         /// <summary>The block name an insert of a drawing file gets: the file name without folder and extension.</summary>
         public static string GetBlockNameFromInsertPathName(string pathName) =>
@@ -118,7 +112,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (!IsValidSymbolName(name, allowVerticalBar)) throw new Exception(ErrorStatus.InvalidInput, "Invalid symbol name: " + name);
         }
 
-        public static bool IsValidSymbolName(string name, bool allowVerticalBar) =>
+        private static bool IsValidSymbolName(string name, bool allowVerticalBar) =>
             !string.IsNullOrEmpty(name) && name.Length <= 255 && name.Trim() == name &&
             name.IndexOfAny("<>/\\\":;?*=`,".ToCharArray()) < 0 && (allowVerticalBar || name.IndexOf('|') < 0) && name.All(c => c >= ' ');
     }

@@ -69,13 +69,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public const string PaperSpace = "*Paper_Space";
 
         private List<ObjectId> entities = new List<ObjectId>();
-        private Point3d origin;
-        private string comments = "";
-
-        public Point3d Origin { get => origin; set => origin = value; }
-        public string Comments { get => comments; set => comments = value; }
         public bool HasAttributeDefinitions => this.Cast<ObjectId>().Any(id => id.Target is AttributeDefinition);
-        public bool IsAnonymous => Name != null && Name.StartsWith("*", StringComparison.Ordinal);
 
         public bool IsLayout => Name != null && Name.StartsWith("*", StringComparison.Ordinal) &&
             (Name.StartsWith(ModelSpace, StringComparison.OrdinalIgnoreCase) || Name.StartsWith(PaperSpace, StringComparison.OrdinalIgnoreCase));
@@ -124,7 +118,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsOff { get; set; }
         public bool IsFrozen { get; set; }
         public bool IsLocked { get; set; }
-        public bool IsPlottable { get; set; } = true;
         public string Description { get; set; } = "";
         public Colors.Color Color { get; set; } = Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, 7);
         public LineWeight LineWeight { get; set; } = LineWeight.ByLineWeightDefault;
@@ -146,10 +139,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class TextStyleTableRecord : SymbolTableRecord
     {
         public string FileName { get; set; } = "txt";
-        public string BigFontFileName { get; set; } = "";
-        public double TextSize { get; set; }
-        public double XScale { get; set; } = 1.0;
-        public double ObliquingAngle { get; set; }
     }
 
     [DxfName("LTYPE")]
@@ -162,11 +151,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private List<string> shapes = new List<string>();
         private List<string> texts = new List<string>();
 
-        public string AsciiDescription { get; set; } = "";
-        public double PatternLength => dashes.Sum(d => Math.Abs(d));
         public int NumDashes => dashes.Count;
-        public double DashLengthAt(int index) => dashes[index];
-        public string TextAt(int index) => texts[index] ?? "";
 
         /// <summary>The number of the shape a dash draws, read from the shape file in its source (.shp) form; 0 for none or for text.</summary>
         public int ShapeNumberAt(int index)

@@ -114,13 +114,11 @@ namespace Autodesk.AutoCAD.Windows
         private readonly List<KeyValuePair<string, System.Windows.Forms.Control>> palettes = new List<KeyValuePair<string, System.Windows.Forms.Control>>();
         private bool visible;
 
-        public PaletteSet(string name) { Name = name; }
+        public PaletteSet(string name) { Text = name; }
 
-        public string Name { get; }
         public DockSides DockEnabled { get; set; } = DockSides.Left | DockSides.Right | DockSides.Top | DockSides.Bottom;
         public DockSides Dock { get; set; } = DockSides.None;
         public bool KeepFocus { get; set; }
-        public int Count => palettes.Count;
 
         public event PaletteSetStateEventHandler StateChanged;
 
