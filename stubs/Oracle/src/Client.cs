@@ -80,7 +80,16 @@ namespace Oracle.ManagedDataAccess.Client
             return pg.ConnectionString;
         }
 
-        public override void Open() => OracleException.Run(() => { inner.Open(); return 0; });
+        /// <summary>
+        /// Opens the connection. From then on ConnectionString no longer tells the password (as
+        /// Oracle's with Persist Security Info false): "User Id=u;Data Source=d".
+        /// </summary>
+        public override void Open()
+        {
+            OracleException.Run(() => { inner.Open(); return 0; });
+            if (!Regex.IsMatch(connectionString, @"Persist\s+Security\s+Info\s*=\s*(true|yes)", RegexOptions.IgnoreCase))
+                connectionString = string.Join(";", Array.FindAll(connectionString.Split(';'), part => !Regex.IsMatch(part, @"^\s*Password\s*=", RegexOptions.IgnoreCase)));
+        }
         public override void Close() => inner.Close();
         public override void ChangeDatabase(string databaseName) => inner.ChangeDatabase(databaseName);
 
@@ -125,6 +134,11 @@ namespace Oracle.ManagedDataAccess.Client
         public OracleCommand(string commandText, OracleConnection connection) { CommandText = commandText; Connection = connection; }
 
         public override string CommandText { get; set; } = "";
+
+        /// <summary>False (Oracle's default): the n-th :name of the text takes the n-th parameter, whatever its name.</summary>
+        public bool BindByName { get; set; }
+
+        public new OracleParameterCollection Parameters => new OracleParameterCollection(inner.Parameters);
         public override int CommandTimeout { get => inner.CommandTimeout; set => inner.CommandTimeout = value; }
         public override CommandType CommandType { get; set; } = CommandType.Text;
         public override bool DesignTimeVisible { get; set; }
@@ -176,12 +190,22 @@ namespace Oracle.ManagedDataAccess.Client
             inner.Connection = ((OracleConnection)DbConnection)?.Inner;
             inner.Transaction = ((OracleTransaction)DbTransaction)?.Inner;
             inner.CommandType = CommandType;
-            inner.CommandText = Translate(CommandText);
+            inner.CommandText = Translate(BindByName ? CommandText : BindByPosition(CommandText));
             // Text goes to the server untyped, so that it is converted to the type of what it
             // meets, as Oracle converts it.
             foreach (NpgsqlParameter parameter in inner.Parameters)
                 if (parameter is OracleParameter && parameter.Value is string) parameter.NpgsqlDbType = NpgsqlTypes.NpgsqlDbType.Unknown;
             return inner;
+        }
+
+        /// <summary>Names each :name of the text, outside quoted text, after the parameter at its place.</summary>
+        private string BindByPosition(string sql)
+        {
+            var parts = Regex.Split(sql, "('(?:[^']|'')*')");
+            int n = 0;
+            for (int i = 0; i < parts.Length; i += 2)
+                parts[i] = Regex.Replace(parts[i], @"(?<![:\w]):(\w+)", m => n < inner.Parameters.Count ? ":" + inner.Parameters[n++].ParameterName.TrimStart(':') : m.Value);
+            return string.Concat(parts);
         }
 
         /// <summary>The Oracle session statements the parts send, in PostgreSQL's words; other statements go as TranslateQuery makes them.</summary>
@@ -233,8 +257,8 @@ namespace Oracle.ManagedDataAccess.Client
 
         /// <summary>
         /// Oracle's forms that PostgreSQL lacks, outside quoted text: a number run into a keyword
-        /// ("1AND", which Oracle reads as "1 AND"), seq.NEXTVAL, SYSDATE, the VARRAY constructors of
-        /// MDSYS (past PostgreSQL's 100 arguments), and the (+) outer join of two tables.
+        /// ("1AND", which Oracle reads as "1 AND"), DELETE without FROM, seq.NEXTVAL, SYSDATE, the
+        /// VARRAY constructors of MDSYS (past PostgreSQL's 100 arguments), and the (+) outer join of two tables.
         /// </summary>
         private static string TranslateStatement(string sql)
         {
@@ -242,6 +266,7 @@ namespace Oracle.ManagedDataAccess.Client
             for (int i = 0; i < parts.Length; i += 2)
             {
                 var part = Regex.Replace(parts[i], @"(\d)(AND)\b", "$1 $2", RegexOptions.IgnoreCase);
+                if (i == 0) part = Regex.Replace(part, @"^(\s*DELETE)\s+(?!FROM\b)", "$1 FROM ", RegexOptions.IgnoreCase);
                 part = Regex.Replace(part, @"\b(\w+)\.NEXTVAL\b", "nextval('$1')", RegexOptions.IgnoreCase);
                 part = Regex.Replace(part, @"\bSYSDATE\b", "LOCALTIMESTAMP(0)", RegexOptions.IgnoreCase);
                 part = Regex.Replace(part, @"\b(SDO_\w+_ARRAY)\s*\(([^()]*)\)", "$1(VARIADIC ARRAY[$2])", RegexOptions.IgnoreCase);
@@ -361,8 +386,27 @@ namespace Oracle.ManagedDataAccess.Client
         public OracleParameter(string parameterName, object value) : base(parameterName, value) { }
     }
 
+    /// <summary>The parameters of a command.</summary>
+    public sealed class OracleParameterCollection
+    {
+        private readonly NpgsqlParameterCollection inner;
+
+        internal OracleParameterCollection(NpgsqlParameterCollection inner) { this.inner = inner; }
+
+        public OracleParameter Add(OracleParameter parameter)
+        {
+            inner.Add(parameter);
+            return parameter;
+        }
+
+        public OracleParameter Add(string parameterName, object value) => Add(new OracleParameter(parameterName, value));
+
+        public void Clear() => inner.Clear();
+    }
+
     public sealed class OracleDataAdapter : DbDataAdapter
     {
+        public OracleDataAdapter() { }
         public OracleDataAdapter(OracleCommand selectCommand) { SelectCommand = selectCommand; }
     }
 

@@ -1,0 +1,27 @@
+// Stand-in for the DevExpress editors' parts (DevExpress.XtraEditors.Controls): the buttons of an
+// editor and the text editing styles.
+using System.Collections.ObjectModel;
+
+namespace DevExpress.XtraEditors.Controls
+{
+    public enum ButtonPredefines { Combo }
+
+    /// <summary>Standard: the text may be typed; DisableTextEditor: only picked from the list.</summary>
+    public enum TextEditStyles { Standard, DisableTextEditor }
+
+    /// <summary>A button of an editor; the combo box draws its own drop-down button.</summary>
+    public class EditorButton
+    {
+        public EditorButton(ButtonPredefines kind) { Kind = kind; }
+
+        public ButtonPredefines Kind { get; }
+    }
+
+    public class EditorButtonCollection : Collection<EditorButton>
+    {
+        public void AddRange(EditorButton[] buttons)
+        {
+            foreach (EditorButton button in buttons) Add(button);
+        }
+    }
+}
