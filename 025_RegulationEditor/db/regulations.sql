@@ -46,13 +46,13 @@ INSERT INTO vidkaseli VALUES
   ('A_001', 1, 'AK', 'Kvartersområde för flervåningsbostadshus.', 'SWE', '0', NULL),
   ('A_002', 1, 'AP', 'Asuinpientalojen korttelialue.', 'FIN', '0', NULL),
   ('A_002', 1, 'AP', 'Kvartersområde för småhus.', 'SWE', '0', NULL),
-  ('A_0101', 1, '', 'Rakennusalan raja', 'FIN', '0', NULL),
-  ('A_0101', 2, '', 'ja sen etäisyys tontin rajasta.', 'FIN', '0', NULL),
-  ('A_0101', 1, '', 'Byggnadsytans gräns.', 'SWE', '0', NULL),
-  ('A_0301', 1, '', 'Suojeltava puu.', 'FIN', '0', NULL),
-  ('A_0301', 1, '', 'Träd som skall skyddas.', 'SWE', '0', NULL),
-  ('A_0401', 1, '', 'Kadun nimi.', 'FIN', '0', NULL),
-  ('A_0401', 1, '', 'Gatans namn.', 'SWE', '0', NULL);
+  ('A_0101', 1, NULL, 'Rakennusalan raja', 'FIN', '0', NULL),
+  ('A_0101', 2, NULL, 'ja sen etäisyys tontin rajasta.', 'FIN', '0', NULL),
+  ('A_0101', 1, NULL, 'Byggnadsytans gräns.', 'SWE', '0', NULL),
+  ('A_0301', 1, NULL, 'Suojeltava puu.', 'FIN', '0', NULL),
+  ('A_0301', 1, NULL, 'Träd som skall skyddas.', 'SWE', '0', NULL),
+  ('A_0401', 1, NULL, 'Kadun nimi.', 'FIN', '0', NULL),
+  ('A_0401', 1, NULL, 'Gatans namn.', 'SWE', '0', NULL);
 INSERT INTO npapregclass VALUES ('A_001', 1), ('A_002', 1), ('A_0101', 3);
 
 -- The regulation libraries (read by the library transfer, which the editor's menus do not start).

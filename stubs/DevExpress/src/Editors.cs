@@ -143,20 +143,29 @@ namespace DevExpress.XtraEditors
             showing = false;
         }
 
-        /// <summary>The user picked an item from the list (a read-only editor keeps its value).</summary>
+        /// <summary>
+        /// The user picked an item from the list: it becomes the value, its text selected in the
+        /// editor as when the list closes (a read-only editor keeps its value).
+        /// </summary>
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
             base.OnSelectedIndexChanged(e);
             if (showing || base.SelectedIndex < 0) return;
-            if (Properties.ReadOnly) ShowValue();
-            else EditValue = base.SelectedItem;
+            if (Properties.ReadOnly)
+            {
+                ShowValue();
+                return;
+            }
+            SelectAll();
+            EditValue = base.SelectedItem;
         }
 
-        /// <summary>The user typed into the editor.</summary>
+        /// <summary>The user typed into the editor (a text that comes with a picked item is left to OnSelectedIndexChanged).</summary>
         protected override void OnTextChanged(EventArgs e)
         {
             base.OnTextChanged(e);
             if (showing || DropDownStyle == ComboBoxStyle.DropDownList || Text == Convert.ToString(editValue)) return;
+            if (base.SelectedIndex >= 0 && Text == GetItemText(base.SelectedItem)) return;
             if (Properties.ReadOnly) ShowValue();
             else EditValue = Text;
         }
