@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -230,6 +229,42 @@ public class EditorTests
 		((Button)typeof(FileDialog).GetField("openSaveButton", Any).GetValue(dialog)).PerformClick();
 	};
 
+	/// <summary>Writes the database to a transfer file through the editor's export.</summary>
+	private string Export(string name = "export.xml")
+	{
+		string file = Path.Combine(dir, name);
+		Answer(OK, ChooseFile(file), OK);
+		Menu("menuItemToolsTransExport");
+		return file;
+	}
+
+	/// <summary>Edits a transfer file: each pair of arguments is an XPath and its new text, or null to remove the element.</summary>
+	private static void EditFile(string file, params string[] edits)
+	{
+		XmlDocument doc = new XmlDocument();
+		doc.Load(file);
+		for (int i = 0; i < edits.Length; i += 2)
+		{
+			XmlNode node = doc.SelectSingleNode(edits[i]);
+			if (edits[i + 1] == null) node.ParentNode.RemoveChild(node);
+			else node.InnerText = edits[i + 1];
+		}
+		doc.Save(file);
+	}
+
+	/// <summary>Adds a regulation's rows to a transfer file.</summary>
+	private static void AddToFile(string file, string code, string fin, string swe, string kuvaus)
+	{
+		XmlDocument doc = new XmlDocument();
+		doc.Load(file);
+		foreach (string[] line in new[] { new[] { "FIN", fin }, new[] { "SWE", swe } })
+			doc.DocumentElement.InnerXml += "<VidkaSeli><lang>" + line[0] + "</lang><koodi>" + code + "</koodi><rivino>1</rivino><arvo /><rivi>" + line[1] + "</rivi><katype /></VidkaSeli>";
+		doc.DocumentElement.InnerXml += "<VidkaType><kentta>MAARTP</kentta><koodi>" + code + "</koodi><kuvaus>" + kuvaus + "</kuvaus><viite /><taso /><pikavalinta>0</pikavalinta><katkaisuesto>0</katkaisuesto></VidkaType>";
+		doc.Save(file);
+	}
+
+	private string[] Backups() => Directory.GetFiles(dir, "*-NpAp-AK-backup.xml");
+
 	// The jobs.
 
 	[Fact]
@@ -441,15 +476,202 @@ public class EditorTests
 		Assert.Equal(new[] { "A_0101", "A_0301" }, Codes(Group("Määräykset")));
 
 		// The tree's own menu: a right click selects the node under the mouse.
-		Rectangle node = Group("Käyttötarkoitukset").Nodes[0].Bounds;
 		Group("Käyttötarkoitukset").Expand();
-		node = Group("Käyttötarkoitukset").Nodes[0].Bounds;
+		Rectangle node = Group("Käyttötarkoitukset").Nodes[0].Bounds;
 		typeof(Control).GetMethod("OnMouseDown", Any).Invoke(Tree, new object[] { new MouseEventArgs(MouseButtons.Right, 1, node.X + 5, node.Y + 5, 0) });
 		Assert.Equal("A_001", ((Regulation)Tree.SelectedNode.Tag).Koodi);
 		Answer(OK);
 		Get<ContextMenu>("contextMenuInTree").MenuItems.Cast<MenuItem>().First(m => m.Text == "Poista valittu määräys").PerformClick();
 		Assert.Equal("Määräyksen poisto: Tätä määräystä ei voi muuttaa/poistaa. Voit tallentaa uuden määräyksen tämän pohjalta.", Message(1));
 		Assert.Equal(2, Rows("SELECT KOODI FROM VIDKASELI WHERE KOODI = 'A_001'").Length);
+		AllAnswered();
+	}
+
+	[Fact]
+	public void ExportWritesTheTablesVersionNameAndDetailsAndCancelWritesNothing()
+	{
+		if (RunInProgramProcess()) return;
+		Open();
+		string file = Export();
+		Assert.Equal("Tietokannan tallennus: Tietokannan sisältö tallennetaan tiedostoon, valitse tiedostolle tallennuspaikka.", Message(0));
+		Assert.Equal("Tiedonsirto: Tiedonsiirto tiedostoon onnistui.", Message(1));
+		XmlDocument doc = new XmlDocument();
+		doc.Load(file);
+		Assert.Equal("DataBaseDsExport", doc.DocumentElement.Name);
+		Assert.Equal(11, doc.SelectNodes("/*/VidkaSeli").Count);
+		Assert.Equal("lang=SWE koodi=A_0101 rivino=1 arvo= rivi=Byggnadsytans gräns. katype=",
+			string.Join(" ", doc.SelectNodes("/*/VidkaSeli[koodi='A_0101' and lang='SWE']/*").Cast<XmlNode>().Select(n => n.Name + "=" + n.InnerText)));
+		Assert.Equal(5, doc.SelectNodes("/*/VidkaType").Count);
+		Assert.Equal("kentta=MAARTP koodi=A_0401 kuvaus=1401 2 3.0 1.0 99 1 viite=%s taso= pikavalinta=1 katkaisuesto=0",
+			string.Join(" ", doc.SelectNodes("/*/VidkaType[koodi='A_0401']/*").Cast<XmlNode>().Select(n => n.Name + "=" + n.InnerText)));
+		Assert.Equal("7.21", doc.SelectSingleNode("/*/DbVersion/version").InnerText);
+		Assert.Equal("maaraaja@localhost:5432/regulations", doc.SelectSingleNode("/*/DbName/name").InnerText);
+		Assert.Equal("V 7.21 17.21", string.Join(" ", new[] { "KATYPE", "VER", "APPVER" }.Select(n => doc.SelectSingleNode("/*/EXPORTINFO/" + n).InnerText)));
+		Assert.True(Directory.Exists(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "NpApRegulationExport")));
+
+		Answer(OK, Press("Cancel"));
+		Menu("menuItemToolsTransExport");
+		Assert.Equal(3, messages.Count);
+		Assert.Equal(new[] { file }, Directory.GetFiles(dir));
+		AllAnswered();
+	}
+
+	[Fact]
+	public void ImportAllBacksUpAndReplacesTheTablesButNotFromANewerVersion()
+	{
+		if (RunInProgramProcess()) return;
+		Open();
+		string file = Export();
+		EditFile(file, "/*/VidkaSeli[koodi='A_0301' and lang='FIN']/rivi", "Suojeltava puu tai puurivi.",
+			"/*/VidkaSeli[koodi='A_0401' and lang='FIN']", null, "/*/VidkaSeli[koodi='A_0401' and lang='SWE']", null, "/*/VidkaType[koodi='A_0401']", null);
+		Answer(OK, ChooseFile(file), Yes, OK, OK);
+		Menu("menuIteToolsTransImportAll");
+		Assert.Equal(": Tyhjennetään tietokannasta tarvittavat taulut. Jatketaanko?", Message(-3));
+		Assert.Equal("Tiedonsirto: Tiedonsiirto tietokantaan onnistui. Päivitetään vielä määräysluettelo.", Message(-1));
+		Assert.Equal(new[] { "Suojeltava puu tai puurivi." }, Rows("SELECT RIVI FROM VIDKASELI WHERE KOODI = 'A_0301' AND LANG = 'FIN'"));
+		Assert.Equal(new[] { "A_001", "A_002", "A_0101", "A_0301" }, Rows("SELECT DISTINCT KOODI FROM VIDKASELI ORDER BY KOODI"));
+		Assert.Equal(new[] { "A_001", "A_002", "A_0101", "A_0301" }, Rows("SELECT KOODI FROM VIDKATYPE ORDER BY KOODI"));
+		Assert.Equal(new[] { "A_0101", "A_0301" }, Codes(Group("Määräykset")));
+		XmlDocument backup = new XmlDocument();
+		backup.Load(Backups().Single());
+		Assert.Equal("Kadun nimi.", backup.SelectSingleNode("/*/VidkaSeli[koodi='A_0401' and lang='FIN']/rivi").InnerText);
+
+		EditFile(file, "/*/DbVersion/version", "7.30", "/*/VidkaType[koodi='A_0301']", null);
+		Answer(OK, ChooseFile(file), Yes, OK);
+		Menu("menuIteToolsTransImportAll");
+		Assert.Equal("Tiedonsirto: Keskeytettiin! ", Message(-1));
+		Assert.Equal(new[] { "A_001", "A_002", "A_0101", "A_0301" }, Rows("SELECT KOODI FROM VIDKATYPE ORDER BY KOODI"));
+		AllAnswered();
+	}
+
+	[Fact]
+	public void ImportNewAddsOnlyNewRegulationsLogsThemAndFindsNothingNewTheSecondTime()
+	{
+		if (RunInProgramProcess()) return;
+		Open();
+		string file = Export();
+		AddToFile(file, "A_0501", "Ohjeellinen ulkoilureitti.", "Riktgivande friluftsled.", "1501 4 0.0 2.1 99 0");
+		EditFile(file, "/*/VidkaSeli[koodi='A_0301' and lang='FIN']/rivi", "Ei päivitetä.");
+		Answer(OK, ChooseFile(file), OK);
+		Menu("menuIteToolsTransImportNew");
+		Assert.Equal("Tiedonsirto: Uusia määräyksiä: 1 kpl.\n\nTiedot tehdyistä muutoksista ovat tiedostossa export.txt (" + dir + ").", Message(-1));
+		Assert.Equal(new[] { "1|Ohjeellinen ulkoilureitti.|FIN", "1|Riktgivande friluftsled.|SWE" }, Rows("SELECT RIVINO, RIVI, LANG FROM VIDKASELI WHERE KOODI = 'A_0501' ORDER BY LANG"));
+		Assert.Equal(new[] { "1501 4 0.0 2.1 99 0" }, Rows("SELECT KUVAUS FROM VIDKATYPE WHERE KOODI = 'A_0501'"));
+		Assert.Equal(new[] { "Suojeltava puu." }, Rows("SELECT RIVI FROM VIDKASELI WHERE KOODI = 'A_0301' AND LANG = 'FIN'"));
+		Assert.Equal("Uusia määräyksiä: 1 kpl.\r\nTietokantaan lisättiin seuraavat määräykset:\r\n\r\nA_0501\r\n\r\n", File.ReadAllText(Path.Combine(dir, "export.txt")));
+		Assert.Empty(Backups());
+		Assert.Contains("A_0501", Codes(Group("Määräykset")));
+
+		Answer(OK, ChooseFile(file), OK);
+		Menu("menuIteToolsTransImportNew");
+		Assert.Equal("Tiedonsirto: Ei muutoksia, tietokantaa ei päivitetty.", Message(-1));
+		AllAnswered();
+	}
+
+	[Fact]
+	public void ImportNewAndChangedAddsAndRewritesRowsAfterABackupAndLogsBoth()
+	{
+		if (RunInProgramProcess()) return;
+		Open();
+		string file = Export();
+		AddToFile(file, "A_0501", "Ohjeellinen ulkoilureitti.", "Riktgivande friluftsled.", "1501 4 0.0 2.1 99 0");
+		EditFile(file, "/*/VidkaSeli[koodi='A_0301' and lang='FIN']/rivi", "Suojeltava puu tai puurivi.",
+			"/*/VidkaType[koodi='A_0401']/kuvaus", "1401 2 2.5 1.0 99 1", "/*/VidkaSeli[koodi='A_0101' and lang='FIN' and rivino='2']", null);
+		Answer(OK, ChooseFile(file), OK);
+		Menu("menuIteToolsTransImportNewAndChanged");
+		Assert.Equal("Tiedonsirto: Uusia määräyksiä: 1 kpl.\nMuuttuneita määräyksiä: 3  kpl.\n\nTiedot tehdyistä muutoksista ovat tiedostossa export.txt (" + dir + ").", Message(-1));
+		Assert.Equal(new[] { "Ohjeellinen ulkoilureitti.", "Riktgivande friluftsled." }, Rows("SELECT RIVI FROM VIDKASELI WHERE KOODI = 'A_0501' ORDER BY LANG"));
+		Assert.Equal(new[] { "Suojeltava puu tai puurivi." }, Rows("SELECT RIVI FROM VIDKASELI WHERE KOODI = 'A_0301' AND LANG = 'FIN'"));
+		Assert.Equal(new[] { "Rakennusalan raja" }, Rows("SELECT RIVI FROM VIDKASELI WHERE KOODI = 'A_0101' AND LANG = 'FIN'"));
+		Assert.Equal(new[] { "1401 2 2.5 1.0 99 1" }, Rows("SELECT KUVAUS FROM VIDKATYPE WHERE KOODI = 'A_0401'"));
+		Assert.Equal("Uusia määräyksiä: 1 kpl.\r\nMuuttuneita määräyksiä: 3 kpl.\r\nTietokantaan lisättiin seuraavat määräykset:\r\n\r\nA_0501\r\n\r\n" +
+			"Tietokannassa päivitettiin seuraavia määräyksiä:\r\n\r\nA_0101\r\nA_0301\r\nA_0401\r\n\r\n", File.ReadAllText(Path.Combine(dir, "export.txt")));
+		Assert.Single(Backups());
+		AllAnswered();
+	}
+
+	[Fact]
+	public void ListExportWritesTheRegulationsInWindows1252AndReportsAFileItCannotWrite()
+	{
+		if (RunInProgramProcess()) return;
+		Open();
+		string csv = Path.Combine(dir, "luettelo.csv");
+		Answer(OK, ChooseFile(csv), OK);
+		Menu("menuItemFileExport");
+		Assert.Equal("Tiedonsirto: Kirjoitettu tiedostoon luettelo 5 määräyksestä.", Message(-1));
+		byte[] bytes = File.ReadAllBytes(csv);
+		Assert.DoesNotContain((byte)0xC3, bytes);
+		Assert.Equal(new[] {
+			"Määräysnumero;Karttaan tuleva teksti;Merkinnän selitys;Förklaring",
+			"\"A_001\";\"AK\";\"Asuinkerrostalojen korttelialue.\";\"Kvartersområde för flervåningsbostadshus.\"",
+			"\"A_002\";\"AP\";\"Asuinpientalojen korttelialue.\";\"Kvartersområde för småhus.\"",
+			"\"A_0101\";\"%s m\";\"Rakennusalan raja", "ja sen etäisyys tontin rajasta.\";\"Byggnadsytans gräns.\"",
+			"\"A_0301\";\"\";\"Suojeltava puu.\";\"Träd som skall skyddas.\"",
+			"\"A_0401\";\"%s\";\"Kadun nimi.\";\"Gatans namn.\"", "" }, Encoding.GetEncoding(1252).GetString(bytes).Split('\n'));
+
+		Answer(OK, ChooseFile(Path.Combine(dir, new string('x', 300) + ".csv")), OK);
+		Menu("menuItemFileExport");
+		Assert.Equal("Tiedonsirto: Virhe tiedoston kirjoituksessa.", Message(-1));
+		AllAnswered();
+	}
+
+	[Fact]
+	public void RefreshCloseReconnectAndQuitAndCancelAtLogonEndsTheProgram()
+	{
+		if (RunInProgramProcess()) return;
+		Answer(Press("Peruuta"));
+		form = new mainForm();
+		form.Show();
+		Application.DoEvents();
+		Assert.True(form.IsDisposed);
+
+		Open();
+		Sql("INSERT INTO vidkaseli VALUES ('A_0501', 1, NULL, 'Ohjeellinen ulkoilureitti.', 'FIN', '0', NULL)");
+		Sql("INSERT INTO vidkatype VALUES ('MAARTP', 'A_0501', '1501 4 0.0 2.1 99 0', NULL, NULL, '0', '0', '0', NULL)");
+		Menu("menuItemFileUpdateRegTree");
+		Assert.Equal(new[] { "A_0101", "A_0301", "A_0401", "A_0501" }, Codes(Group("Määräykset")));
+
+		Menu("menuItemFileCloseDb");
+		Assert.Empty(Tree.Nodes);
+		Assert.Equal("Beldalio kaavamääräystietokanta", form.Text);
+		Assert.False(Get<MenuItem>("menuItemFileCloseDb").Enabled);
+
+		Answer(Logon(Password));
+		Menu("menuItemFileConnect");
+		Assert.Equal("Beldalio kaavamääräystietokanta <maaraaja@localhost:5432/regulations>", form.Text);
+		Assert.Equal(new[] { 2, 4, 2 }, Tree.Nodes.Cast<TreeNode>().Select(n => n.Nodes.Count));
+
+		Menu("menuItemFileClose");
+		Assert.True(form.IsDisposed);
+		AllAnswered();
+	}
+
+	[Fact]
+	public void StatusAboutAndHelpShowTheDatabaseTheVersionAndTheHelpFile()
+	{
+		if (RunInProgramProcess()) return;
+		Open();
+		string status = null;
+		string[] about = null;
+		Answer(f => { status = f.Controls.OfType<TextBox>().Single().Text; OK(f); });
+		Menu("menuItemToolsStatus");
+		Assert.Matches("^Tietokanta: localhost:5432/regulations\r\nTietokannan versio: 7.21\r\nTiedot haettu: .+\r\nMääräysten lukumäärä: 5 kpl\r\nKäytössä oleva kirjasto: $", status);
+
+		Answer(f => { about = f.Controls.OfType<Label>().Select(l => l.Text).ToArray(); OK(f); });
+		Menu("menuItemHelpAbout");
+		Assert.Equal("Beldalio kaavamääräystietokanta -editori 17.21", about[0]);
+		Assert.Equal(VersionInfo.AboutVersionText, about[1]);
+
+		// Mono opens help files in the program MONO_HELP_VIEWER names: here one that writes down what it was given.
+		string viewer = Path.Combine(dir, "viewer"), shown = Path.Combine(dir, "shown.txt");
+		File.WriteAllText(viewer, "#!/bin/sh\necho \"$1\" > " + shown + "\n");
+		Process.Start("chmod", "+x " + viewer).WaitForExit();
+		Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", viewer);
+		Menu("menuItemHelpHelp");
+		for (int i = 0; i < 100 && !File.Exists(shown); i++) System.Threading.Thread.Sleep(100);
+		string help = File.ReadAllText(shown).Trim();
+		Assert.Equal(Path.Combine(Application.StartupPath, "../Help/NP_RegulationEditor.chm"), help);
+		Assert.True(File.Exists(help));
 		AllAnswered();
 	}
 }
