@@ -61,18 +61,8 @@ namespace RegulationEditor
       internal NPAPREGSETTINGSRow(DataRowBuilder builder) : base(builder) { }
     }
 
-    public class VIDKADBVERDataTable : TypedDataTable<VIDKADBVERRow>
+    public class VIDKADBVERDataTable : DatabaseDsAsemakaava.VIDKADBVERDataTable
     {
-      public VIDKADBVERDataTable() : base("VIDKADBVER", "KATYPE", "VER", "VERINFO") { }
-    }
-
-    public class VIDKADBVERRow : TypedDataRow
-    {
-      internal VIDKADBVERRow(DataRowBuilder builder) : base(builder) { }
-
-      public string KATYPE => Text("KATYPE");
-      public string VER => Text("VER");
-      public string VERINFO => Text("VERINFO");
     }
   }
 }
