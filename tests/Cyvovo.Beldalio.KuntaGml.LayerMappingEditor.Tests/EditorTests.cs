@@ -21,19 +21,25 @@ public class EditorTests : IDisposable
 	private readonly HashSet<Form> answered = new HashSet<Form>();
 	private readonly List<string> messages = new List<string>();
 	private MainForm form;
+	// Dialogs are answered on a timer: it ticks inside their modal loops whatever else the machine is doing.
+	private readonly System.Windows.Forms.Timer dialogTimer = new System.Windows.Forms.Timer { Interval = 50 };
 
 	public EditorTests()
 	{
 		Directory.CreateDirectory(dir);
+		// Mono's file dialogs open in the last folder any test used, which may be gone: start them here.
+		typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig").GetMethod("SetValue", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+			.Invoke(null, new object[] { "FileDialog", "LastFolder", dir });
 		file = Path.Combine(dir, "mapping.xml");
 		File.Copy(Path.Combine(Path.GetDirectoryName(typeof(EditorTests).Assembly.Location), "mapping.xml"), file);
-		Application.Idle += AnswerDialog;
+		dialogTimer.Tick += AnswerDialog;
+		dialogTimer.Start();
 		form = Open(new MainForm(file));
 	}
 
 	public void Dispose()
 	{
-		Application.Idle -= AnswerDialog;
+		dialogTimer.Dispose();
 		form.Dispose();
 		Directory.Delete(dir, true);
 	}
@@ -114,7 +120,9 @@ public class EditorTests : IDisposable
 		answered.Add(dialog);
 		FieldInfo text = dialog.GetType().GetField("msgbox_text", Any);
 		if (text != null) messages.Add((string)text.GetValue(dialog));
-		answers.Dequeue()(dialog);
+		// Answered after the tick returns, so the timer keeps ticking in a dialog the answer opens.
+		Action<Form> answer = answers.Dequeue();
+		dialog.BeginInvoke((Action)(() => answer(dialog)));
 	}
 
 	private static Button Button(Control parent, string text) =>

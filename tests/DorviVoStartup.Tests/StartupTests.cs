@@ -118,17 +118,17 @@ public class StartupTests : IDisposable
     [Fact]
     public void SelectScaleCommandSetsTheScaleTypedInTheDialog()
     {
-        EventHandler answer = null;
-        answer = (sender, e) =>
+        var timer = new Timer { Interval = 50 };
+        timer.Tick += (sender, e) =>
         {
             var form = Application.OpenForms.OfType<DorviVoStartup.ScaleSelectorForm>().FirstOrDefault();
             if (form == null || !form.Visible) return;
-            Application.Idle -= answer;
+            timer.Stop();
             Assert.Equal("1000", form.ScaleText);
             form.ScaleText = "250";
             ((Button)form.AcceptButton).PerformClick();
         };
-        Application.Idle += answer;
+        timer.Start();
 
         var output = session.Run("MILEREXDorviVoSelectScale");
 

@@ -2,6 +2,7 @@
 // data folder (XDG_CONFIG_HOME, which Mono reads on each call) pointed at a new temporary folder.
 using System;
 using System.IO;
+using System.Reflection;
 using AcadHost;
 using Xunit;
 
@@ -19,6 +20,10 @@ namespace TestSupport
             Home = Path.Combine(Path.GetTempPath(), "acadtest-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Home);
+            // Mono's file dialogs open in the last folder any test used, which may be gone: start them here.
+            typeof(System.Windows.Forms.Form).Assembly.GetType("System.Windows.Forms.MWFConfig")
+                .GetMethod("SetValue", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { "FileDialog", "LastFolder", Home });
             Output = new StringWriter();
             Runner = new ScriptRunner(Output);
         }
