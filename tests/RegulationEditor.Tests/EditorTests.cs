@@ -26,6 +26,7 @@ public class EditorTests
 	private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 	private const string User = "maaraaja", Password = "Maarays-2024", Source = "localhost:5432/regulations";
 	private static bool inProgramProcess;
+	private static OracleConnection sessionLock;
 	private readonly Queue<Action<Form>> answers = new Queue<Action<Form>>();
 	private readonly HashSet<Form> answered = new HashSet<Form>();
 	private readonly List<string> messages = new List<string>();
@@ -65,6 +66,8 @@ public class EditorTests
 	{
 		if (inProgramProcess)
 		{
+			// Other runs of these tests on this machine wait here until this process ends: they share the database.
+			Sql(sessionLock = Connect(), "SELECT pg_advisory_lock(25)");
 			Directory.CreateDirectory(dir);
 			ResetDatabase();
 			Application.Idle += AnswerDialog;

@@ -24,4 +24,18 @@ namespace DevExpress.XtraEditors.Controls
             foreach (EditorButton button in buttons) Add(button);
         }
     }
+
+    /// <summary>The items of a combo box's list; a change keeps the box's value, which it shows again.</summary>
+    public class ComboBoxItemCollection
+    {
+        private readonly ComboBoxEdit owner;
+
+        internal ComboBoxItemCollection(ComboBoxEdit owner) { this.owner = owner; }
+
+        public bool Contains(object item) => owner.Items.Contains(item);
+        public void Clear() => owner.ChangeItems(() => owner.Items.Clear());
+        public void Insert(int index, object item) => owner.ChangeItems(() => owner.Items.Insert(index, item));
+        public void Add(object item) => owner.ChangeItems(() => owner.Items.Add(item));
+        public void Remove(object item) => owner.ChangeItems(() => owner.Items.Remove(item));
+    }
 }

@@ -135,6 +135,21 @@ namespace DevExpress.XtraEditors
             set => Tips.Set(this, toolTip = value);
         }
 
+        /// <summary>Changes the list; the items it moves are no pick of the user's, and the value stays.</summary>
+        internal void ChangeItems(Action change)
+        {
+            showing = true;
+            try
+            {
+                change();
+            }
+            finally
+            {
+                showing = false;
+            }
+            ShowValue();
+        }
+
         private void ShowValue()
         {
             showing = true;

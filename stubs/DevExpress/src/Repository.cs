@@ -62,11 +62,15 @@ namespace DevExpress.XtraEditors.Repository
 
     public class RepositoryItemComboBox : RepositoryItem
     {
-        private readonly ComboBox owner;
+        private readonly ComboBoxEdit owner;
 
-        public RepositoryItemComboBox(ComboBox owner) { this.owner = owner; }
+        public RepositoryItemComboBox(ComboBoxEdit owner)
+        {
+            this.owner = owner;
+            Items = new ComboBoxItemCollection(owner);
+        }
 
-        public ComboBox.ObjectCollection Items => owner.Items;
+        public ComboBoxItemCollection Items { get; }
 
         public EditorButtonCollection Buttons { get; } = new EditorButtonCollection();
 
