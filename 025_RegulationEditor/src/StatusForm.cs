@@ -8,6 +8,7 @@ namespace RegulationEditor
   {
     public StatusForm(string kirjasto)
     {
+      // VersionInfo keeps the library for its status text.
       new VersionInfo(kirjasto);
       TextBox status = new TextBox { Text = VersionInfo.StatusDBText, Multiline = true, ReadOnly = true, Location = new Point(12, 12), Size = new Size(400, 110) };
       Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(337, 130) };
