@@ -5,8 +5,6 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.EditorInput;
 using System.Windows.Forms;
-using GARNOTRO.Base.Debug;
-using GARNOTRO.Base.Classes;
 using GARNOTRO.Base;
 
 namespace GARNOTRO.Base

@@ -11,7 +11,7 @@ namespace GARNOTRO.Base
             var ms = FetchBlockTableRecord(transaction, t);
 
             var myData = new ObjectDataWriter();
-            foreach (var item in _lines.Values)
+            foreach (dynamic item in _lines.Values)
             {
                 // A line is drawn only when its group has an entry in the filter set to true; a
                 // missing group is skipped. The first point of each line carries the layer, group

@@ -14,6 +14,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Exception = System.Exception;
 
 namespace GARNOTRO.Base
 {
@@ -197,6 +198,11 @@ namespace GARNOTRO.Base
                 return connections[connectionId];
             }
             return null;
+        }
+
+        public void removeDbConnection(int connectionId)
+        {
+            connections.Remove(connectionId);
         }
 
         #endregion

@@ -102,7 +102,7 @@ namespace GARNOTRO.Base
 
                     if (type == "fixed")
                     {
-                        JoinFixed(point);
+                        data += JoinFixed(point) + "\n";
                     }
                     else if (type == "delimited")
                     {
@@ -666,6 +666,17 @@ namespace GARNOTRO.Base
         private string JoinFixed(dynamic item)
         {
             string str = "";
+            string[] fields = item.category.Fields;
+            int[] widths = item.category.Widths;
+
+            for (int i = 0; i < fields.Length; i++)
+            {
+                // Each field fills exactly its width, so the line slices back into the same fields.
+                string value = "";
+                if (((IDictionary<string, object>)item).ContainsKey(fields[i])) value = ((IDictionary<string, object>)item)[fields[i]]?.ToString() ?? "";
+                str += value.PadRight(widths[i]).Substring(0, widths[i]);
+            }
+
             return str;
         }
 

@@ -798,7 +798,7 @@ namespace GARNOTRO.Base
             return ar;
         }
 
-        public object dataSetToList(DataSet ds, int mode, List<string[]> columnNameLists)
+        public object dataSetToList(DataSet ds, int mode, List<string[]> columnNameLists = null)
         {
             if (ds == null)
             {
@@ -864,7 +864,7 @@ namespace GARNOTRO.Base
                         {
                             TypeCode typeCode = Type.GetTypeCode(dr.GetProviderSpecificFieldType(j));
                             string columnTypeString = ds.Tables[i].Columns[j].DataType.ToString();
-                            TypedValue tv = GetTypedValue(dr.GetProviderSpecificValue(j), typeCode, columnTypeString, numConv, nullConv);
+                            TypedValue tv = GetTypedValue(dr.GetProviderSpecificValue(j), typeCode, columnTypeString, nullConv, numConv);
                             tvs[tvsIndex] = tv;
                             tvsIndex += 1;
                         }

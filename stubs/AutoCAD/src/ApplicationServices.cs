@@ -61,6 +61,8 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
                     return doc == null ? "" : Path.GetFileName(doc.Name);
                 case "DWGPREFIX":
                     return doc == null ? "" : Path.GetDirectoryName(Path.GetFullPath(doc.Name)) + Path.DirectorySeparatorChar;
+                case "DWGTITLED":
+                    return (short)(doc == null || string.IsNullOrEmpty(doc.Database.Filename) ? 0 : 1);
             }
             if (!systemVariables.TryGetValue(name, out var value)) throw new Exception(ErrorStatus.InvalidInput);
             return value;

@@ -406,7 +406,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Line() { }
         public Line(Point3d pointer1, Point3d pointer2) { start = pointer1; end = pointer2; }
 
-        internal override List<Segment> Segments() => new List<Segment> { Segment.Straight(start, end, 0, start.DistanceTo(end)) };
+        internal override List<Segment> Segments()
+        {
+            // A line runs on past both its ends when it is extended, as a polyline's end pieces do.
+            var segment = Segment.Straight(start, end, 0, start.DistanceTo(end));
+            segment.ExtendBefore = segment.ExtendAfter = true;
+            return new List<Segment> { segment };
+        }
 
         public override Point3d StartPoint { get => start; set => start = value; }
         public override Point3d EndPoint { get => end; set => end = value; }

@@ -351,6 +351,9 @@ namespace Autodesk.AutoCAD.EditorInput
         /// <summary>Told of each point typed at a point or entity prompt, with the entity that point picks.</summary>
         public event PointMonitorEventHandler PointMonitor;
 
+        /// <summary>Tells the point monitors where the cursor rests and what lies under it (the host's HOVER).</summary>
+        internal void Monitor(PointMonitorEventArgs args) => PointMonitor?.Invoke(this, args);
+
         private void Monitor(Point3d point)
         {
             if (PointMonitor == null) return;

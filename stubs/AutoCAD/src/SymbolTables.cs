@@ -269,19 +269,22 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public virtual void Explode(DBObjectCollection entitySet) => throw new Exception(ErrorStatus.NotApplicable);
 
         public void IntersectWith(Entity entityPointer, Intersect intersectType, Geometry.Point3dCollection points, IntPtr thisGraphicSystemMarker, IntPtr otherGraphicSystemMarker) =>
-            Intersections(entityPointer, intersectType, points);
+            Intersections(entityPointer, intersectType, points, false);
 
         public void IntersectWith(Entity entityPointer, Intersect intersectType, Geometry.Plane projectionPlane, Geometry.Point3dCollection points, IntPtr thisGraphicSystemMarker, IntPtr otherGraphicSystemMarker) =>
-            Intersections(entityPointer, intersectType, points);
+            Intersections(entityPointer, intersectType, points, true);
 
         public void IntersectWith(Entity entityPointer, Intersect intersectType, Geometry.Point3dCollection points, long thisGraphicSystemMarker, long otherGraphicSystemMarker) =>
-            Intersections(entityPointer, intersectType, points);
+            Intersections(entityPointer, intersectType, points, false);
 
         public void IntersectWith(Entity entityPointer, Intersect intersectType, Geometry.Plane projectionPlane, Geometry.Point3dCollection points, long thisGraphicSystemMarker, long otherGraphicSystemMarker) =>
-            Intersections(entityPointer, intersectType, points);
+            Intersections(entityPointer, intersectType, points, true);
 
-        /// <summary>Adds where the two entities cross in the XY projection, in order along this one.</summary>
-        private void Intersections(Entity other, Intersect type, Geometry.Point3dCollection points)
+        /// <summary>
+        /// Adds where the two entities cross in the XY projection, in order along this one; not
+        /// projected, only where they also meet in height.
+        /// </summary>
+        private void Intersections(Entity other, Intersect type, Geometry.Point3dCollection points, bool projected)
         {
             bool extendThis = type == Intersect.ExtendThis || type == Intersect.ExtendBoth;
             bool extendOther = type == Intersect.ExtendArgument || type == Intersect.ExtendBoth;
@@ -289,7 +292,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             foreach (var a in IntersectionSegments())
                 foreach (var b in other.IntersectionSegments())
                     foreach (var hit in a.Crossings(b, extendThis, extendOther))
-                        found.Add(new KeyValuePair<double, Geometry.Point3d>(a.ParamAt(hit.Key), hit.Value));
+                        if (projected || Math.Abs(b.PointAt(b.Closest(hit.Value, true)).Z - hit.Value.Z) < 1e-9)
+                            found.Add(new KeyValuePair<double, Geometry.Point3d>(a.ParamAt(hit.Key), hit.Value));
             foreach (var hit in found.OrderBy(h => h.Key))
                 if (!points.Cast<Geometry.Point3d>().Any(p => p.DistanceTo(hit.Value) < 1e-9)) points.Add(hit.Value);
         }
