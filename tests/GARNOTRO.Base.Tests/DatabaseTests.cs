@@ -22,15 +22,15 @@ public class DatabaseTests : IDisposable
     /// <summary>Answers the next window the code opens (a dialog or a message box).</summary>
     private static void Answer(Action<Form> answer)
     {
-        EventHandler handler = null;
-        handler = (sender, e) =>
+        var timer = new Timer { Interval = 50 };
+        timer.Tick += (sender, e) =>
         {
             var form = Application.OpenForms.Cast<Form>().LastOrDefault();
             if (form == null || !form.Visible) return;
-            Application.Idle -= handler;
+            timer.Stop();
             answer(form);
         };
-        Application.Idle += handler;
+        timer.Start();
     }
 
     [Fact]

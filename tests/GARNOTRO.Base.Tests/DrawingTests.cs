@@ -123,15 +123,15 @@ public class DrawingTests : IDisposable
         Assert.Equal(3, db.Pdmode);
 
         // Saved as a new drawing; the message box that confirms it is answered.
-        EventHandler close = null;
-        close = (sender, e) =>
+        var timer = new Timer { Interval = 50 };
+        timer.Tick += (sender, e) =>
         {
             var box = Application.OpenForms.Cast<Form>().LastOrDefault();
             if (box == null || !box.Visible) return;
-            Application.Idle -= close;
+            timer.Stop();
             box.Close();
         };
-        Application.Idle += close;
+        timer.Start();
         var saved = Path.Combine(session.Home, "mittaus.dwg");
         drawer.SaveDrawing(saved, drawer.CreateDrawing(true));
         Assert.True(File.Exists(saved), session.Output.ToString());
