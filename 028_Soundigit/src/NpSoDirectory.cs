@@ -27,10 +27,11 @@ namespace Soundigit
                     Directory.CreateDirectory(UserAppDir);
                 }
 
-                if (!File.Exists(UserDigitSoilsFile))
+                if (!File.Exists(UserDigitSoilsFile) && File.Exists(DigitSoilsFileInInstall))
                 {
                     // Runs only when no per-user copy exists, so edits the user made to the copy
-                    // are never overwritten by the installed file.
+                    // are never overwritten by the installed file. Without an installed file the
+                    // missing per-user path is returned and the caller reports it.
                     File.Copy(DigitSoilsFileInInstall, UserDigitSoilsFile);
                 }
 
