@@ -74,7 +74,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         /// <summary>
         /// A file found as the host finds it: as given (absolute, or relative to the current folder),
-        /// then in the drawing's folder, then in each folder of the support path. Not found: eFileNotFound.
+        /// then in the drawing's folder, then in each folder of the support path and in the host's Support folder. Not found: eFileNotFound.
         /// </summary>
         public string FindFile(string fileName, Database database, FindFileHint hint)
         {
@@ -86,6 +86,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (!string.IsNullOrEmpty(drawing)) folders.Add(Path.GetDirectoryName(drawing));
             var support = ((ApplicationServices.AcadPreferences)ApplicationServices.Application.Preferences).Files.SupportPath;
             folders.AddRange(support.Split(';').Where(f => f.Trim().Length > 0));
+            // Last the host's own support files (acadiso.lin), installed beside it.
+            folders.Add(Path.Combine(Path.GetDirectoryName(typeof(HostApplicationServices).Assembly.Location), "Support"));
             foreach (var folder in folders)
             {
                 var path = Path.Combine(folder.Replace('\\', Path.DirectorySeparatorChar), Path.IsPathRooted(name) ? Path.GetFileName(name) : name);
