@@ -17,6 +17,7 @@ CREATE TABLE npapregsettings (reglibid integer, regcode varchar(40), reglayer va
 INSERT INTO npapregsettings VALUES
   (1, 'A_001', '0214', 0, 5.0, 0, 0, 0, 'AK', '1', '0'),
   (1, 'A_002', '0214', 0, 5.0, 0, 0, 0, 'AP', '0', '0'),
+  (1, 'BP_AK', '0298', 9, 1.0, 0, 0, 0, '', '0', '0'),
   (1, 'A_0101', '1201', 4, 2.5, 2, 1, 1, '%s m', '0', '1'),
   (1, 'A_0301', '1301', 1, 1.0, 1, 1, 0, '', '0', '0'),
   (1, 'A_0401', '1401', 2, 3.0, 0, 0, 1, '%s', '0', '0'),
@@ -30,6 +31,8 @@ INSERT INTO npapregdesc VALUES
   (1, 'A_001', 1, 'Kvartersområde för flervåningsbostadshus', 'SWE'),
   (1, 'A_002', 1, 'Asuinpientalojen korttelialue', 'FIN'),
   (1, 'A_002', 1, 'Kvartersområde för småhus', 'SWE'),
+  (1, 'BP_AK', 1, 'Asuinkerrostalojen korttelialueen rajaus', 'FIN'),
+  (1, 'BP_AK', 1, 'Avgränsning av kvartersområde för flervåningsbostadshus', 'SWE'),
   (1, 'A_0101', 1, 'Rakennusalan raja', 'FIN'),
   (1, 'A_0101', 2, 'ja sen etäisyys tontin rajasta', 'FIN'),
   (1, 'A_0101', 1, 'Byggnadsytans gräns', 'SWE'),

@@ -7,7 +7,6 @@ using System.Data;
 
 using Autodesk.AutoCAD.ApplicationServices;
 using Data = Autodesk.AutoCAD.DatabaseServices;
-using Ui = Autodesk.AutoCAD.Ui;
 using Geometry = Autodesk.AutoCAD.Geometry;
 using Runtime = Autodesk.AutoCAD.Runtime;
 using Microsoft.Win32;
@@ -381,11 +380,11 @@ namespace AreaPlanningDatabase
 			this.comboBoxKieli1 = new System.Windows.Forms.ComboBox();
 			this.comboBoxKieli2 = new System.Windows.Forms.ComboBox();
 			this.labelObligatoryInfo = new System.Windows.Forms.Label();
-			this.dateTimePickerNahtavilleloppu = new System.Windows.Forms.DateTimePicker();
-			this.dateTimePickerNahtavillealku = new System.Windows.Forms.DateTimePicker();
-			this.dateTimePickerVoimaantulo = new System.Windows.Forms.DateTimePicker();
-			this.dateTimePickerHyvaksyminen = new System.Windows.Forms.DateTimePicker();
-			this.dateTimePickerVireilletulo = new System.Windows.Forms.DateTimePicker();
+			this.dateTimePickerNahtavilleloppu = new DateTimePicker();
+			this.dateTimePickerNahtavillealku = new DateTimePicker();
+			this.dateTimePickerVoimaantulo = new DateTimePicker();
+			this.dateTimePickerHyvaksyminen = new DateTimePicker();
+			this.dateTimePickerVireilletulo = new DateTimePicker();
 			this.comboBoxMaanalaisuus = new System.Windows.Forms.ComboBox();
 			this.labelMaanalaisuus = new System.Windows.Forms.Label();
 			this.comboBoxOikeusvaikutteisuus = new System.Windows.Forms.ComboBox();

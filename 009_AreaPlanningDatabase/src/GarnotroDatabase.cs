@@ -32,6 +32,13 @@ namespace AreaPlanningDatabase
     public static string DefaultDatabaseName { get; private set; }
 
     /// <summary>
+    /// The regulation service TestClientAsync signs in to: HKLM "ServiceAddress" beside
+    /// DbConnectString, else the company's service.
+    /// </summary>
+    public static string ServiceAddress => Registry.LocalMachine.OpenSubKey(GarnotroRegistryKeyName)?.GetValue("ServiceAddress") as string
+      ?? "https://kaavamerkinta.ixsato-systems.fi";
+
+    /// <summary>
     /// This is static and shared by all instances. Every constructor replaces it with a fresh en-US
     /// format using "." as the decimal separator.
     /// </summary>
@@ -103,6 +110,8 @@ namespace AreaPlanningDatabase
       try
       {
         var task = Task.Run(async () => { await ServiceClient.Authenticate(); });
+        // Waits for the sign-in, so that a refusal is caught below as the exception it is.
+        task.GetAwaiter().GetResult();
         if (task.Exception != null)
         {
           MessageBox.Show(task.Exception.Message);
@@ -128,7 +137,7 @@ namespace AreaPlanningDatabase
     public async Task TestClientAsync(string email, string pass)
     {
       var credentials = new ApiCredentials(email, pass);
-      var client = new ApiClient("https://kaavamerkinta.ixsato-systems.fi", credentials);
+      var client = new ApiClient(ServiceAddress, credentials);
       try
       {
         await client.Authenticate();
@@ -542,6 +551,12 @@ namespace AreaPlanningDatabase
       catch (Exception)
       {
         return "";
+      }
+      finally
+      {
+        // The caller goes on with the same command; bound by position, its next statement
+        // would take this value.
+        cmd.Parameters.Clear();
       }
     }
 

@@ -181,7 +181,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     var app = (string)group[0].Value;
                     if (database != null && !database.HasRegApp(app)) throw new Exception(ErrorStatus.RegappIdNotFound);
                     var existing = SplitByApplication(xdata.ToArray()).Where(g => !SameApp(g, app)).ToList();
-                    if (group.Count > 1) existing.Add(group);
+                    // A text value given as null is kept as an empty text, as the host stores it.
+                    if (group.Count > 1) existing.Add(group.Select(v => v.Value == null && v.TypeCode >= 1000 && v.TypeCode <= 1003 ? new TypedValue(v.TypeCode, "") : v).ToList());
                     xdata = existing.SelectMany(g => g).ToList();
                 }
             }

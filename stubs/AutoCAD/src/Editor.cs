@@ -526,11 +526,9 @@ namespace Autodesk.AutoCAD.EditorInput
             {
                 var line = Read(options.Prompt);
                 if (line == null) return new PromptEntityResult(PromptStatus.Cancel, null, ObjectId.Null, Point3d.Origin);
+                // Enter ends the prompt: None where it is allowed, else Error.
                 if (line.Length == 0)
-                {
-                    if (options.AllowNone) return new PromptEntityResult(PromptStatus.None, "", ObjectId.Null, Point3d.Origin);
-                    continue;
-                }
+                    return new PromptEntityResult(options.AllowNone ? PromptStatus.None : PromptStatus.Error, "", ObjectId.Null, Point3d.Origin);
                 var k = options.Keywords.Match(line);
                 if (k != null) return new PromptEntityResult(PromptStatus.Keyword, k.GlobalName, ObjectId.Null, Point3d.Origin);
                 var picked = Pick(line.Trim(), out var point);

@@ -203,7 +203,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             foreach (var line in Placed())
                 entitySet.Add(new DBText
                 {
-                    TextString = line.Key, Position = line.Value, Height = textHeight, Rotation = rotation, TextStyleId = textStyleId,
+                    TextString = line.Key, Position = line.Value, Height = textHeight, Rotation = rotation, TextStyleId = TextStyleId,
                     Layer = Layer, ColorIndex = ColorIndex, Linetype = Linetype
                 });
         }

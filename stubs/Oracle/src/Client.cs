@@ -31,6 +31,9 @@ namespace Oracle.ManagedDataAccess.Client
 
         internal NpgsqlConnection Inner => inner;
 
+        /// <summary>The reader whose rows the server is still sending on this connection.</summary>
+        internal OracleDataReader OpenReader;
+
         public override string ConnectionString
         {
             get => connectionString;
@@ -95,8 +98,11 @@ namespace Oracle.ManagedDataAccess.Client
 
         public new OracleTransaction BeginTransaction() => (OracleTransaction)base.BeginTransaction();
 
-        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) =>
-            OracleException.Run(() => new OracleTransaction(this, inner.BeginTransaction(isolationLevel)));
+        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
+        {
+            OpenReader?.Buffer();
+            return OracleException.Run(() => new OracleTransaction(this, inner.BeginTransaction(isolationLevel)));
+        }
 
         public new OracleCommand CreateCommand() => new OracleCommand { Connection = this };
         protected override DbCommand CreateDbCommand() => CreateCommand();
@@ -157,7 +163,7 @@ namespace Oracle.ManagedDataAccess.Client
         public new OracleDataReader ExecuteReader() => (OracleDataReader)base.ExecuteReader();
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) =>
-            Statement(() => new OracleDataReader(Prepared().ExecuteReader(behavior)), false);
+            Statement(() => new OracleDataReader(Prepared().ExecuteReader(behavior), (OracleConnection)DbConnection), false);
 
         /// <summary>
         /// Runs one statement. In a transaction a failing statement is undone alone, as Oracle
@@ -166,6 +172,9 @@ namespace Oracle.ManagedDataAccess.Client
         /// </summary>
         private T Statement<T>(Func<T> run, bool release)
         {
+            // Oracle reads on with a reader that is left open; PostgreSQL runs one statement at a
+            // time on a connection, so the rows still to come are read into memory first.
+            ((OracleConnection)DbConnection)?.OpenReader?.Buffer();
             var transaction = ((OracleTransaction)DbTransaction)?.Inner;
             if (transaction == null) return OracleException.Run(run);
             return OracleException.Run(() =>
@@ -297,9 +306,42 @@ namespace Oracle.ManagedDataAccess.Client
     /// </summary>
     public sealed class OracleDataReader : DbDataReader
     {
-        private readonly NpgsqlDataReader inner;
+        private DbDataReader inner;
+        private readonly OracleConnection connection;
+        private bool onRow, buffered;
 
-        internal OracleDataReader(NpgsqlDataReader inner) { this.inner = inner; }
+        internal OracleDataReader(NpgsqlDataReader inner, OracleConnection connection)
+        {
+            this.inner = inner;
+            this.connection = connection;
+            if (connection != null) connection.OpenReader = this;
+        }
+
+        /// <summary>Reads the rows still to come (and keeps the current one) into memory and frees the connection.</summary>
+        internal void Buffer()
+        {
+            var table = new DataTable();
+            for (int i = 0; i < inner.FieldCount; i++)
+            {
+                var name = inner.GetName(i);
+                while (table.Columns.Contains(name)) name += "_";
+                table.Columns.Add(name, inner.GetFieldType(i));
+            }
+            var values = new object[inner.FieldCount];
+            for (bool row = onRow; row; row = inner.Read())
+            {
+                inner.GetValues(values);
+                table.Rows.Add(values);
+            }
+            Close();
+            inner = table.CreateDataReader();
+            buffered = true;
+            if (onRow) inner.Read();
+        }
+
+        /// <summary>A typed value: from the server as it converts it, from memory converted here.</summary>
+        private T As<T>(int ordinal, Func<int, T> get) =>
+            buffered ? (T)Convert.ChangeType(inner.GetValue(ordinal), typeof(T), CultureInfo.InvariantCulture) : get(ordinal);
 
         public override object this[int ordinal] => inner[ordinal];
         public override object this[string name] => inner[name];
@@ -309,29 +351,35 @@ namespace Oracle.ManagedDataAccess.Client
         public override bool IsClosed => inner.IsClosed;
         public override int RecordsAffected => inner.RecordsAffected;
 
-        public override bool Read() => OracleException.Run(inner.Read);
+        public override bool Read() => onRow = OracleException.Run(inner.Read);
         public override bool NextResult() => OracleException.Run(inner.NextResult);
-        public override void Close() => inner.Close();
+
+        public override void Close()
+        {
+            inner.Close();
+            if (connection?.OpenReader == this) connection.OpenReader = null;
+        }
+
         public override IEnumerator GetEnumerator() => new DbEnumerator(this);
 
-        public override bool GetBoolean(int ordinal) => inner.GetBoolean(ordinal);
-        public override byte GetByte(int ordinal) => inner.GetByte(ordinal);
+        public override bool GetBoolean(int ordinal) => As(ordinal, inner.GetBoolean);
+        public override byte GetByte(int ordinal) => As(ordinal, inner.GetByte);
         public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) => inner.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length);
-        public override char GetChar(int ordinal) => inner.GetChar(ordinal);
+        public override char GetChar(int ordinal) => As(ordinal, inner.GetChar);
         public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length) => inner.GetChars(ordinal, dataOffset, buffer, bufferOffset, length);
         public override string GetDataTypeName(int ordinal) => inner.GetDataTypeName(ordinal);
-        public override DateTime GetDateTime(int ordinal) => inner.GetDateTime(ordinal);
-        public override decimal GetDecimal(int ordinal) => inner.GetDecimal(ordinal);
-        public override double GetDouble(int ordinal) => inner.GetDouble(ordinal);
+        public override DateTime GetDateTime(int ordinal) => As(ordinal, inner.GetDateTime);
+        public override decimal GetDecimal(int ordinal) => As(ordinal, inner.GetDecimal);
+        public override double GetDouble(int ordinal) => As(ordinal, inner.GetDouble);
         public override Type GetFieldType(int ordinal) => inner.GetFieldType(ordinal);
-        public override float GetFloat(int ordinal) => inner.GetFloat(ordinal);
+        public override float GetFloat(int ordinal) => As(ordinal, inner.GetFloat);
         public override Guid GetGuid(int ordinal) => inner.GetGuid(ordinal);
-        public override short GetInt16(int ordinal) => inner.GetInt16(ordinal);
-        public override int GetInt32(int ordinal) => inner.GetInt32(ordinal);
-        public override long GetInt64(int ordinal) => inner.GetInt64(ordinal);
+        public override short GetInt16(int ordinal) => As(ordinal, inner.GetInt16);
+        public override int GetInt32(int ordinal) => As(ordinal, inner.GetInt32);
+        public override long GetInt64(int ordinal) => As(ordinal, inner.GetInt64);
         public override string GetName(int ordinal) => inner.GetName(ordinal);
         public override int GetOrdinal(string name) => inner.GetOrdinal(name);
-        public override string GetString(int ordinal) => inner.GetString(ordinal);
+        public override string GetString(int ordinal) => As(ordinal, inner.GetString);
         public override object GetValue(int ordinal) => inner.GetValue(ordinal);
         public override int GetValues(object[] values) => inner.GetValues(values);
         public override bool IsDBNull(int ordinal) => inner.IsDBNull(ordinal);
