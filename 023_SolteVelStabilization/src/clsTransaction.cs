@@ -357,6 +357,11 @@ namespace SolteVel.Stabilization
             }
         }
 
+        public IEnumerable<DBObject> modelSpaceObjects(System.Type objectType)
+        {
+            return modelSpaceObjects(objectType, OpenMode.ForRead, true);
+        }
+
         public IEnumerable<Entity> modelSpaceEntities(System.Type objectType)
         {
             return modelSpaceEntities(objectType, OpenMode.ForRead, true);
@@ -439,6 +444,11 @@ namespace SolteVel.Stabilization
             return getModelSpace(OpenMode.ForRead, true);
         }
 
+        public BlockTableRecord getModelSpace(OpenMode openMode)
+        {
+            return getModelSpace(openMode, false);
+        }
+
         public BlockTableRecord getModelSpace(OpenMode openMode, bool openErased)
         {
             ObjectId msId = SymbolUtilityServices.GetBlockModelSpaceId(_db);
@@ -517,6 +527,11 @@ namespace SolteVel.Stabilization
             rec.Sort();
             return rec;
         }
+        public LayerTableRecord getLayerByName(string sLayerName)
+        {
+            return getLayerByName(sLayerName, null, false);
+        }
+
         public LayerTableRecord getLayerByName(string sLayerName, Color color)
         {
             return getLayerByName(sLayerName, color, true);

@@ -21,7 +21,7 @@ namespace SolteVel.Stabilization
         /// <summary>
         /// Builds one text block per area from getAreasFromDrawing(true). Values print with two
         /// decimals in the current culture, so 3.14159 gives "3.14", and a null A to D prints
-        /// blank. On an exception the text box keeps its previous text, because it is set only
+        /// blank; so does a missing diameter or shear strength. On an exception the text box keeps its previous text, because it is set only
         /// after the loop.
         /// </summary>
         private void createReport()
@@ -41,8 +41,8 @@ namespace SolteVel.Stabilization
 
                     if (x.A != null) { sA = ((double)x.A.Value).ToString("0.00"); }
                     if (x.B != null) { sB = ((double)x.B.Value).ToString("0.00"); }
-                    if (x.C != null) { sDia = ((double)x.C.Value).ToString("0.00"); }
-                    if (x.D != null) { sStr = ((double)x.D.Value).ToString("0.00"); }
+                    if (x.Diameter != null) { sDia = ((double)x.Diameter.Value).ToString("0.00"); }
+                    if (x.ShearStrength != null) { sStr = ((double)x.ShearStrength.Value).ToString("0.00"); }
 
                     sReport += "Alue: " + x.AreaCode + "\r\n" +
                                 "Pinta-ala:" + x.getArea().ToString("0.00") + "m²" + "\r\n" +
