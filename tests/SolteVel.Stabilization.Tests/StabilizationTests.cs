@@ -94,22 +94,25 @@ public class StabilizationTests
         WithPalette(session =>
         {
             var first = AddArea(0, 0, 10);
-            var handles = Draw(Square(20, 0, 10), new Line(new Point3d(20, 0, 0), new Point3d(30, 0, 0)));
+            var line = Draw(new Line(new Point3d(20, 0, 0), new Point3d(30, 0, 0)))[0];
 
-            Type(first, handles[0], handles[1], "25,5");
+            // Another area's outline is refused; Enter then draws the outline point by point.
+            Type(first, "", "20,0", "30,0", "30,10", "20,10", "", line, "25,5");
             Click("btnAddArea");
 
             Assert.Contains("The object is already in use for another stabilization area!", session.Output.ToString());
             Assert.Equal(new[] { "A1", "A2" }, Codes);
-            var xdata = XData(handles[0]);
-            Assert.Contains("HANDLE=" + handles[0], xdata);
-            Assert.Contains("HANDLE_DIRECTION=" + handles[1], xdata);
+            var outline = ((SolteVel.Stabilization.clsStabilization)Row("A2").Tag).getAreaHandle();
+            Assert.Equal("100.00", Row("A2").Cells[1].Value);
+            var xdata = XData(outline);
+            Assert.Contains("HANDLE=" + outline, xdata);
+            Assert.Contains("HANDLE_DIRECTION=" + line, xdata);
             Assert.Contains("AREACODE=A2", xdata);
             Assert.Contains("PATTERN=kNotSelected", xdata);
-            Assert.Equal("HANDLE_DIRECTION=" + handles[1] + ";HANDLE_OWNER=" + handles[0], XData(handles[1]));
+            Assert.Equal("HANDLE_DIRECTION=" + line + ";HANDLE_OWNER=" + outline, XData(line));
             var text = session.Run("DUMP").Split('\n').Last(l => l.Contains(" MText "));
             Assert.Contains("A2", text);
-            Assert.Contains(handles[0], text);
+            Assert.Equal("HANDLE_OWNER=" + outline, XData(text.Split(' ')[0]));
         });
     }
 
