@@ -406,6 +406,12 @@ public class StabilizationTests
         });
     }
 
+    /// <summary>
+    /// A file for a file dialog. It lies in the temporary folder itself: the dialog remembers the folder for the next
+    /// dialog of any program of the user, so the folder must outlive the test.
+    /// </summary>
+    private static string DialogFile() => Path.Combine(Path.GetTempPath(), "stabilization-" + Guid.NewGuid().ToString("N") + ".xml");
+
     [Fact]
     public void ExportWritesAPileGroupPerAreaAndAPilePerCircleWithoutError()
     {
@@ -422,7 +428,7 @@ public class StabilizationTests
                 new TypedValue(1002, "{"), new TypedValue(1000, "HANDLE_OWNER"), new TypedValue(1000, a1), new TypedValue(1002, "}"),
                 new TypedValue(1002, "{"), new TypedValue(1000, "COLUMN_ERROR"), new TypedValue(1000, "too short"), new TypedValue(1002, "}"));
             Draw(failed);
-            var file = Path.Combine(session.Home, "export.xml");
+            var file = DialogFile();
             string epsgName = null, unknownName = null;
 
             WhenShown<SolteVel.Stabilization.frmInframodelExport>(form =>
@@ -441,6 +447,7 @@ public class StabilizationTests
             Assert.Equal("-", unknownName);
             Assert.Equal("ETRS89 / TM35FIN(E,N)", epsgName);
             var xml = System.Xml.Linq.XDocument.Load(file);
+            File.Delete(file);
             System.Xml.Linq.XNamespace im = "http://im.inframodel.fi";
             System.Xml.Linq.XNamespace ns = "http://www.inframodel.fi/inframodel";
             Assert.Equal("3067", xml.Root.Element(ns + "CoordinateSystem").Attribute("epsgCode").Value);
@@ -499,11 +506,12 @@ public class StabilizationTests
     {
         WithPalette(session =>
         {
-            var file = Path.Combine(session.Home, "import.xml");
+            var file = DialogFile();
             File.WriteAllText(file, InfraModel);
             AnswerFileDialog(file);
 
             Click("btnImport");
+            File.Delete(file);
 
             var output = session.Output.ToString();
             Assert.Contains("Could not determine the diameter of a pile group", output);

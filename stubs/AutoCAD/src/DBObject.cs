@@ -176,7 +176,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set
             {
                 if (value == null) return;
-                foreach (var group in SplitByApplication(value.AsArray()))
+                foreach (var group in SplitByApplication(value.AsArray().Select(v => v.Stored()).ToArray()))
                 {
                     var app = (string)group[0].Value;
                     if (database != null && !database.HasRegApp(app)) throw new Exception(ErrorStatus.RegappIdNotFound);

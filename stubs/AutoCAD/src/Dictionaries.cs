@@ -96,8 +96,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public ResultBuffer Data
         {
-            get => new ResultBuffer(data.ToArray());
-            set => data = value == null ? new List<TypedValue>() : value.AsArray().ToList();
+            get => data.Count == 0 ? null : new ResultBuffer(data.ToArray());
+            set => data = value == null ? new List<TypedValue>() : value.AsArray().Select(v => v.Stored()).ToList();
         }
 
         public bool XlateReferences { get; set; } = true;

@@ -46,6 +46,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public override string ToString() =>
             "(" + TypeCode + "," + Convert.ToString(Value, CultureInfo.InvariantCulture) + ")";
+
+        /// <summary>The value as the drawing keeps it for its group code: a number becomes the code's own number type (1070 a short, 1071 an int, 160 a long, 1040 a double).</summary>
+        internal TypedValue Stored()
+        {
+            int c = TypeCode;
+            var type = (c >= 60 && c <= 79) || (c >= 170 && c <= 179) || (c >= 270 && c <= 289) || (c >= 1060 && c <= 1070) ? typeof(short)
+                : (c >= 90 && c <= 99) || c == 1071 ? typeof(int)
+                : c >= 160 && c <= 169 ? typeof(long)
+                : (c >= 38 && c <= 59) || (c >= 140 && c <= 149) || (c >= 1040 && c <= 1042) ? typeof(double) : null;
+            if (type == null || Value == null || Value is string || !(Value is IConvertible) || Value.GetType() == type) return this;
+            return new TypedValue(c, Convert.ChangeType(Value, type, CultureInfo.InvariantCulture));
+        }
     }
 
     public class ResultBuffer : Runtime.DisposableWrapper, IEnumerable<TypedValue>

@@ -1,6 +1,6 @@
 // Stand-in for the CAD host's Autodesk.AutoCAD.Windows: the host's file dialogs ask for the path on
-// the command line (as the host does with FILEDIA 0); windows and palette sets are plain objects
-// that keep their state and the controls put in them, and show nothing.
+// the command line (as the host does with FILEDIA 0); host windows are plain objects that keep their
+// state and show nothing; a palette set shows its palettes in a real window while it is visible.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -108,11 +108,16 @@ namespace Autodesk.AutoCAD.Windows
 
     public delegate void PaletteSetStateEventHandler(object sender, PaletteSetStateEventArgs e);
 
-    /// <summary>A dockable set of palettes: it keeps its palettes (WinForms controls), where it docks and whether it is shown.</summary>
+    /// <summary>
+    /// A dockable set of palettes: it keeps its palettes (WinForms controls), where it docks and whether it is shown. Shown, it
+    /// is a real window at the side of the screen it docks to, a tab per palette; closing the window hides the set.
+    /// </summary>
     public class PaletteSet : Window
     {
         private readonly List<KeyValuePair<string, System.Windows.Forms.Control>> palettes = new List<KeyValuePair<string, System.Windows.Forms.Control>>();
         private bool visible;
+        private System.Windows.Forms.Form window;
+        private System.Windows.Forms.TabControl tabs;
 
         public PaletteSet(string name) { Text = name; }
 
@@ -130,11 +135,47 @@ namespace Autodesk.AutoCAD.Windows
             {
                 if (visible == value) return;
                 visible = value;
+                if (value) ShowWindow();
+                else window?.Hide();
                 StateChanged?.Invoke(this, new PaletteSetStateEventArgs(value ? StateEventIndex.Show : StateEventIndex.Hide));
             }
         }
 
-        public void Add(string name, System.Windows.Forms.Control control) => palettes.Add(new KeyValuePair<string, System.Windows.Forms.Control>(name, control));
+        public void Add(string name, System.Windows.Forms.Control control)
+        {
+            palettes.Add(new KeyValuePair<string, System.Windows.Forms.Control>(name, control));
+            if (tabs != null) AddTab(name, control);
+        }
+
+        private void AddTab(string name, System.Windows.Forms.Control control)
+        {
+            var page = new System.Windows.Forms.TabPage(name);
+            control.Dock = System.Windows.Forms.DockStyle.Fill;
+            page.Controls.Add(control);
+            tabs.TabPages.Add(page);
+        }
+
+        private void ShowWindow()
+        {
+            if (window == null)
+            {
+                window = new System.Windows.Forms.Form { FormBorderStyle = System.Windows.Forms.FormBorderStyle.SizableToolWindow, ShowInTaskbar = false };
+                tabs = new System.Windows.Forms.TabControl { Dock = System.Windows.Forms.DockStyle.Fill };
+                window.Controls.Add(tabs);
+                foreach (var p in palettes) AddTab(p.Key, p.Value);
+                window.FormClosing += (s, e) =>
+                {
+                    if (e.CloseReason != System.Windows.Forms.CloseReason.UserClosing) return;
+                    e.Cancel = true;
+                    Visible = false;
+                };
+            }
+            var screen = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
+            window.Text = string.IsNullOrEmpty(Text) ? Name : Text;
+            window.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
+            window.Bounds = new System.Drawing.Rectangle(Dock == DockSides.Right ? screen.Right - 420 : screen.Left, screen.Top, 420, screen.Height);
+            window.Show();
+        }
 
         public void RecalculateDockSiteLayout() { }
     }
