@@ -171,7 +171,7 @@ namespace Autodesk.AutoCAD.Windows
                 };
             }
             var screen = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
-            window.Text = string.IsNullOrEmpty(Text) ? Name : Text;
+            window.Text = Text;
             window.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             window.Bounds = new System.Drawing.Rectangle(Dock == DockSides.Right ? screen.Right - 420 : screen.Left, screen.Top, 420, screen.Height);
             window.Show();
