@@ -11,6 +11,7 @@ using Autodesk.AutoCAD.Windows;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Internal;
 using Autodesk.AutoCAD.DatabaseServices;
+using Exception = System.Exception;
 
 namespace StringLineEditor
 {
@@ -103,7 +104,7 @@ namespace StringLineEditor
                 var extension = Path.GetExtension(InputFilePath);
                 var filename = Path.GetFileNameWithoutExtension(InputFilePath);
                 var path = Path.GetDirectoryName(InputFilePath);
-                OutputFilePath = path + "\\" + filename + "_u" + extension;
+                OutputFilePath = Path.Combine(path, filename + "_u" + extension);
                 Settings.DefaultFileName = res.Filename;
             }
             Settings.Save();
@@ -1405,7 +1406,7 @@ namespace StringLineEditor
                 var xmlNode8 = FindInfraModelFeature(xmlNode3, xpath, nsmgr);
                 if (xmlNode8 == null)
                 {
-                    xmlNode8 = AddIMFeatureNode(xmlNode3);
+                    xmlNode8 = AddNode(xmlNode3, "Feature");
                 }
                 else
                 {

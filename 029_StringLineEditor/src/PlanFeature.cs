@@ -387,7 +387,7 @@ namespace StringLineEditor
                 var imInfo = new InfraModelInfo(featureType);
                 // Existing attributes are loaded only when the requested type matches, so a type
                 // change starts from empty data.
-                if(featureType == imInfo.Type)
+                if (hadType || hadTypeDesc == null)
                     imInfo.SetFromEntity(ent);
                 
                 var newTypeDesc = imInfo.TypeDescription?.ToLower();

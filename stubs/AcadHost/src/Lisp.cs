@@ -258,9 +258,10 @@ namespace AcadHost
                     rb.Add(new TypedValue((int)LispDataType.Point2d, new Point2d((double)l[0], (double)l[1])));
                     break;
                 case List<object> l:
-                    rb.Add(new TypedValue((int)LispDataType.ListBegin));
+                    // The host gives the list's markers the value -1.
+                    rb.Add(new TypedValue((int)LispDataType.ListBegin, (short)-1));
                     foreach (var x in l) AddTypedValues(rb, x);
-                    rb.Add(new TypedValue((int)LispDataType.ListEnd));
+                    rb.Add(new TypedValue((int)LispDataType.ListEnd, (short)-1));
                     break;
                 default: rb.Add(new TypedValue((int)LispDataType.Text, Print(value))); break;
             }

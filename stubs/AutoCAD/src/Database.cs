@@ -202,7 +202,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public virtual void AddNewlyCreatedDBObject(DBObject obj, bool add)
         {
-            if (add && obj.database == null) throw new Exception(ErrorStatus.NotInDatabase);
+            if (add && obj.database == null && !(obj is AttributeReference a && a.pending)) throw new Exception(ErrorStatus.NotInDatabase);
             if (add) Created(obj);
         }
 

@@ -256,6 +256,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Tag { get => tag; set => tag = value; }
         public bool Invisible { get => invisible; set => invisible = value; }
 
+        /// <summary>Appended to a block reference that is not in a drawing yet: it joins the drawing with the reference.</summary>
+        [NonSerialized] internal bool pending;
+
         /// <summary>Takes tag, text and looks from a definition, placed by the block's transform.</summary>
         public void SetAttributeFromBlock(AttributeDefinition attDef, Matrix3d blockTransform)
         {
@@ -286,7 +289,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public ObjectId AppendAttribute(AttributeReference attributeToAdd)
         {
-            if (owner.Database == null) throw new Exception(ErrorStatus.NotInDatabase);
+            if (owner.Database == null)
+            {
+                attributeToAdd.pending = true;
+                owner.PendingAttributes.Add(attributeToAdd);
+                return ObjectId.Null;
+            }
+            attributeToAdd.pending = false;
             var id = owner.Database.AddObject(attributeToAdd, owner.ObjectId);
             owner.Attributes.Add(id);
             return id;
@@ -304,6 +313,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private double rotation;
         private Scale3d scaleFactors = new Scale3d(1, 1, 1);
         private List<ObjectId> attributes = new List<ObjectId>();
+        [NonSerialized] private List<AttributeReference> pendingAttributes;
 
         public BlockReference(Point3d position, ObjectId blockTableRecord)
         {
@@ -312,6 +322,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         internal List<ObjectId> Attributes => attributes = attributes ?? new List<ObjectId>();
+        internal List<AttributeReference> PendingAttributes => pendingAttributes = pendingAttributes ?? new List<AttributeReference>();
+
+        internal override void AddedToDatabase()
+        {
+            var waiting = PendingAttributes.ToList();
+            pendingAttributes = null;
+            foreach (var a in waiting) AttributeCollection.AppendAttribute(a);
+        }
 
         public Point3d Position { get => position; set => position = value; }
         public double Rotation { get => rotation; set => rotation = value; }

@@ -9,6 +9,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("AcadHost")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("GarnotroRoadSigns")]
 
 namespace AcadStub
 {
