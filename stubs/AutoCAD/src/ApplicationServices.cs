@@ -152,7 +152,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class AcadApplicationObject
     {
-        public string Path => System.IO.Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\'));
+        public string Path => AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
     }
 
     public class CommandEventArgs : EventArgs
