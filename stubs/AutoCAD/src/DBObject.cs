@@ -10,8 +10,9 @@ namespace Autodesk.AutoCAD.Runtime
 {
     public class DisposableWrapper : IDisposable
     {
-        public bool IsDisposed { get; private set; }
-        public virtual void Dispose() { IsDisposed = true; }
+        [NonSerialized] private bool isDisposed;
+        public bool IsDisposed => isDisposed;
+        public virtual void Dispose() { isDisposed = true; }
 
         /// <summary>A managed wrapper for a native object: there are no native objects here (the native modules are absent).</summary>
         public static DisposableWrapper Create(Type type, IntPtr unmanagedPointer, bool autoDelete) =>

@@ -56,7 +56,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 var parts = line.Split(new[] { ' ' }, 3);
                 var type = FindType(parts[1]);
-                var obj = (DBObject)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
+                var obj = New(type);
                 obj.database = db;
                 obj.handle = long.Parse(parts[0], NumberStyles.HexNumber);
                 db.objects[obj.handle] = obj;
@@ -69,8 +69,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 while (!reader.End)
                 {
                     var name = reader.Name();
-                    var f = fields.First(x => ObjectState.Name(x) == name);
-                    f.SetValue(p.Key, reader.Value(f.FieldType));
+                    // A field the stand-in no longer has is passed over; one the file lacks keeps its start value.
+                    var f = fields.FirstOrDefault(x => ObjectState.Name(x) == name);
+                    if (f == null) reader.SkipValue();
+                    else f.SetValue(p.Key, reader.Value(f.FieldType));
                 }
                 p.Key.openMode = OpenMode.ForWrite;
             }
@@ -83,6 +85,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
             db.regAppTableId = roots[5];
             db.dimStyleTableId = roots[6];
             db.Clayer = roots[7];
+        }
+
+        /// <summary>A new object as its own constructor makes it, so that fields a file lacks have their start values.</summary>
+        private static DBObject New(Type type)
+        {
+            try
+            {
+                if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    return (DBObject)Activator.CreateInstance(type, true);
+            }
+            catch (TargetInvocationException)
+            {
+            }
+            return (DBObject)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
         }
 
         private static ObjectId Id(Database db, string hex)
@@ -203,6 +219,25 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 var name = s.Substring(pos, eq - pos);
                 pos = eq + 1;
                 return name;
+            }
+
+            /// <summary>Passes over one value, whatever its type.</summary>
+            public void SkipValue()
+            {
+                int depth = 0;
+                while (pos < s.Length)
+                {
+                    char c = s[pos];
+                    if (c == '"')
+                    {
+                        for (pos++; s[pos] != '"'; pos++) if (s[pos] == '\\') pos++;
+                    }
+                    else if (c == '!') pos = s.IndexOf('!', pos + 1);
+                    else if (c == '(' || c == '[' || c == '{') depth++;
+                    else if (c == ')' || c == ']' || c == '}') depth--;
+                    else if (c == ' ' && depth == 0) return;
+                    pos++;
+                }
             }
 
             private string Token()
