@@ -31,7 +31,8 @@ namespace AreaPlanningDatabase
                                                                                  { AreaType.PlanObject, 12 },
                                                                                  { AreaType.PlanOrder, 13 }, 
                                                                                  { AreaType.AnyArea, 8 },
-                                                                                 { AreaType.DesignArea, 9 } };
+                                                                                 { AreaType.DesignArea, 9 },
+                                                                                 { AreaType.GeneralPlanArea, 25 } };
 
         protected static Dictionary<string,string> borderTypes =  new Dictionary<string,string>();
 
@@ -42,7 +43,9 @@ namespace AreaPlanningDatabase
         public enum AreaType {
 
             None = 0,
+            Undefined = None,
             PlanArea = 820,
+            GeneralPlanArea = 825,
             Municipality = 830,
             Block = 840,
             Quarter = 845,

@@ -159,11 +159,13 @@ namespace AreaPlanningDatabase
             AreaUsage = 0,
             Symbol = 1,
             Text = 2,
+            Rule = 3,
             /// <summary>
             /// Values are cast directly from the row, so a number outside these names still gives a
             /// Type.
             /// </summary>
             Line = 4,
+            RegulationGeometryLine = 5,
         }
     }
 }

@@ -1,8 +1,7 @@
 using System;
 using AreaPlanningDatabase;
-using AreaPlanningDatabase.PlanDatabase;
+using static AreaPlanningDatabase.PlanDatabase;
 using Autodesk.AutoCAD.DatabaseServices;
-using ManagedMapApi;
 
 namespace AreaPlanningKuntaGml
 {

@@ -1,6 +1,5 @@
 #pragma warning disable CA1060
 
-using AreaPlanningDatabase.Entities;
 using Autodesk.AutoCAD.DatabaseServices;
 using System;
 using System.Collections.Generic;

@@ -8,14 +8,16 @@ using AcAp = Autodesk.AutoCAD.ApplicationServices.Application;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using AreaPlanningDatabase;
-using ServiceIds = AreaPlanningKuntaGml.NationalSchema.ServiceIds;
+using ServiceIds = AreaPlanningKuntaGml.ServiceIds;
 
 namespace AreaPlanningKuntaGml
 {
     public class NationalSchemaExporter : Exporter
     {
-        private NationalSchema.NationalSchemaDocument xmlDoc { get; set; }
-        private string serviceUrl = "https://kaatio.spatineo-devops.com/v1/store";
+        private NationalSchemaDocument xmlDoc { get; set; }
+        // The store's address is the HKLM setting KaatioStoreAddress beside the install's other settings.
+        private string serviceUrl = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(GARNOTRODatabase.GarnotroRegistryKeyName)?.GetValue("KaatioStoreAddress") as string
+            ?? "https://kaatio.spatineo-devops.com/v1/store";
         private Dictionary<ObjectId, HashSet<PlanEntity>> AttachedPlanEntities { get; set; }
             = new Dictionary<ObjectId, HashSet<PlanEntity>>();
         private Dictionary<ObjectId, PlanEntity> PlanEntities { get; set; }
@@ -62,7 +64,7 @@ namespace AreaPlanningKuntaGml
                     Plan.infoBlockAttributes.Update();
                 }
 
-                xmlDoc = new NationalSchema.NationalSchemaDocument(_isGeneralPlan);
+                xmlDoc = new NationalSchemaDocument(_isGeneralPlan);
                 xmlDoc.Create(Plan.PlanId, Plan.infoBlockAttributes.GmlId);
 
                 if (!ProcessPlanEntities(null))
@@ -124,10 +126,10 @@ namespace AreaPlanningKuntaGml
             if (doc == null)
                 return false;
 
-            var idMapping = new Dictionary<string, NationalSchema.ServiceIds>();
+            var idMapping = new Dictionary<string, ServiceIds>();
             if (responseXml != null)
             {
-                var xmlDoc = new NationalSchema.NationalSchemaDocument(_isGeneralPlan);
+                var xmlDoc = new NationalSchemaDocument(_isGeneralPlan);
                 try
                 {
                     xmlDoc.ReadFrom(responseXml);
@@ -237,7 +239,7 @@ namespace AreaPlanningKuntaGml
                 gmlId = plcIdGmlId;
             // An entity that already holds a service object identifier is left unchanged and
             // counts as success.
-            if (xData.ContainsKey("objectIdentifier"))
+            if (xData.TryGetValue("objectIdentifier", out var objectIdentifier) && !String.IsNullOrEmpty(objectIdentifier))
                 return true; //Allready processed.
             // get the mapping by the gml_id (or rct text or feature type code with a counter suffix)
             ServiceIds ids;
@@ -252,7 +254,7 @@ namespace AreaPlanningKuntaGml
             xData["gmlId"] = ids.GmlId;
 
             string plannerGmlId;
-            if (xData.TryGetValue("plannerGmlId", out plannerGmlId))
+            if (xData.TryGetValue("plannerGmlId", out plannerGmlId) && !String.IsNullOrEmpty(plannerGmlId))
             {
                 ServiceIds plannerIds;
                 // A planner id missing from the response fails the whole update for this entity,

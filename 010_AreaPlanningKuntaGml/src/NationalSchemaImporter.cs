@@ -5,7 +5,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
 using AreaPlanningDatabase;
-using ManagedMapApi;
 
 namespace AreaPlanningKuntaGml
 {
@@ -29,7 +28,7 @@ namespace AreaPlanningKuntaGml
             Document doc = Application.DocumentManager.MdiActiveDocument;
             if (doc == null)
                 return false;
-            TransactionManager tm = doc.Database.TransactionManager;
+            Autodesk.AutoCAD.DatabaseServices.TransactionManager tm = doc.Database.TransactionManager;
             // Install settings must be located before the root directory check below can succeed.
             GARNOTRODatabase.FindGARNOTROInstallSettings();
 

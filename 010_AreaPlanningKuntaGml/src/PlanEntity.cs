@@ -204,9 +204,9 @@ namespace AreaPlanningKuntaGml
                     int nextTokenI = markingTextTemplate.IndexOf(insertToken, afterValue);
                     if (nextTokenI > 0)
                         after = markingTextTemplate.Substring(afterValue, nextTokenI - afterValue);
-                    end = MarkingText.IndexOf(after, afterValue);
+                    end = MarkingText.IndexOf(after, start);
                     if (end < 0)
-                        end = MarkingText.IndexOf(after.Substring(0, 1), afterValue);
+                        end = MarkingText.IndexOf(after.Substring(0, 1), start);
                 }
                 if (end > start)
                     ParameterValue = MarkingText.Substring(start, end - start);

@@ -37,7 +37,7 @@ namespace AreaPlanningKuntaGml
             PlanDatabase.AreaType tempAreaType;
             // Area boundary codes begin with "BL"; the rest, when it parses, gives the area type,
             // otherwise the type stays Undefined.
-            if (RegulationCode != null
+            if (RegulationCode != null && RegulationCode.StartsWith("BL")
                   && Enum.TryParse(RegulationCode.Substring(2), out tempAreaType)) // Remove "BL"
             {
                 PlanAreaType = tempAreaType;

@@ -53,6 +53,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public TransactionManager TransactionManager { get; }
         public string Filename { get; internal set; } = "";
         public ObjectId NamedObjectsDictionaryId => namedObjectsDictionaryId;
+
+        /// <summary>The groups of the drawing: the named objects dictionary's ACAD_GROUP, made on first use.</summary>
+        public ObjectId GroupDictionaryId
+        {
+            get
+            {
+                var named = (DBDictionary)namedObjectsDictionaryId.Target;
+                return named.Contains("ACAD_GROUP") ? named.GetAt("ACAD_GROUP") : named.SetAt("ACAD_GROUP", new DBDictionary());
+            }
+        }
         public ObjectId BlockTableId => blockTableId;
         public ObjectId LayerTableId => layerTableId;
         public ObjectId RegAppTableId => regAppTableId;
@@ -87,7 +97,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId GetObjectId(bool createIfNotFound, Handle objHandle, int identifier)
         {
             if (objects.TryGetValue(objHandle.Value, out var obj)) return obj.ObjectId;
-            throw new Exception(ErrorStatus.InvalidInput, "Unknown handle " + objHandle);
+            throw new Exception(ErrorStatus.UnknownHandle, "Unknown handle " + objHandle);
         }
 
         public bool TryGetObjectId(Handle objHandle, out ObjectId id)

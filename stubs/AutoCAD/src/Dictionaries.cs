@@ -102,4 +102,22 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public bool XlateReferences { get; set; } = true;
     }
+
+    /// <summary>A named set of entities, kept in the drawing's group dictionary.</summary>
+    [DxfName("GROUP")]
+    public class Group : DBObject
+    {
+        private List<ObjectId> entityIds = new List<ObjectId>();
+        private string description;
+        private bool selectable;
+
+        public Group(string grpDesc, bool selectable)
+        {
+            description = grpDesc;
+            this.selectable = selectable;
+        }
+
+        public void Append(ObjectId id) => entityIds.Add(id);
+        public ObjectId[] GetAllEntityIds() => entityIds.Where(id => !id.IsErased).ToArray();
+    }
 }
