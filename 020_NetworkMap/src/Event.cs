@@ -7,6 +7,14 @@ namespace NetworkMap
     /// </summary>
     internal class Event
     {
+        /// <summary>
+        /// Positions of the values in an event row, in the order the event columns are selected.
+        /// </summary>
+        internal enum DataColumn
+        {
+            Id, VERKKO, TYYPPI, TOTEUMA, SPESIFIKAATIO, ConnPipeId, ConnEqId, ConnEventId
+        }
+
         internal string Id { get; set; }
         internal string Network { get; set; }
         internal string Type { get; set; }

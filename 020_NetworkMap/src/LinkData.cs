@@ -1,5 +1,6 @@
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.DatabaseServices;
+using Document = Autodesk.AutoCAD.ApplicationServices.Document;
 using System.Collections.Generic;
 using System.Linq;
 

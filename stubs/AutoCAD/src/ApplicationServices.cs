@@ -40,6 +40,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
                 ["LTSCALE"] = 1.0, ["DIMSCALE"] = 1.0, ["HPSCALE"] = 1.0, ["HPSPACE"] = 1.0, ["TEXTSIZE"] = 2.5,
                 ["CMDECHO"] = (short)1, ["FILEDIA"] = (short)1, ["OSMODE"] = (short)0, ["PDMODE"] = (short)0, ["PDSIZE"] = 0.0,
                 ["CTAB"] = "Model", ["ACADVER"] = "24.0s (stand-in)", ["LOCALE"] = "FIN",
+                ["SHOWLAYERUSAGE"] = (short)0,
             };
             for (int i = 1; i <= 5; i++)
             {

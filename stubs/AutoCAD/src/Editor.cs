@@ -547,7 +547,7 @@ namespace Autodesk.AutoCAD.EditorInput
             }
         }
 
-        /// <summary>The entity a typed answer names: by handle, or the one of model space nearest to a point.</summary>
+        /// <summary>The entity a typed answer names: by handle (and the point picked on it: "handle x,y"), or the one of model space nearest to a point.</summary>
         private Entity Pick(string text, out Point3d point)
         {
             var space = ModelSpaceEntities().ToList();
@@ -557,6 +557,8 @@ namespace Autodesk.AutoCAD.EditorInput
                 return space.Select(e => new { e, n = e.NearestPoint(p) }).Where(x => x.n.HasValue)
                     .OrderBy(x => x.n.Value.DistanceTo(p)).Select(x => x.e).FirstOrDefault();
             }
+            int blank = text.IndexOf(' ');
+            if (blank > 0 && TryParsePoint(text.Substring(blank + 1), out point)) return ByHandle(text.Substring(0, blank));
             var byHandle = ByHandle(text);
             point = byHandle?.NearestPoint(Point3d.Origin) ?? Point3d.Origin;
             return byHandle;

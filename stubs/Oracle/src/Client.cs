@@ -267,7 +267,8 @@ namespace Oracle.ManagedDataAccess.Client
         /// <summary>
         /// Oracle's forms that PostgreSQL lacks, outside quoted text: a number run into a keyword
         /// ("1AND", which Oracle reads as "1 AND"), DELETE without FROM, seq.NEXTVAL, SYSDATE, the
-        /// VARRAY constructors of MDSYS (past PostgreSQL's 100 arguments), and the (+) outer join of two tables.
+        /// VARRAY constructors of MDSYS (past PostgreSQL's 100 arguments), and the (+) outer join of two tables
+        /// (its conditions first after WHERE).
         /// </summary>
         private static string TranslateStatement(string sql)
         {
@@ -279,14 +280,16 @@ namespace Oracle.ManagedDataAccess.Client
                 part = Regex.Replace(part, @"\b(\w+)\.NEXTVAL\b", "nextval('$1')", RegexOptions.IgnoreCase);
                 part = Regex.Replace(part, @"\bSYSDATE\b", "LOCALTIMESTAMP(0)", RegexOptions.IgnoreCase);
                 part = Regex.Replace(part, @"\b(SDO_\w+_ARRAY)\s*\(([^()]*)\)", "$1(VARIADIC ARRAY[$2])", RegexOptions.IgnoreCase);
-                var join = Regex.Match(part, @"\bFROM\s+(\w+)\s+(\w+)\s*,\s*(\w+)\s+(\w+)\s+WHERE\s+(\w+)\.(\w+)\s*\(\+\)\s*=\s*(\w+)\.(\w+)\s*(AND\b)?", RegexOptions.IgnoreCase);
+                const string outerCondition = @"\w+\.\w+\s*\(\+\)\s*=\s*\w+\.\w+|\w+\.\w+\s*=\s*\w+\.\w+\s*\(\+\)";
+                var join = Regex.Match(part, @"\bFROM\s+(\w+)\s+(\w+)\s*,\s*(\w+)\s+(\w+)\s+WHERE\s+((?:" + outerCondition + @")(?:\s+AND\s+(?:" + outerCondition + @"))*)\s*(AND\b)?", RegexOptions.IgnoreCase);
                 if (join.Success)
                 {
-                    // FROM t1 a, t2 b WHERE a.x(+) = b.y: every row of b, with a's row where there is one.
+                    // FROM t1 a, t2 b WHERE a.x(+) = b.y [AND b.z = a.w(+) ...]: every row of b, with a's rows where the conditions hold.
                     Func<string, string> table = alias => string.Equals(alias, join.Groups[2].Value, StringComparison.OrdinalIgnoreCase) ? join.Groups[1].Value : join.Groups[3].Value;
-                    string outer = join.Groups[5].Value, kept = join.Groups[7].Value;
-                    part = part.Substring(0, join.Index) + "FROM " + table(kept) + " " + kept + " LEFT JOIN " + table(outer) + " " + outer + " ON " + outer + "." + join.Groups[6].Value
-                        + " = " + kept + "." + join.Groups[8].Value + (join.Groups[9].Success ? " WHERE " : " ") + part.Substring(join.Index + join.Length);
+                    string outer = Regex.Match(join.Groups[5].Value, @"(\w+)\.\w+\s*\(\+\)").Groups[1].Value;
+                    string kept = string.Equals(outer, join.Groups[2].Value, StringComparison.OrdinalIgnoreCase) ? join.Groups[4].Value : join.Groups[2].Value;
+                    part = part.Substring(0, join.Index) + "FROM " + table(kept) + " " + kept + " LEFT JOIN " + table(outer) + " " + outer + " ON "
+                        + Regex.Replace(join.Groups[5].Value, @"\s*\(\+\)", "") + (join.Groups[6].Success ? " WHERE " : " ") + part.Substring(join.Index + join.Length);
                 }
                 parts[i] = part;
             }
