@@ -19,20 +19,6 @@ public class DatabaseTests : IDisposable
 
     public void Dispose() => session.Dispose();
 
-    /// <summary>Answers the next window the code opens (a dialog or a message box).</summary>
-    private static void Answer(Action<Form> answer)
-    {
-        var timer = new Timer { Interval = 50 };
-        timer.Tick += (sender, e) =>
-        {
-            var form = Application.OpenForms.Cast<Form>().LastOrDefault();
-            if (form == null || !form.Visible) return;
-            timer.Stop();
-            answer(form);
-        };
-        timer.Start();
-    }
-
     [Fact]
     public void CheckdbsLogsInReturnsTheLoginAndLogsOutAndAWrongPasswordKeepsTheOldLogin()
     {
@@ -102,7 +88,7 @@ public class DatabaseTests : IDisposable
         var actions = db.TxManyActions(info.connectString, new ArrayList { "2000 UPDATE kaivo SET nimi = 'Y' WHERE id = 2", "1100 SELECT nimi FROM kaivo WHERE id = 2", "2000 UPDATE kaivo SET nimi = NULL WHERE id = 2" });
         Assert.Equal("Y", actions.Tables["Q1"].Rows[0][0]);
 
-        Answer(form =>
+        HostSession.Answer(form =>
         {
             var dialog = (DbConnectDia)form;
             Assert.Equal("vid", dialog.textBoxUser.Text);
@@ -119,7 +105,7 @@ public class DatabaseTests : IDisposable
     [Fact]
     public void LibraryTriesAWrongGivenPasswordOnceAndShowsWhy()
     {
-        Answer(form => form.Close());
+        HostSession.Answer(form => form.Close());
         var db = new DB();
         Assert.Equal(0, db.getDbConnectionId(0, "vid", DataSource, "wrong", false));
         Assert.Contains("password authentication failed", db.errorText);

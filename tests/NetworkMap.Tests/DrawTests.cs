@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Autodesk.AutoCAD.DatabaseServices;
+using TestSupport;
 using Xunit;
 using CoreApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
@@ -64,7 +65,7 @@ public class DrawTests : IDisposable
     {
         Assert.EndsWith("\nT\n", network.Run("(milerex_garnotro_kr_setdb \"npuser\" \"wrong\")"));
         bool shown = false;
-        NetworkSession.Answer(form => { shown = true; form.Close(); });
+        HostSession.Answer(form => { shown = true; form.Close(); });
         Assert.EndsWith("*Cancel*\nnil\n", network.Run(NetworkSession.DrawP1));
         Assert.True(shown);
 

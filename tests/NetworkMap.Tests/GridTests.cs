@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using TestSupport;
 using Xunit;
 
 /// <summary>The table editor behind the Lisp call milerex_garnotro_update_in_grid.</summary>
@@ -21,7 +22,7 @@ public class GridTests : IDisposable
     {
         string[] loaded = null, added = null;
         bool openAfterDuplicate = false;
-        NetworkSession.Answer(form =>
+        HostSession.Answer(form =>
         {
             var grid = form.Controls.OfType<DataGridView>().Single();
             loaded = Row(grid, 0).Concat(Row(grid, 1)).ToArray();
@@ -56,7 +57,7 @@ public class GridTests : IDisposable
     [Fact]
     public void CancelAndTooFewArgumentsGiveNil()
     {
-        NetworkSession.Answer(form => ((Button)form.CancelButton).PerformClick());
+        HostSession.Answer(form => ((Button)form.CancelButton).PerformClick());
         Assert.EndsWith(")\nnil\n", network.Run(Call));
 
         Assert.EndsWith(" UpdateInGrid : Invalid arguments.\nnil\n", network.Run("(milerex_garnotro_update_in_grid \"DOCLINK\" \"Dokumentit\")"));

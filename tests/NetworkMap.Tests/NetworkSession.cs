@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Windows.Forms;
 using Oracle.ManagedDataAccess.Client;
 using TestSupport;
 
@@ -69,20 +68,6 @@ public sealed class NetworkSession : IDisposable
     {
         using (var connection = Connect())
             new OracleCommand(sql, connection).ExecuteNonQuery();
-    }
-
-    /// <summary>Answers the next window the code opens (a dialog or a message box).</summary>
-    public static void Answer(Action<Form> answer)
-    {
-        var timer = new Timer { Interval = 50 };
-        timer.Tick += (sender, e) =>
-        {
-            var form = Application.OpenForms.Cast<Form>().LastOrDefault();
-            if (form == null || !form.Visible) return;
-            timer.Stop();
-            answer(form);
-        };
-        timer.Start();
     }
 
     private static OracleConnection Connect()

@@ -2,6 +2,7 @@
 // data folder (XDG_CONFIG_HOME, which Mono reads on each call) pointed at a new temporary folder.
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using AcadHost;
 using Xunit;
@@ -34,6 +35,20 @@ namespace TestSupport
 
         /// <summary>The folder the plug-ins and AcadHost.exe were built into.</summary>
         public static string BinDirectory => Path.GetDirectoryName(typeof(ScriptRunner).Assembly.Location);
+
+        /// <summary>Answers the next window the code opens (a dialog or a message box).</summary>
+        public static void Answer(Action<System.Windows.Forms.Form> answer)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                var form = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault();
+                if (form == null || !form.Visible) return;
+                timer.Stop();
+                answer(form);
+            };
+            timer.Start();
+        }
 
         /// <summary>Runs script lines and returns what the command line printed for them.</summary>
         public string Run(params string[] lines)
