@@ -63,11 +63,22 @@ namespace AreaPlanningKuntaGml
                         code = marking;
                     var reg = PlanDatabase.GetRegulation(PlanTypePrefix + code) ?? new Regulation(Regulation.DBType.RegulationGeometryLine, false, _isGeneralPlan);
                     var layerId = Drawing.CreateLayer(tr, reg.Layer + "T__" + PlanTypePrefix + code);
-                    var ids = DrawGeometry(tr, layerId, GmlDocument.ToGml32(file.GetGeometryNode(feature)), reg.SymbolName);
+                    var geometry = GmlDocument.ToGml32(file.GetGeometryNode(feature));
+                    bool hasMarking = attributes.TryGetValue("kaavamerkinta", out marking) && !string.IsNullOrWhiteSpace(marking);
+                    // A text or usage regulation at a point is its marking text alone.
+                    var textPoint = hasMarking && (reg.Type == Regulation.DBType.Text || reg.Type == Regulation.DBType.AreaUsage)
+                        && geometry?.Name.LocalName == "Point" ? GmlGeometry.GetPoint(geometry) : null;
+                    if (textPoint.HasValue)
+                    {
+                        DrawText(tr, layerId, ObjectId.Null, textPoint.Value, 2.5, marking, _isGeneralPlan, reg.Size);
+                        count++;
+                        continue;
+                    }
+                    var ids = DrawGeometry(tr, layerId, geometry, reg.SymbolName);
                     if (!ids.Any())
                         continue;
                     count++;
-                    if (attributes.TryGetValue("kaavamerkinta", out marking) && !string.IsNullOrWhiteSpace(marking))
+                    if (hasMarking)
                     {
                         var position = Drawing.GetMarkingPosition(tr, ids.First());
                         if (position != null)
@@ -122,11 +133,14 @@ namespace AreaPlanningKuntaGml
         internal static ObjectId DrawText(Transaction tr, ObjectId layerId, ObjectId styleId, Point2d position, double textHeight,
             string text, bool isGeneralPlan, double size)
         {
+            // Centred on the position: the plan's texts are read by their alignment point.
             var dbText = new DBText
             {
                 Position = new Point3d(position.X, position.Y, 0),
                 Height = size > 0 ? size : textHeight,
-                TextString = text
+                TextString = text,
+                HorizontalMode = TextHorizontalMode.TextCenter,
+                AlignmentPoint = new Point3d(position.X, position.Y, 0)
             };
             if (!styleId.IsNull)
                 dbText.TextStyleId = styleId;

@@ -100,10 +100,14 @@ namespace AreaPlanningKuntaGml
             plan.Add(Text("planIdentifier", planIdentifier), Text("name", infoBlockAttributes.GetValue("kaavanimi1"), "fin"),
                 Text("type", infoBlockAttributes.GetValue("kaavatyyppi")), Text("lifecycleStatus", infoBlockAttributes.GetValue("kaavanvaihe")),
                 GmlGeometry.CreateGeometryElement(border, GmlDocument.GeometryType.Polygon, "boundary", false, nsPlan));
+            var storedPlannerGmlId = infoBlockAttributes.PlannerGmlId;
             var plannerName = infoBlockAttributes.GetValue("kaavanlaatija");
             if (!string.IsNullOrWhiteSpace(plannerName))
             {
-                var plannerGmlId = infoBlockAttributes.PlannerGmlId ?? infoBlockAttributes.GetPlannerGmlId(plannerName);
+                // GetValue gave the planner's id; it goes into the info block's XData, where the store's answer is matched.
+                var plannerGmlId = infoBlockAttributes.PlannerGmlId;
+                if (plannerGmlId != storedPlannerGmlId)
+                    infoBlockAttributes.Update();
                 AddFeature("Planner", plannerGmlId, plannerGmlId, infoBlockAttributes.PlannerObjectIdentifier).Add(Text("name", plannerName));
                 plan.Add(Reference("planner", plannerGmlId));
             }

@@ -47,6 +47,7 @@ public class NationalSchemaTests : KuntaGmlSession
         Assert.Equal(PlanDatabase.AreaType.Block.ToString("d"), usageIds["areaType"]);
         var infoIds = XData(d.Info);
         Assert.Equal((string)Feature(answer, info).Element(Plan + "objectIdentifier"), infoIds["objectIdentifier"]);
+        Assert.Equal((string)Feature(answer, "planner-Maija_Meikäläinen").Element(Plan + "objectIdentifier"), infoIds["plannerObjectIdentifier"]);
         Assert.True(XData(d.Tree).ContainsKey("objectIdentifier"));
 
         // Sent again, the plan keeps its identifiers.
