@@ -49,9 +49,9 @@ public class MmlWfsClientTests : IDisposable
         Assert.Equal(new[] { "EPSG:3067", "EPSG:3047" }, client.Epsgs.Select(e => e.Name));
         Assert.Equal(new[] { false, true }, client.Epsgs.Select(e => e.SwitchXy));
         Assert.Equal(new[] { "GetCapabilitiesOk" }, changed);
-        // The request and its answer are logged in the temporary folder MMLWFS under one name.
+        // The request and its answer are logged in the temporary folder MMLWFS under one id (their times may differ by a second).
         var request = Directory.GetFiles(Path.Combine(Path.GetTempPath(), "MMLWFS"), "GetCapabilities_*.txt").Single(f => File.ReadAllText(f).Contains(url));
-        Assert.Contains("EPSG:3047", File.ReadAllText(Path.ChangeExtension(request, ".xml")));
+        Assert.Contains("EPSG:3047", File.ReadAllText(Answer(request)));
 
         var refused = Client("väärä");
         Assert.False(refused.RequestCapabilities());
@@ -116,6 +116,9 @@ public class MmlWfsClientTests : IDisposable
         Assert.Equal(new[] { "RajamerkkienHakurajaus" }, client.FetchGeometriesMarks(new Point3d(385060, 6672040, 0), l => { }).Select(p => p.RenderSettings.Layer));
         var request = Directory.GetFiles(Path.Combine(Path.GetTempPath(), "MMLWFS"), "RekisteriyksikonTietoja_*.txt")
             .Single(f => File.ReadAllText(f).Contains(url) && File.ReadAllText(f).Contains("srsname=EPSG:3879"));
-        Assert.Contains("ExceptionText>Unsupported srsName: EPSG:3879", File.ReadAllText(Path.ChangeExtension(request, ".xml")));
+        Assert.Contains("ExceptionText>Unsupported srsName: EPSG:3879", File.ReadAllText(Answer(request)));
     }
+
+    static string Answer(string request) =>
+        Directory.GetFiles(Path.GetDirectoryName(request), "*_" + Path.GetFileNameWithoutExtension(request).Split('_').Last() + ".xml").Single();
 }
