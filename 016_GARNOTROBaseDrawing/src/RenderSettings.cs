@@ -32,6 +32,20 @@ namespace GARNOTRO.Base.Drawing
         }
 
         /// <summary>
+        /// Null: the layer's linetype.
+        /// </summary>
+        public LineType LineType { get; set; }
+
+        public double LineTypeScale { get; set; } = 1.0;
+
+        public double HatchScale { get; set; } = 1.0;
+
+        /// <summary>
+        /// True: a polyline's linetype pattern runs on over its vertices.
+        /// </summary>
+        public bool AcadLinetypeGeneration { get; set; }
+
+        /// <summary>
         /// A copy that can be changed without changing this one.
         /// </summary>
         public RenderSettings GetCopy()

@@ -11,7 +11,8 @@ namespace GARNOTRO.Base.Drawing
         public enum Types
         {
             String = 1000,
-            string_value = String
+            string_value = String,
+            VALUE_STRING = String
         }
 
         private string appName = "";
@@ -37,6 +38,8 @@ namespace GARNOTRO.Base.Drawing
         public string AppName { get { return appName; } }
 
         public string Name { get { return name; } }
+
+        public Types Type { get { return type; } }
 
         public string Value { get { return value; } }
     }

@@ -18,7 +18,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using GARNOTRO.Base;
 using GARNOTRO.Base.Drawing;
 using GARNOTRO.Base.Drawing.AutocadSpecific;
-using GARNOTRO.Base.Drawing.Entity.Text;
+using static GARNOTRO.Base.Drawing.Entity.Text;
 
 using VidLibNet;
 
@@ -26,6 +26,7 @@ using AcadApp = Autodesk.AutoCAD.ApplicationServices.Application;
 using AcadConst = Autodesk.AutoCAD.Constants;
 using ObjectId = Autodesk.AutoCAD.DatabaseServices.ObjectId;
 using Point3d = Autodesk.AutoCAD.Geometry.Point3d;
+using Exception = System.Exception;
 
 using System.Linq;
 using Cyvovo.Beldalio.SolteVel.Common;
@@ -453,7 +454,7 @@ namespace Cyvovo.Beldalio.SolteVel {
         if (rtable == null) return 0;
 
         double[] margin = new double[4];
-        List<SoundingsRow> rlist = general.dbOps.SoundingsListMap(rtable, Cyvovo.Beldalio.SolteVel.Common.general.soundingTypes, GBL.MapZoom, margin, GBL.MapWorkNumber, wildMarksToOracle(GBL.MapProject));
+        List<SoundingsRow> rlist = general.dbOps.SoundingsListMap(rtable, general.soundingTypes, GBL.MapZoom, margin, GBL.MapWorkNumber, wildMarksToOracle(GBL.MapProject));
 
         if (rlist.Count > 0) {
 
@@ -479,7 +480,7 @@ namespace Cyvovo.Beldalio.SolteVel {
             SCad.aci.Utility.ZoomWindow(new VidLibNet.Point3d(margin[0], margin[1], 0.0), new VidLibNet.Point3d(margin[2], margin[3], 0.0));
           }
 
-          general.drawOps.DrawSoundingsMapSymbols(rlist, soptDs, Cyvovo.Beldalio.SolteVel.Common.general.soundingTypes);
+          general.drawOps.DrawSoundingsMapSymbols(rlist, soptDs, general.soundingTypes);
 
         }
 
@@ -1250,7 +1251,7 @@ namespace Cyvovo.Beldalio.SolteVel {
 
         if (rtable == null) return 0;
 
-        rlist = general.dbOps.SoundingsListMap(rtable, Cyvovo.Beldalio.SolteVel.Common.general.soundingTypes, false, new double[4], "", wildMarksToOracle(GBL.SheetProject));
+        rlist = general.dbOps.SoundingsListMap(rtable, general.soundingTypes, false, new double[4], "", wildMarksToOracle(GBL.SheetProject));
       } else {
         if (GBL.SheetSoundingsRows.Count < 1) { return 0; }
         rlist = GBL.SheetSoundingsRows;
@@ -1475,7 +1476,7 @@ namespace Cyvovo.Beldalio.SolteVel {
 
       bool cdbError = false;
 
-      solteVelDbVersion = Cyvovo.Beldalio.SolteVel.Common.general.dbOps.CheckDataBaseVersion("SOLTEVEL", "18.00.16", "", useOSAuthentication, ref cdbError);
+      solteVelDbVersion = general.dbOps.CheckDataBaseVersion("SOLTEVEL", "18.00.16", "", useOSAuthentication, ref cdbError);
 
       if (cdbError) return false;
 
@@ -1532,8 +1533,8 @@ namespace Cyvovo.Beldalio.SolteVel {
             TableKey = tableName.Substring(0, 2);
           }
           var TablePrefix = TableKey.ToLower();
-          if (Cyvovo.Beldalio.SolteVel.Common.general.soundingTypes.Soundings.ContainsKey(TablePrefix)) {
-            string meteringsTable = Cyvovo.Beldalio.SolteVel.Common.general.soundingTypes.Soundings[TablePrefix];
+          if (general.soundingTypes.Soundings.ContainsKey(TablePrefix)) {
+            string meteringsTable = general.soundingTypes.Soundings[TablePrefix];
 
             // Works come from every supported sounding type's measurement table, without
             // duplicates, and are sorted afterwards.
@@ -1715,7 +1716,7 @@ namespace Cyvovo.Beldalio.SolteVel {
       // The value is clamped to 100..999. For example, 50 becomes 100 and 5000 becomes 999.
       if (inum > 999) inum = 999;
       if (inum < 100) inum = 100;
-      Cyvovo.Beldalio.SolteVel.Common.general.dbOps.SdoRelateArguments = inum;
+      general.dbOps.SdoRelateArguments = inum;
       vid.WriteMessage("\nArgumenttien maksimilukumäärä aluehaussa on " + inum.ToString());
       return ".";
     }

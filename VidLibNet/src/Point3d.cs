@@ -27,6 +27,23 @@ namespace VidLibNet
             this.z = z;
         }
 
+        /// <summary>
+        /// The point of the coordinates x, y, z (a third value is optional).
+        /// </summary>
+        public Point3d(double[] xyz)
+            : this(xyz[0], xyz[1], xyz.Length > 2 ? xyz[2] : 0.0)
+        {
+        }
+
+        /// <summary>
+        /// The point at the distance dist from basePoint in the direction angle (radians,
+        /// counter-clockwise from the X axis), at the height z.
+        /// </summary>
+        public Point3d(Point3d basePoint, double dist, double angle, double z)
+            : this(basePoint.X + dist * Math.Cos(angle), basePoint.Y + dist * Math.Sin(angle), z)
+        {
+        }
+
         public double X { get { return x; } set { x = value; } }
 
         public double Y { get { return y; } set { y = value; } }
@@ -42,6 +59,24 @@ namespace VidLibNet
         {
             double dx = p.x - x, dy = p.y - y, dz = p.z - z;
             return Math.Sqrt(dx * dx + dy * dy + dz * dz);
+        }
+
+        /// <summary>
+        /// The distance to p in the XY plane.
+        /// </summary>
+        public double DistanceToXY(Point3d p)
+        {
+            double dx = p.x - x, dy = p.y - y;
+            return Math.Sqrt(dx * dx + dy * dy);
+        }
+
+        /// <summary>
+        /// The direction from this point to p in the XY plane: radians counter-clockwise from the
+        /// X axis, -π to π.
+        /// </summary>
+        public double Angle(Point3d p)
+        {
+            return Math.Atan2(p.y - y, p.x - x);
         }
 
         /// <summary>

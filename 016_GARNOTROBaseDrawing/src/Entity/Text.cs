@@ -15,7 +15,9 @@ namespace GARNOTRO.Base.Drawing.Entity
         public enum JustifyType
         {
             BottomLeft = 0,
-            Middle = 4
+            Middle = 4,
+            TopLeft = 6,
+            TopRight = 8
         }
 
         public enum VerJustifyType
