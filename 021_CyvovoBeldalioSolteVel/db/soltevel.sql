@@ -7,7 +7,8 @@
 --   level), their ids by type (SO_WLOCATION), sounding headers (SO_ALLCOMMON) and personnel;
 -- - the soundings and measurements of the types PA (weight sounding), TU (investigation point,
 --   interpreted soil types), VP (groundwater pipe), HV (pore pressure) and PM (settlement), as
---   <TYPE>_SOUNDING and <TYPE>_MEASURE; the other types have no tables here;
+--   <TYPE>_SOUNDING and <TYPE>_MEASURE, and empty tables of the other water types (VO, VK, VPK,
+--   HU); the other types have no tables here;
 -- - USER_TABLES, Oracle's view of the user's tables;
 -- - made-up data: project P1 with five points, of which point 2 was sounded in 2019.
 DO $$ BEGIN CREATE ROLE soltevel LOGIN PASSWORD 'soltevel'; EXCEPTION WHEN duplicate_object THEN NULL; END $$;
@@ -76,6 +77,10 @@ CREATE TABLE tu_sounding (LIKE pa_sounding);
 CREATE TABLE vp_sounding (LIKE pa_sounding);
 CREATE TABLE hv_sounding (LIKE pa_sounding);
 CREATE TABLE pm_sounding (LIKE pa_sounding);
+CREATE TABLE vo_sounding (LIKE pa_sounding);
+CREATE TABLE vk_sounding (LIKE pa_sounding);
+CREATE TABLE vpk_sounding (LIKE pa_sounding);
+CREATE TABLE hu_sounding (LIKE pa_sounding);
 INSERT INTO pa_sounding VALUES ('P1', 1, 'W1', 'P101', 1, '2020-06-01', 0.8, 3.0, 5, NULL, NULL, NULL, NULL),
   ('P1', 2, 'W1', 'P102', 2, '2019-05-10', NULL, 2.0, 2, NULL, NULL, NULL, NULL);
 INSERT INTO tu_sounding VALUES ('P1', 1, 'W1', 'P101', 1, '2020-06-01', NULL, 3.0, NULL, NULL, NULL, NULL, NULL);
@@ -93,6 +98,10 @@ CREATE TABLE vp_measure (projekti varchar(20), snr numeric(10), syvyys numeric(6
   lisatieto varchar(40), kommentti varchar(40));
 INSERT INTO vp_measure VALUES ('P1', 3, 2.1, '2020-06-03', 9.7, NULL, NULL, NULL, NULL), ('P1', 3, 2.0, '2020-07-03', 9.8, NULL, NULL, NULL, 'sade'),
   ('P1', 3, 2.3, '2020-08-03', 9.5, NULL, NULL, NULL, NULL);
+CREATE TABLE vo_measure (LIKE vp_measure);
+CREATE TABLE vk_measure (LIKE vp_measure);
+CREATE TABLE vpk_measure (LIKE vp_measure);
+CREATE TABLE hu_measure (LIKE vp_measure);
 CREATE TABLE hv_measure (projekti varchar(20), snr numeric(10), syvyys numeric(6,2), taso numeric(8,3), paine numeric(8,2), pvm date, lisatieto varchar(40),
   kommentti varchar(40));
 INSERT INTO hv_measure VALUES ('P1', 4, 2.0, 9.5, 12.0, '2020-06-05', NULL, NULL), ('P1', 4, 2.0, 9.5, 13.5, '2020-07-05', NULL, NULL),

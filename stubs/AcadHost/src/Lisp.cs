@@ -178,9 +178,10 @@ namespace AcadHost
                     return args[1];
                 case "getenv":
                     return GetEnv(Text(args, 0));
+                // As in the host, an entity erased in this session still has its name.
                 case "handent":
                     return long.TryParse(Text(args, 0), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var handle) &&
-                        CoreApp.DocumentManager.MdiActiveDocument.Database.TryGetObjectId(new Handle(handle), out var id) && !id.IsErased ? (object)id : null;
+                        CoreApp.DocumentManager.MdiActiveDocument.Database.TryGetObjectId(new Handle(handle), out var id) ? (object)id : null;
             }
             var function = findFunction(head.Name) ?? throw new LispException("no function definition: " + head.Name.ToUpperInvariant());
             // The function gets its arguments without its name, and null when there are none.

@@ -200,6 +200,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public ObjectId BlockId => ownerId;
 
+        /// <summary>A new entity lies on the current layer of the working drawing, as in the host.</summary>
+        protected Entity() => SetDatabaseDefaults(HostApplicationServices.WorkingDatabase);
+
         public ObjectId LayerId
         {
             get => database == null ? ObjectId.Null : ((LayerTable)database.LayerTableId.Target)[Layer];
