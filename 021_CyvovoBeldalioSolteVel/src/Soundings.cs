@@ -23,7 +23,6 @@ using static GARNOTRO.Base.Drawing.Entity.Text;
 using VidLibNet;
 
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Application;
-using AcadConst = Autodesk.AutoCAD.Constants;
 using ObjectId = Autodesk.AutoCAD.DatabaseServices.ObjectId;
 using Point3d = Autodesk.AutoCAD.Geometry.Point3d;
 using Exception = System.Exception;

@@ -86,7 +86,8 @@ namespace Cyvovo.Beldalio.SolteVel.Common
 			{
 				using (var command = new OracleCommand(query, oc))
 				{
-					command.Parameters.AddRange(parameters);
+					foreach (OracleParameter parameter in parameters)
+						command.Parameters.Add(parameter);
 					using (var adapter = new OracleDataAdapter(command))
 						adapter.Fill(ds, srcTable);
 				}

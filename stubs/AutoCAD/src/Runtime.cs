@@ -124,9 +124,3 @@ namespace Autodesk.AutoCAD.Runtime
         public override string Message => "e" + ErrorStatus;
     }
 }
-
-namespace Autodesk.AutoCAD
-{
-    /// <summary>The host's named constants; 021 names the group in a using alias only.</summary>
-    public static class Constants { }
-}
