@@ -153,7 +153,7 @@ namespace AreaPlanningCommands {
 
                 // Return the loaded assembly 
                 return thisAssembly;
-            } catch (Exception) {
+            } catch (System.Exception) {
                 // Ignore exception 
             }
 
@@ -231,7 +231,7 @@ namespace AreaPlanningCommands {
                 TreeMenu t = vpm.ReadListFromFile();
                 if (t != null)
                     TreeMenuPalette.ShowTreeMenu(t, vpm);
-            } catch (Exception e2) {
+            } catch (System.Exception e2) {
                 MessageBox.Show(e2.ToString(), "Virhe");
             }
         }
@@ -249,7 +249,7 @@ namespace AreaPlanningCommands {
 
                     Transformer.CreateDocumentLink(tr);
                     tr.Commit();
-                } catch (Exception e2) {
+                } catch (System.Exception e2) {
                     tr.Abort();
                     MessageBox.Show("Virhe : " + e2.Message);
                 }
@@ -268,7 +268,7 @@ namespace AreaPlanningCommands {
                     Transformer.AttachDocumentLink(tr);
                     tr.Commit();
                 }
-                catch (Exception e2) {
+                catch (System.Exception e2) {
                     tr.Abort();
                     MessageBox.Show("Virhe : " + e2.Message);
                 }
@@ -653,7 +653,7 @@ namespace AreaPlanningCommands {
             regDb.passWord = "";
             try {
                 await regDb.TestClientAsync(regDb.userName, regDb.passWord);
-            } catch (Exception exc) {
+            } catch (System.Exception exc) {
                 PromptMessage(exc.ToString());
             }
         }
