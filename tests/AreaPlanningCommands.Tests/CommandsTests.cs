@@ -196,31 +196,36 @@ public class CommandsTests : KuntaGmlSession
     [Fact]
     public void APlanIsPublishedAndNotWithTwoBorders()
     {
-        var d = DrawPlan();
-        // No login saved: the command-line version asks for it once.
-        Microsoft.Win32.Registry.CurrentUser.OpenSubKey(KeyPath, true).DeleteValue("LoginUserName", false);
+        var empty = Path.Combine(session.Home, "tyhja.dwg");
+        Run("SAVEAS", empty);
+        // A VID plan: its objects' regulations in their XData. No login saved: the command-line
+        // version asks for it once, and with two borders it publishes nothing.
+        InfoBlock("91-124", 150, 100);
+        Pline("K00260T__BL820", true, 0, 0, 200, 0, 200, 150, 0, 150);
+        SetXData(Pline("K00162TPL_AK", true, 10, 10, 90, 10, 90, 70, 10, 70), "regulation", "A_001");
+        SetXData(Pline("K01201", false, 20, 20, 80, 20), "regulation", "A_0101");
         var second = Pline("K00260T__BL820", true, 300, 0, 400, 0, 400, 100, 300, 100);
+        Microsoft.Win32.Registry.CurrentUser.OpenSubKey(KeyPath, true).DeleteValue("LoginUserName", false);
         Answer(LogOn(User, Password, Database), Press("OK"));
-        var output = Run("-MILEREXApPublishVidPlan");
-        System.Console.WriteLine(output + string.Join("\n", messages));
-        Assert.Contains("Kuvassa useampi kuin yksi kaava-alueen raja.", output);
-        Assert.Equal("Kaavan julkaisu: Kaavaa ei talletettu.", messages.Last());
+        Assert.Contains("Kuvassa useampi kuin yksi kaava-alueen raja.", Run("-MILEREXApPublishVidPlan"));
+        Assert.Equal("Kaavan julkaisu: Kaavaa ei talletettu.", messages.Single());
         Assert.Empty(Rows("SELECT * FROM npapplanp"));
 
-        // The connection stays open, so the command-line version asks nothing.
+        // The connection stays open, so now it asks nothing.
         EraseAll(new[] { second });
-        output = Run("-MILEREXApPublishVidPlan");
-        System.Console.WriteLine(output + string.Join("\n", messages));
-        Assert.Equal("91-123", Scalar("SELECT plancode FROM npapplanp"));
+        Run("-MILEREXApPublishVidPlan");
+        Assert.Single(messages);
+        Assert.Equal("91-124", Scalar("SELECT plancode FROM npapplanp"));
+        Assert.Equal("A_001 AK", string.Join(" ", Rows("SELECT regcode, usagetext FROM npapboundaryp").Single()));
 
+        // A plan published by picking its info block and border, in another drawing.
         ClearPlans();
+        Run("OPEN", empty);
+        var d = DrawPlan();
         Answer(LogOn(User, Password, Database), Press("OK"));
-        output = Run("MILEREXApPublishPlan", Handle(d.Info), Handle(d.Border), "ALL", "");
-        System.Console.WriteLine(output + string.Join("\n", messages));
+        Run("MILEREXApPublishPlan", Handle(d.Info), Handle(d.Border), "ALL", "");
         Assert.Equal("91-123", Scalar("SELECT plancode FROM npapplanp"));
-        Answer(LogOn(User, Password, Database), Press("OK"));
-        output = Run("MILEREXApPublishVidPlan", Handle(d.Info), Handle(d.Border), "ALL", "");
-        System.Console.WriteLine(output + string.Join("\n", messages));
+        Assert.Single(messages);
     }
 
     [Fact]
@@ -236,9 +241,11 @@ public class CommandsTests : KuntaGmlSession
         Run("MILEREXApPublishPlanAreas", "ALL", "", "ALL", "");
         Assert.Equal("91-123", Scalar("SELECT plancode FROM npapplanp"));
 
+        // The legend logs in with the saved user and its own password, which this database refuses.
         SaveLogin(User, Database);
-        Run("MILEREXApPublishPlanLegend", Handle(d.Info), Handle(d.Border), "ALL", "");
-        System.Console.WriteLine(string.Join("\n", messages));
+        Answer(Press("OK"));
+        Run("MILEREXApPublishPlanLegend");
+        Assert.StartsWith("Kirjautuminen epäonnistui: ", messages.Single());
     }
 
     [Fact]
@@ -246,7 +253,7 @@ public class CommandsTests : KuntaGmlSession
     {
         var d = DrawPlan();
         Answer(LogOn(User, Password, Database), Press("OK"));
-        System.Console.WriteLine(Run("MILEREXApPublishPlanInfo", Handle(d.Info), Handle(d.Border)) + string.Join("\n", messages));
+        Run("MILEREXApPublishPlanInfo", Handle(d.Info), Handle(d.Border));
         Answer(LogOn(User, Password, Database), f =>
         {
             var list = Field<ListBox>(f, "listBoxPlans");
@@ -258,16 +265,16 @@ public class CommandsTests : KuntaGmlSession
         Run("MILEREXApManagePublishedPlans");
         Assert.Empty(Rows("SELECT * FROM npapplanp"));
 
+        // The saved plans' list, with the login of the save.
         Answer(LogOn(User, Password, Database), Press("OK"));
         Run("MILEREXApSavePlanDesign");
-        Answer(LogOn(User, Password, Database), f =>
+        Answer(f =>
         {
-            var list = Field<ListBox>(f, "listBoxPlans");
-            Assert.Single(list.Items);
+            Assert.Equal("91-123, versio 1 : Keskusta 91-123", Field<ListBox>(f, "listBoxPlans").Items.Cast<string>().Single());
             Press("Sulje")(f);
         });
         Run("MILEREXApManageSavedPlans");
-        System.Console.WriteLine(string.Join("\n", messages));
+        Assert.Empty(messages);
     }
 
     [Fact]
@@ -275,13 +282,13 @@ public class CommandsTests : KuntaGmlSession
     {
         Pline("M01211", false, 0, 0, 100, 0);
         Text("M03800", "Keskuskatu", 50, 2);
-        Answer(LogOn(User, Password, Database));
-        Run("MILEREXApPublishMap", "ALL", "");
-        Assert.Equal(2L, Scalar("SELECT (SELECT count(*) FROM npmjline) + (SELECT count(*) FROM npmjtext)"));
+        Answer(LogOn(User, Password, Database), Press("OK"));
+        Assert.Contains("Talletettavia karttakohteita ei löytynyt.", Run("MILEREXApPublishMap", ""));
+        Assert.Equal("Kartan julkaisu: Karttaa ei talletettu.", messages.Single());
 
-        SaveLogin(User, Database);
-        var output = Run("-MILEREXApPublishMap");
-        System.Console.WriteLine(output + string.Join("\n", messages));
+        // The connection stays open: the command-line version publishes all map objects.
+        Run("-MILEREXApPublishMap");
+        Assert.Equal(2L, Scalar("SELECT (SELECT count(*) FROM npmjline) + (SELECT count(*) FROM npmjtext)"));
 
         Answer(LogOn(User, Password, Database), f =>
         {
@@ -304,9 +311,7 @@ public class CommandsTests : KuntaGmlSession
         Assert.Equal("(2003,3067,,\"{1,1003,1}\",\"{10,10,30,10,30,20,10,20,10,10}\")", Scalar("SELECT geometry::text FROM npmjarea"));
 
         Answer(LogOn(User, Password, Database));
-        var output = Run("MILEREXApUpdateGeometry", "", "GEOMETRY", "MAPID", "kartta.dwg_0", Handle(area));
-        System.Console.WriteLine(output + string.Join("\n", messages));
-        Assert.Contains("Geometriaa ei päivitetty.", output);
+        Assert.Contains("Geometriaa ei päivitetty.", Run("MILEREXApUpdateGeometry", ""));
     }
 
     [Fact]
@@ -315,16 +320,23 @@ public class CommandsTests : KuntaGmlSession
         Answer(LogOn(User, Password, Database), Library("Yleiskaavamerkinnät"));
         Run("MILEREXGpGetRegulationsToTreemenu");
         DrawPlan();
-        var output = Run("MILEREXGeneralPlanKuntaGmlExport");
-        System.Console.WriteLine(output + string.Join("\n", messages));
-        output = Run("-MILEREXGeneralPlanKuntaGmlExport");
-        System.Console.WriteLine(output + string.Join("\n", messages));
-        Assert.Contains("Tiedosto kirjoitettu.", output);
+        Assert.Contains("Kirjoitettiin 6 kohdetta.", Run("MILEREXGeneralPlanKuntaGmlExport"));
         var file = Path.Combine(ExportDirectory, "KuntaGmlExport.xml");
+        File.Delete(file);
+        Assert.Contains("Tiedosto kirjoitettu.", Run("-MILEREXGeneralPlanKuntaGmlExport"));
         EraseAll(Model());
-        output = Run("MILEREXGeneralPlanKuntaGmlImport", file);
-        System.Console.WriteLine(output + string.Join("\n", messages));
-        Run("MILEREXAreaPlanKuntaGmlExport", "MILEREXAreaPlanKuntaGmlImport");
+        Assert.Contains("Luettiin tiedostosta 6 kohdetta.", Run("MILEREXGeneralPlanKuntaGmlImport", file));
+        Assert.Contains(Model(), id => (Open<Entity>(id) as DBText)?.TextString == "AK");
+        Assert.Empty(messages);
+
+        File.WriteAllText(file, "<ei kuntagml");
+        Answer(Press("OK"));
+        Run("MILEREXGeneralPlanKuntaGmlImport", file);
+        Assert.Equal("Virhe: KuntaGML-tiedoston luku ei onnistunut.", messages.Single());
+        // The area plan's KuntaGML commands do nothing.
+        int count = Model().Count;
+        Assert.DoesNotContain("Unknown", Run("MILEREXAreaPlanKuntaGmlExport", "MILEREXAreaPlanKuntaGmlImport"));
+        Assert.Equal(count, Model().Count);
     }
 
     [Fact]
@@ -336,8 +348,7 @@ public class CommandsTests : KuntaGmlSession
         foreach (var id in new[] { d.Usage, d.Line, d.Tree })
             Attach(id, border, PlanDatabase.AreaType.Site);
         int count = Model().Count;
-        var output = Run("MILEREXApNationalSchemaExport", "k");
-        System.Console.WriteLine(output + string.Join("\n", messages));
+        Run("MILEREXApNationalSchemaExport", "k");
         var export = XDocument.Load(ExportFile);
         var area = export.Root.Elements(Plan + "featureMember").Elements().Single(f => ((string)f.Element(Plan + "producerSpecificIdentifier")).Contains("-BL890-"));
         Assert.Equal("PlanObject", area.Name.LocalName);
@@ -348,11 +359,14 @@ public class CommandsTests : KuntaGmlSession
 
         // Without a border the export is not made; the batch command exports without generating.
         EraseAll(new[] { d.Border });
-        Run("MILEREXApNationalSchemaExport");
-        Assert.Equal("Virhe: Kaavatietomallitiedoston vienti ei onnistunut.", messages.Last());
+        Answer(Press("OK"));
+        Assert.Contains("Ei kaava-alueen rajaa.", Run("MILEREXApNationalSchemaExport"));
+        Assert.Equal("Virhe: Kaavatietomallitiedoston vienti ei onnistunut.", messages.Single());
+        Assert.Equal(count - 1, Model().Count);
         Pline("K00260T__BL820", true, 0, 0, 200, 0, 200, 150, 0, 150);
-        output = Run("-MILEREXApNationalSchemaExport", "e");
-        System.Console.WriteLine(output + string.Join("\n", messages));
+        File.Delete(ExportFile);
+        Assert.Contains("Tiedostoa ei lähetetty palveluun.", Run("-MILEREXApNationalSchemaExport", "e"));
+        Assert.DoesNotContain(XDocument.Load(ExportFile).Descendants(Plan + "producerSpecificIdentifier"), e => e.Value.Contains("-BL890-"));
     }
 
     [Fact]
@@ -361,15 +375,19 @@ public class CommandsTests : KuntaGmlSession
         DrawPlan();
         Run("MILEREXApNationalSchemaExport", "e");
         EraseAll(Model());
-        var output = Run("MILEREXApNationalSchemaImport", "");
-        System.Console.WriteLine(output + string.Join("\n", messages));
-        Assert.Contains("Luettiin tiedostosta 5 kohdetta.", output);
-        output = Run("MILEREXGpNationalSchemaImport");
-        System.Console.WriteLine(output + string.Join("\n", messages));
+        Assert.Contains("Luettiin tiedostosta 5 kohdetta.", Run("MILEREXApNationalSchemaImport", ""));
+        Assert.Contains(Model(), id => Open<Entity>(id).Layer == "K00260T__BL820");
+        Assert.Contains(Model(), id => (Open<Entity>(id) as DBText)?.TextString == "Keskuskatu");
+
+        // Cancel at the file prompt reads nothing.
+        int count = Model().Count;
+        Answer(Press("OK"));
+        Assert.Contains("Peruutus", Run("MILEREXGpNationalSchemaImport"));
+        Assert.Equal(count, Model().Count);
     }
 
     [Fact]
-    public void TheServiceCheckRunsForTheTestUser()
+    public void TheServiceCheckLogsTheRefusalOfAnUnknownAccount()
     {
         // The check goes on after the command has returned, as the host's messages are handled.
         int start = session.Output.ToString().Length;
@@ -379,6 +397,6 @@ public class CommandsTests : KuntaGmlSession
             Application.DoEvents();
             System.Threading.Thread.Sleep(50);
         }
-        System.Console.WriteLine(session.Output.ToString().Substring(start));
+        Assert.Contains("StatusCodeException: (401) Unauthorized", session.Output.ToString().Substring(start));
     }
 }
