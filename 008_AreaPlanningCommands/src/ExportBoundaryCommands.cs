@@ -11,7 +11,7 @@ namespace AreaPlanningCommands {
     /// <summary>
     /// The area boundaries of a national-schema export: before it, a polygon on K00298T__BP_n
     /// (n the area type's XData number) for each closed area border K0####T__BL### of the drawing,
-    /// the border as its centroid (XData centroidHandle), as the exporter reads areas; after it,
+    /// the border as its centroid (XData centroidHandle) and its ids, as the exporter reads areas; after it,
     /// the polygons erased again.
     /// </summary>
     public class ExportBoundaryCommands {
@@ -68,7 +68,10 @@ namespace AreaPlanningCommands {
                     area.Layer = layer;
                     space.AppendEntity(area);
                     tr.AddNewlyCreatedDBObject(area, true);
-                    DwgSelection.SetXData(tr, new Dictionary<string, string> { { "centroidHandle", border.Handle.ToString() } }, area);
+                    // The border's ids from earlier exports go with it, so the area keeps them.
+                    Dictionary<string, string> values = DwgSelection.GetXData(border);
+                    values["centroidHandle"] = border.Handle.ToString();
+                    DwgSelection.SetXData(tr, values, area);
                     generated.Add(area.ObjectId);
                 }
                 tr.Commit();

@@ -355,7 +355,12 @@ public class CommandsTests : KuntaGmlSession
         var usage = Feature(export, "ak-k91-91-123-001-" + Handle(d.Usage));
         Assert.Equal("#" + (string)area.Attribute(Gml + "id"), (string)usage.Element(Plan + "target").Attribute(Xlink + "href"));
         Assert.Equal(count, Model().Count);
-        Assert.True(XData(border).ContainsKey("objectIdentifier"));
+        var areaId = XData(border)["objectIdentifier"];
+
+        // Sent again, the area keeps its identifier.
+        Run("MILEREXApNationalSchemaExport", "k");
+        Assert.Equal(areaId, (string)XDocument.Load(ExportFile).Root.Elements(Plan + "featureMember").Elements()
+            .Single(f => ((string)f.Element(Plan + "producerSpecificIdentifier")).Contains("-BL890-")).Element(Plan + "objectIdentifier"));
 
         // Without a border the export is not made; the batch command exports without generating.
         EraseAll(new[] { d.Border });
