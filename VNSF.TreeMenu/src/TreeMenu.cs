@@ -8,7 +8,8 @@ namespace VNSF.TreeMenu {
 
     /// <summary>
     /// A menu read from menu file rows: "|windowTitle=title" names the window, and every other row
-    /// is "folder\...\name|icon=n|mode=text|command=macro|tooltip=text", the path split at '\'.
+    /// is "folder\...\name|icon=n|mode=text|command=macro|tooltip=text", the path split at '\';
+    /// an item keeps its command and tooltip.
     /// </summary>
     public class TreeMenu {
         public string WindowTitle = "";
@@ -40,9 +41,7 @@ namespace VNSF.TreeMenu {
                 for (int i = 1; i < parts.Length; i++) {
                     int eq = parts[i].IndexOf('=');
                     string key = eq < 0 ? parts[i] : parts[i].Substring(0, eq), value = eq < 0 ? "" : parts[i].Substring(eq + 1);
-                    if (key == "icon") int.TryParse(value, out item.Icon);
-                    else if (key == "mode") item.Mode = value;
-                    else if (key == "command") item.Command = value;
+                    if (key == "command") item.Command = value;
                     else if (key == "tooltip") item.ToolTip = value.Replace("\\n", "\n");
                 }
                 items.Add(item);
@@ -54,8 +53,6 @@ namespace VNSF.TreeMenu {
     /// <summary>A folder (Command null, holding Items) or an item with its command macro.</summary>
     public class TreeMenuItem {
         public string Name;
-        public int Icon;
-        public string Mode = "";
         public string Command;
         public string ToolTip = "";
         public List<TreeMenuItem> Items = new List<TreeMenuItem>();
