@@ -1,7 +1,7 @@
 // Stand-in for the CAD host program: `mono AcadHost.exe [script]` opens an empty drawing and runs the
 // command lines of the script, or of standard input, as they would be typed at the host's command line.
 // While it waits for the next line, the windows that plug-ins left open (modeless dialogs, palettes)
-// go on answering.
+// go on answering, and what they queue runs at once.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -34,12 +34,15 @@ namespace AcadHost
             }) { IsBackground = true }.Start();
         }
 
-        public override string ReadLine()
+        public override string ReadLine() => ReadLine(() => false);
+
+        /// <summary>The next line, or null as soon as <paramref name="interrupted"/> (a window queued a command).</summary>
+        public string ReadLine(Func<bool> interrupted)
         {
             while (true)
             {
                 if (lines.TryTake(out var line, 20)) return line;
-                if (lines.IsCompleted) return null;
+                if (lines.IsCompleted || interrupted()) return null;
                 if (System.Windows.Forms.Application.OpenForms.Count > 0) System.Windows.Forms.Application.DoEvents();
             }
         }
