@@ -20,8 +20,6 @@ public class CommandsTests : KuntaGmlSession
         Assert.DoesNotContain("Cannot load", Run("NETLOAD " + Path.Combine(HostSession.BinDirectory, "AreaPlanningCommands.dll")));
     }
 
-    private static string MenuFile(string kind) => Path.Combine(UserDirectory, "milerex_" + kind + "_regulations.mn6");
-
     private static string Attribute(ObjectId block) => Open<AttributeReference>(Open<BlockReference>(block).AttributeCollection.Cast<ObjectId>().First()).TextString;
 
     private static void SetLinkDescription(ObjectId block, string description)

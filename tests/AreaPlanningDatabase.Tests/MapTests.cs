@@ -11,9 +11,6 @@ public class MapTests : PlanningSession
         ClearPlans();
     }
 
-    private static string Table(string table, string columns) =>
-        string.Join(" | ", Rows("SELECT " + columns + " FROM " + table + " ORDER BY 1").Select(r => string.Join(" ", r)));
-
     /// <summary>Map objects on the layers of MapPublishLayerMappings.swp, and an info block that is no map object.</summary>
     private static void DrawMap()
     {
@@ -32,10 +29,10 @@ public class MapTests : PlanningSession
         Answer(LogOn(User, Password, Database));
         Assert.Contains("PublishMap : True", Run("-APDBPUBLISHMAP"));
         Assert.Equal("Drawing1.dwg_0 12111 M01211 Ajotien reuna (2002,3067,,\"{1,2,1}\",\"{0,0,100,0}\") | Drawing1.dwg_1 12111 LUISKA_VIIVAT  (2002,3067,,\"{1,2,1}\",\"{0,5,100,5}\")",
-            Table("npmjline", "mapid, luokka, acadlayer, acadinfo, geometry::text"));
-        Assert.Equal("Drawing1.dwg_0 32111 Rakennus (2002,3067,,\"{1,2,1}\",\"{10,10,30,10,30,20,10,20,10,10}\")", Table("npmjarea", "mapid, luokka, acadinfo, geometry::text"));
-        Assert.Equal("Drawing1.dwg_0 Keskuskatu 3.5 LEFT BASELINE Kadunnimi (2001,3067,\"(50,2,)\",,)", Table("npmjtext", "mapid, teksti, textsize, texthorjust, textverjust, acadinfo, geometry::text"));
-        Assert.Equal("Drawing1.dwg_0 Puu (2002,3067,,\"{1,2,2}\",\"{71,30,70,31,69,30,70,29,71,30}\")", Table("npmjsymbol", "mapid, acadinfo, geometry::text"));
+            Published("npmjline", "mapid, luokka, acadlayer, acadinfo, geometry::text"));
+        Assert.Equal("Drawing1.dwg_0 32111 Rakennus (2002,3067,,\"{1,2,1}\",\"{10,10,30,10,30,20,10,20,10,10}\")", Published("npmjarea", "mapid, luokka, acadinfo, geometry::text"));
+        Assert.Equal("Drawing1.dwg_0 Keskuskatu 3.5 LEFT BASELINE Kadunnimi (2001,3067,\"(50,2,)\",,)", Published("npmjtext", "mapid, teksti, textsize, texthorjust, textverjust, acadinfo, geometry::text"));
+        Assert.Equal("Drawing1.dwg_0 Puu (2002,3067,,\"{1,2,2}\",\"{71,30,70,31,69,30,70,29,71,30}\")", Published("npmjsymbol", "mapid, acadinfo, geometry::text"));
         Assert.Equal("Drawing1.dwg", Scalar("SELECT batchid FROM npmjmaps"));
 
         Answer(f =>
@@ -71,7 +68,7 @@ public class MapTests : PlanningSession
         Assert.Contains("UpdateGeometryColumn : True", output);
         Assert.Contains("INSERT INTO NPMJAREA (GEOMETRY,MAPID)", Run("APDBUPDATEGEOMETRY", "NPMJAREA", "GEOMETRY", "MAPID", "kartta.dwg_1", Handle(area)));
         Assert.Equal("kartta.dwg_0 (2003,3067,,\"{1,1003,1}\",\"{10,10,30,10,30,20,10,20,10,10}\") | kartta.dwg_1 (2003,3067,,\"{1,1003,1}\",\"{10,10,30,10,30,20,10,20,10,10}\")",
-            Table("npmjarea", "mapid, geometry::text"));
+            Published("npmjarea", "mapid, geometry::text"));
 
         Answer(Press("OK"));
         Assert.Contains("UpdateGeometryColumn : False", Run("APDBUPDATEGEOMETRY", "NPMJAREA", "ALUE", "MAPID", "kartta.dwg_0", Handle(area)));

@@ -97,9 +97,6 @@ public class PlanTests : PlanningSession
         Assert.Empty(Rows("SELECT * FROM npapplan"));
     }
 
-    private static string Published(string table, string columns) =>
-        string.Join(" | ", Rows("SELECT " + columns + " FROM " + table + " ORDER BY 1").Select(r => string.Join(" ", r)));
-
     [Fact]
     public void APlanIsPublishedWithItsBoundaryAndObjects()
     {

@@ -73,6 +73,9 @@ public abstract class PlanningSession : IDisposable
 
     protected static string UserDirectory => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"IxsatoSystems\AS Value Pack for Infra");
 
+    /// <summary>The regulation menu file of a plan type ("ap" or "gp") in the user directory.</summary>
+    protected static string MenuFile(string kind) => Path.Combine(UserDirectory, "milerex_" + kind + "_regulations.mn6");
+
     /// <summary>The regulation service stand-in, started once for all tests, and what it logged.</summary>
     protected static string ServiceAddress
     {
@@ -250,6 +253,10 @@ public abstract class PlanningSession : IDisposable
         }
         return rows;
     }
+
+    /// <summary>The columns of a table's rows, ordered by the first: values joined with ' ', rows with " | ".</summary>
+    protected static string Published(string table, string columns) =>
+        string.Join(" | ", Rows("SELECT " + columns + " FROM " + table + " ORDER BY 1").Select(r => string.Join(" ", r)));
 
     protected static void Execute(string sql)
     {

@@ -6,8 +6,6 @@ using Xunit;
 /// <summary>Logon, the regulation menu file and its archive, the service check, reading the file back.</summary>
 public class RegulationTests : PlanningSession
 {
-    private static string MenuFile(string kind) => Path.Combine(UserDirectory, "milerex_" + kind + "_regulations.mn6");
-
     private static string[] MenuRows(string kind) => File.ReadAllLines(MenuFile(kind), Encoding.GetEncoding(1252));
 
     [Fact]

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using Cyvovo.Beldalio.KuntaGml.LayerMappingEditor;
+using TestSupport;
 using Xunit;
 
 // Drives the editor's MainForm as a user would: its menu items, buttons and fields through the
@@ -15,7 +16,9 @@ using Xunit;
 public class EditorTests : IDisposable
 {
 	private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-	private readonly string dir = Path.Combine(Path.GetTempPath(), "layermap-" + Guid.NewGuid().ToString("N"));
+	// A temporary folder, where Mono's file dialogs start.
+	private readonly HostSession session = new HostSession();
+	private string dir => session.Home;
 	private readonly string file;
 	private readonly Queue<Action<Form>> answers = new Queue<Action<Form>>();
 	private readonly HashSet<Form> answered = new HashSet<Form>();
@@ -26,10 +29,6 @@ public class EditorTests : IDisposable
 
 	public EditorTests()
 	{
-		Directory.CreateDirectory(dir);
-		// Mono's file dialogs open in the last folder any test used, which may be gone: start them here.
-		typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig").GetMethod("SetValue", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-			.Invoke(null, new object[] { "FileDialog", "LastFolder", dir });
 		file = Path.Combine(dir, "mapping.xml");
 		File.Copy(Path.Combine(Path.GetDirectoryName(typeof(EditorTests).Assembly.Location), "mapping.xml"), file);
 		dialogTimer.Tick += AnswerDialog;
@@ -41,7 +40,7 @@ public class EditorTests : IDisposable
 	{
 		dialogTimer.Dispose();
 		form.Dispose();
-		Directory.Delete(dir, true);
+		session.Dispose();
 	}
 
 	private static MainForm Open(MainForm f)

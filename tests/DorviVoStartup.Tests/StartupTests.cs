@@ -118,17 +118,13 @@ public class StartupTests : IDisposable
     [Fact]
     public void SelectScaleCommandSetsTheScaleTypedInTheDialog()
     {
-        var timer = new Timer { Interval = 50 };
-        timer.Tick += (sender, e) =>
+        HostSession.Answer(f =>
         {
-            var form = Application.OpenForms.OfType<DorviVoStartup.ScaleSelectorForm>().FirstOrDefault();
-            if (form == null || !form.Visible) return;
-            timer.Stop();
+            var form = (DorviVoStartup.ScaleSelectorForm)f;
             Assert.Equal("1000", form.ScaleText);
             form.ScaleText = "250";
             ((Button)form.AcceptButton).PerformClick();
-        };
-        timer.Start();
+        });
 
         var output = session.Run("MILEREXDorviVoSelectScale");
 

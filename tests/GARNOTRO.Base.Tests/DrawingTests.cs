@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
 using GARNOTRO.Base;
 using TestSupport;
@@ -123,15 +122,7 @@ public class DrawingTests : IDisposable
         Assert.Equal(3, db.Pdmode);
 
         // Saved as a new drawing; the message box that confirms it is answered.
-        var timer = new Timer { Interval = 50 };
-        timer.Tick += (sender, e) =>
-        {
-            var box = Application.OpenForms.Cast<Form>().LastOrDefault();
-            if (box == null || !box.Visible) return;
-            timer.Stop();
-            box.Close();
-        };
-        timer.Start();
+        HostSession.Answer(box => box.Close());
         var saved = Path.Combine(session.Home, "mittaus.dwg");
         drawer.SaveDrawing(saved, drawer.CreateDrawing(true));
         Assert.True(File.Exists(saved), session.Output.ToString());

@@ -73,10 +73,11 @@ public class RepeTests : IDisposable
     [Fact]
     public void WithoutSettingsFilesNothingIsChanged()
     {
-        WriteSettings("Cyvovo", "20.00");
+        var file = WriteSettings("Cyvovo", "20.00");
 
         var output = Repe("E:", "-", "21.00");
 
         Assert.Contains("Ei löytynyt muutettavia tiedostoja.", output);
+        Assert.DoesNotContain("E:", File.ReadAllText(file));
     }
 }

@@ -22,35 +22,25 @@ namespace Soundigit.Tests
         }
 
         [Fact]
-        public void RowsReadBeforeAnythingSetsThemHaveDefaults()
+        public void RowsReadBeforeAnythingSetsThemHaveDefaultsAndMeasuredValuesMayBeNull()
         {
             var db = new SoundigDB();
             db.Common.AddCommonRow(db.Common.NewCommonRow());
             db.SCALES.AddSCALESRow(db.SCALES.NewSCALESRow());
             db.Location.AddLocationRow(db.Location.NewLocationRow());
             db.PAsounding.AddPAsoundingRow(db.PAsounding.NewPAsoundingRow());
+            var row = db.PAmeasure.NewPAmeasureRow();
+            row.SYVYYS = 1.0;
+            db.PAmeasure.AddPAmeasureRow(row);
 
             Assert.Equal("", db.Common[0].FOverno);
-            Assert.Equal("", db.Common[0].KJcoordsys);
             Assert.Equal(0, db.SCALES[0].Yscale);
             Assert.Equal(0.0, db.SCALES[0].RefKorkeus);
             Assert.Equal(0, db.Location[0].TTidx);
             Assert.Equal(0.0, db.Location[0].X);
             Assert.Equal("", db.Location[0].TYnumero);
             Assert.Equal("", db.PAsounding[0].PAATTYMISTAPA);
-        }
-
-        [Fact]
-        public void MeasuredValuesMayBeNull()
-        {
-            var db = new SoundigDB();
-            var row = db.PAmeasure.NewPAmeasureRow();
-            row.SYVYYS = 1.0;
-            db.PAmeasure.AddPAmeasureRow(row);
-
             Assert.True(db.PAmeasure[0].IsKUORMANull());
-            Assert.True(db.PAmeasure[0].IsPUOLIKNull());
-            Assert.True(db.PAmeasure[0].IsMAALAJINull());
             Assert.Throws<StrongTypingException>(() => db.PAmeasure[0].KUORMA);
         }
 

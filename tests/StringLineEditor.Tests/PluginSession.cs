@@ -135,22 +135,8 @@ public abstract class PluginSession : IDisposable
     protected static string[] Info(Entity e) =>
         e.GetXDataForApplication("MILEREXInfraModelInfo")?.AsArray().Skip(1).Select(v => (string)v.Value).ToArray() ?? new string[0];
 
-    /// <summary>
-    /// Answers the next dialog of type T when it shows: the action sets it and presses a button. A timer
-    /// looks for it, as it ticks inside the dialog's modal loop whatever else the machine is doing.
-    /// </summary>
-    protected static void OnDialog<T>(Action<T> answer) where T : Form
-    {
-        var timer = new Timer { Interval = 50 };
-        timer.Tick += (sender, e) =>
-        {
-            var form = Application.OpenForms.OfType<T>().FirstOrDefault();
-            if (form == null || !form.Visible) return;
-            timer.Dispose();
-            answer(form);
-        };
-        timer.Start();
-    }
+    /// <summary>Answers the next dialog, of type T, when it shows: the action sets it and presses a button.</summary>
+    protected static void OnDialog<T>(Action<T> answer) where T : Form => HostSession.Answer(form => answer((T)form));
 
     protected static void Press(Form form, DialogResult button) =>
         AllControls(form).OfType<Button>().First(b => b.DialogResult == button).PerformClick();
