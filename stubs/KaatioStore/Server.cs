@@ -49,11 +49,6 @@ namespace KaatioStore
             }) { IsBackground = true }.Start();
         }
 
-        public void Stop()
-        {
-            listener.Close();
-        }
-
         private void Answer(HttpListenerContext context)
         {
             var request = context.Request;

@@ -16,7 +16,7 @@ namespace AcadHost
         /// <summary>The host's own commands, kept in the undo history as plug-in commands are.</summary>
         public static readonly HashSet<string> HostCommands = new HashSet<string>
         {
-            "NETLOAD", "OPEN", "SAVEAS", "DUMP", "CUILOAD", "CUIUNLOAD", "QUIT", "EXIT", "ERASE", "U", "UNDO"
+            "NETLOAD", "OPEN", "SAVEAS", "DUMP", "CUILOAD", "ERASE", "U", "UNDO"
         };
 
         private readonly LineWriter output;

@@ -162,10 +162,8 @@ namespace AcadHost
                 case "list":
                     return args.Count == 0 ? null : args;
                 case "princ":
-                case "prin1":
-                case "print":
                     if (args.Count == 0) return Quiet;
-                    Host.Output.Write(args[0] is string s && name == "princ" ? s : Print(args[0]));
+                    Host.Output.Write(args[0] is string s ? s : Print(args[0]));
                     return args[0];
                 case "load":
                     return Load(Text(args, 0));

@@ -1,5 +1,5 @@
 // Stand-in for the modelling host's feature model (Cyvovo.Beldalio.Core): a model holds a project,
-// the project holds features, each of a feature type of the catalog (FeatureCatalog.xml beside this
+// whose feature sets hold features, each of a feature type of the catalog (FeatureCatalog.xml beside this
 // DLL), with the attributes and spatial attributes that its type allows. All in memory.
 using System;
 using System.Collections;
@@ -41,11 +41,6 @@ namespace Cyvovo.Beldalio.Core
     {
         private readonly QuadriFeatureTypeSet featureTypes;
 
-        /// <summary>
-        /// Every feature of the project, in the order they were created.
-        /// </summary>
-        public List<QuadriFeatureItem> Features { get; } = new List<QuadriFeatureItem>();
-
         public QuadriProject(QuadriFeatureTypeSet featureTypes)
         {
             this.featureTypes = featureTypes;
@@ -63,8 +58,7 @@ namespace Cyvovo.Beldalio.Core
     }
 
     /// <summary>
-    /// A selection of the project's features. Features created through a set belong to the project
-    /// too, until <see cref="DeleteFeatures"/> takes them out.
+    /// A selection of the project's features; <see cref="DeleteFeatures"/> takes them out of it.
     /// </summary>
     public class QuadriFeatureSet : IObjectSet, IEnumerable<QuadriFeatureItem>, IDisposable
     {
@@ -83,7 +77,6 @@ namespace Cyvovo.Beldalio.Core
         public QuadriFeatureItem CreateNewFeature(int typeId)
         {
             var item = new QuadriFeatureItem(Project.GetCompleteFeatureTypeSet().GetFeatureType(typeId), Project.GetCompleteFeatureTypeSet());
-            Project.Features.Add(item);
             items.Add(item);
             return item;
         }
@@ -100,10 +93,6 @@ namespace Cyvovo.Beldalio.Core
 
         public void DeleteFeatures()
         {
-            foreach (var item in items)
-            {
-                Project.Features.Remove(item);
-            }
             items.Clear();
         }
 
@@ -151,7 +140,7 @@ namespace Cyvovo.Beldalio.Core
     /// <summary>
     /// The feature catalog: feature types, attribute types and spatial attribute types by id.
     /// </summary>
-    public class QuadriFeatureTypeSet : IEnumerable<QuadriFeatureType>
+    public class QuadriFeatureTypeSet
     {
         private readonly Dictionary<int, QuadriFeatureType> featureTypes = new Dictionary<int, QuadriFeatureType>();
         private readonly Dictionary<int, QuadriAttributeType> attributeTypes = new Dictionary<int, QuadriAttributeType>();
@@ -221,16 +210,6 @@ namespace Cyvovo.Beldalio.Core
                 throw new ArgumentException("Unknown attribute type " + id);
             }
             return type;
-        }
-
-        public IEnumerator<QuadriFeatureType> GetEnumerator()
-        {
-            return featureTypes.Values.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 

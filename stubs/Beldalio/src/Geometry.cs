@@ -6,9 +6,9 @@ namespace Cyvovo.Core.Math
 {
     public struct Point3D
     {
-        public double X { get; set; }
-        public double Y { get; set; }
-        public double Z { get; set; }
+        public double X { get; }
+        public double Y { get; }
+        public double Z { get; }
 
         public Point3D(double x, double y, double z)
         {
@@ -31,8 +31,8 @@ namespace Cyvovo.Core.Math
 
     public struct Point2D
     {
-        public double X { get; set; }
-        public double Y { get; set; }
+        public double X { get; }
+        public double Y { get; }
 
         public Point2D(double x, double y)
         {
@@ -55,7 +55,6 @@ namespace Cyvovo.Core.Math
 
         public int Count => points.Count;
 
-        public Point3D this[int i] => points[i];
 
         public void Add(Point3D point)
         {

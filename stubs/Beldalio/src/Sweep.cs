@@ -18,7 +18,6 @@ namespace Cyvovo.Beldalio.Core.Modeler.Extrusion
     public class SweepUISelection
     {
         public QuadriFeatureSet FeaturesToFollow { get; }
-        public QuadriFeatureTypeSet FeatureTypes { get; }
         public double InnerDiameter { get; }
         public double InnerWidth { get; }
         public double Thickness { get; }
@@ -31,7 +30,6 @@ namespace Cyvovo.Beldalio.Core.Modeler.Extrusion
             object option22, object option23, object option24, object option25, object option26, object option27, bool option28)
         {
             FeaturesToFollow = featuresToFollow;
-            FeatureTypes = featureTypes;
             InnerDiameter = innerDiameter;
             InnerWidth = innerWidth;
             Thickness = thickness;

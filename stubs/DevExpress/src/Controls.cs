@@ -12,9 +12,7 @@ namespace DevExpress.XtraEditors.Controls
     /// <summary>A button of an editor; the combo box draws its own drop-down button.</summary>
     public class EditorButton
     {
-        public EditorButton(ButtonPredefines kind) { Kind = kind; }
-
-        public ButtonPredefines Kind { get; }
+        public EditorButton(ButtonPredefines kind) { }
     }
 
     public class EditorButtonCollection : Collection<EditorButton>

@@ -106,7 +106,6 @@ namespace DevExpress.XtraEditors
             {
                 editValue = value;
                 ShowValue();
-                EditValueChanged?.Invoke(this, EventArgs.Empty);
                 int index = SelectedIndex;
                 if (index == raisedIndex) return;
                 raisedIndex = index;
@@ -114,7 +113,6 @@ namespace DevExpress.XtraEditors
             }
         }
 
-        public event EventHandler EditValueChanged;
         public new event EventHandler SelectedIndexChanged;
 
         public new object SelectedItem

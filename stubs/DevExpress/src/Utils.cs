@@ -4,9 +4,9 @@ namespace DevExpress.Utils
 {
     public enum FormatType { None, Numeric }
 
-    public enum HorzAlignment { Default, Near, Center, Far }
+    public enum HorzAlignment { Default, Near, Far }
 
-    public enum WordWrap { Default, Wrap, NoWrap }
+    public enum WordWrap { Default, Wrap }
 
     /// <summary>How an editor's value is formatted.</summary>
     public class FormatInfo
