@@ -30,7 +30,7 @@ public class EditorTests : IDisposable
 	public EditorTests()
 	{
 		file = Path.Combine(dir, "mapping.xml");
-		File.Copy(Path.Combine(Path.GetDirectoryName(typeof(EditorTests).Assembly.Location), "mapping.xml"), file);
+		File.Copy(Path.Combine(HostSession.BinDirectory, "mapping.xml"), file);
 		dialogTimer.Tick += AnswerDialog;
 		dialogTimer.Start();
 		form = Open(new MainForm(file));

@@ -4,13 +4,15 @@ using System.IO;
 using System.Text;
 using Cyvovo.Beldalio.SolteVel.Common;
 using GARNOTRO.Soundings.InfraFileReader;
+using TestSupport;
 using Xunit;
 
 public class TransferFileTests : IDisposable
 {
     private static readonly DateTime Date = new DateTime(2020, 6, 1);
-    private readonly string dir = Path.Combine(Path.GetTempPath(), "soltevel-" + Guid.NewGuid().ToString("N"));
-    private readonly string oldDir = Directory.GetCurrentDirectory();
+    // A temporary folder, the current one while a test runs (the reader looks for maalajimuunnokset.ini there).
+    private readonly HostSession session = new HostSession();
+    private string dir => session.Home;
 
     private const string Soundings =
         "FO INFRA 2.1\n" +
@@ -31,15 +33,10 @@ public class TransferFileTests : IDisposable
 
     public TransferFileTests()
     {
-        Directory.CreateDirectory(dir);
         Directory.SetCurrentDirectory(dir);
     }
 
-    public void Dispose()
-    {
-        Directory.SetCurrentDirectory(oldDir);
-        Directory.Delete(dir, true);
-    }
+    public void Dispose() => session.Dispose();
 
     private static InternalDatabase Read(string text, out int steps)
     {
