@@ -26,8 +26,6 @@ namespace Cyvovo.Beldalio.Core
             this.owner = owner;
         }
 
-        public int Count => attributes.Count;
-
         /// <summary>
         /// The attribute of this type, created when the set has none.
         /// </summary>
@@ -215,8 +213,6 @@ namespace Cyvovo.Beldalio.Core
             this.listType = listType;
             this.catalog = catalog;
         }
-
-        public int Count => items.Count;
 
         public QuadriBaseAttribute CreateNewAttribute()
         {
