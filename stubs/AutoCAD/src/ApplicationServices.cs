@@ -114,10 +114,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             remove => CoreApp.Idle -= value;
         }
 
-        public static object GetSystemVariable(string name) => CoreApp.GetSystemVariable(name);
-        public static void SetSystemVariable(string name, object value) => CoreApp.SetSystemVariable(name, value);
         public static void ShowAlertDialog(string message) => CoreApp.ShowAlertDialog(message);
-        public static ResultBuffer Invoke(ResultBuffer args) => CoreApp.Invoke(args);
 
         /// <summary>The host's options; read and written through dynamic, as the COM object would be.</summary>
         public static object Preferences => preferences;
@@ -142,11 +139,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static bool? ShowModalWindow(IntPtr owner, System.Windows.Window formToShow, bool persistSizeAndPosition) => formToShow.ShowDialog();
 
         public static DialogResult ShowModalDialog(Form formToShow) => formToShow.ShowDialog();
-        public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow) => formToShow.ShowDialog(owner);
-        public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => formToShow.ShowDialog(owner);
         public static void ShowModelessDialog(Form formToShow) => formToShow.Show();
-        public static void ShowModelessDialog(IWin32Window owner, Form formToShow) => formToShow.Show(owner);
-        public static void ShowModelessDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => formToShow.Show(owner);
 
         internal static void Reset() => preferences = new AcadPreferences();
     }
@@ -176,7 +169,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Autodesk", "Support");
     }
 
-    public enum DocumentLockMode { NotLocked = 0, Write = 1, Read = 2, ProtectedAutoWrite = 4, AutoWrite = 8, ExclusiveWrite = 16 }
 
     public sealed class DocumentLock : IDisposable
     {
@@ -197,8 +189,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public Document MdiActiveDocument { get; set; }
         public Document CurrentDocument => MdiActiveDocument;
-        public int Count => documents.Count;
-        public bool IsApplicationContext => false;
 
         public event DocumentCollectionEventHandler DocumentCreated;
         public event DocumentCollectionEventHandler DocumentActivated;
@@ -229,7 +219,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Document Add(string templateFileName) =>
             AddDocument(new Database(true, false), "Drawing" + (documents.Count + 1) + ".dwg");
 
-        public Document GetDocument(Database db) => documents.FirstOrDefault(d => d.Database == db);
 
         internal void Close(Document doc)
         {
@@ -264,9 +253,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         internal void RaiseCommandWillStart(string name) => CommandWillStart?.Invoke(this, new CommandEventArgs(name));
         internal void RaiseCommandEnded(string name) => CommandEnded?.Invoke(this, new CommandEventArgs(name));
         public string Name { get; internal set; }
-        public Hashtable UserData { get; } = new Hashtable();
-        public bool IsReadOnly => false;
-        public bool IsActive => Application.DocumentManager.MdiActiveDocument == this;
         public TransactionManager TransactionManager => (TransactionManager)Database.TransactionManager;
 
         /// <summary>The value of a Lisp symbol: a string, a number, true for T, or null when it is nil or unset.</summary>
@@ -292,15 +278,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             AcadStub.Host.Queue(command);
 
         public DocumentLock LockDocument() => new DocumentLock();
-        public DocumentLock LockDocument(DocumentLockMode lockMode, string globalCommandName, string localCommandName, bool promptIfFails) =>
-            new DocumentLock();
 
         public void CloseAndDiscard() => Application.DocumentManager.Close(this);
-
-        public void CloseAndSave(string fileName)
-        {
-            Database.SaveAs(fileName, DwgVersion.Current);
-            Application.DocumentManager.Close(this);
-        }
     }
 }

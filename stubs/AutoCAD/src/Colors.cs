@@ -39,7 +39,6 @@ namespace Autodesk.AutoCAD.Colors
 
         private static int Sq(int v) => v * v;
 
-        public ColorMethod ColorMethod => method;
         public short ColorIndex => index;
         internal bool IsByColor => method == ColorMethod.ByColor;
 

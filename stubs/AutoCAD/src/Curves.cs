@@ -456,8 +456,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Point3d Center { get => center; set => center = value; }
         public double Radius { get => radius; set => radius = value; }
-        public double StartAngle { get => startAngle; set => startAngle = Norm(value); }
-        public double EndAngle { get => endAngle; set => endAngle = Norm(value); }
         public override double Area => radius * radius * (Sweep - Math.Sin(Sweep)) / 2;
 
         public override void TransformBy(Matrix3d transform)

@@ -15,8 +15,6 @@ namespace Autodesk.AutoCAD.Customization
 
         internal PartialCuiFileCollection(List<string> paths) { this.paths = paths; }
 
-        public int Count => paths.Count;
-        public string this[int index] => paths[index];
         public bool Contains(string path) => paths.Any(p => string.Equals(p, path, StringComparison.OrdinalIgnoreCase));
         public IEnumerator GetEnumerator() => paths.ToList().GetEnumerator();
     }
@@ -25,7 +23,6 @@ namespace Autodesk.AutoCAD.Customization
     {
         private readonly List<string> partials = new List<string>();
 
-        public CustomizationSection() { }
 
         /// <summary>Reads a menu file; a main menu that does not exist yet is empty.</summary>
         public CustomizationSection(string fileName)
@@ -40,7 +37,7 @@ namespace Autodesk.AutoCAD.Customization
             }
         }
 
-        public string CUIFileName { get; private set; }
+        public string CUIFileName { get; }
         public string MenuGroupName { get; set; }
         public PartialCuiFileCollection PartialCuiFiles => new PartialCuiFileCollection(partials);
 
@@ -59,12 +56,6 @@ namespace Autodesk.AutoCAD.Customization
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(CUIFileName)));
             File.WriteAllLines(CUIFileName, new[] { "MENUGROUP=" + MenuGroupName }.Concat(partials.Select(p => "PARTIAL=" + p)));
             return true;
-        }
-
-        public bool SaveAs(string fileName)
-        {
-            CUIFileName = fileName;
-            return Save();
         }
     }
 }

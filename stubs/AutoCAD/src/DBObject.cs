@@ -45,9 +45,6 @@ namespace Autodesk.AutoCAD.Runtime
         public string Name => "AcDb" + type.Name;
         public string DxfName =>
             (type.GetCustomAttributes(typeof(DxfNameAttribute), false).FirstOrDefault() as DxfNameAttribute)?.Name ?? type.Name.ToUpperInvariant();
-        public RXClass MyParent => type.BaseType == null ? null : GetClass(type.BaseType);
-        public bool IsDerivedFrom(RXClass other) => other.type.IsAssignableFrom(type);
-        internal Type Type => type;
         public override string ToString() => Name;
     }
 
@@ -97,18 +94,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Handle Handle => new Handle(Target?.handle ?? 0);
         public Database Database => Target?.database;
         public RXClass ObjectClass => Target == null ? null : RXClass.GetClass(Target.GetType());
-        public long OldIdPtr => Target?.handle ?? 0;
-
-        /// <summary>Opens the object through the top transaction of its database.</summary>
-        public DBObject GetObject(OpenMode mode) => GetObject(mode, false);
-
-        public DBObject GetObject(OpenMode mode, bool openErased)
-        {
-            if (Target == null) throw new Exception(ErrorStatus.NullObjectId);
-            var tr = Target.database?.TransactionManager.TopTransaction;
-            if (tr == null) throw new Exception(ErrorStatus.NoDocument, "No transaction is active");
-            return tr.GetObject(this, mode, openErased);
-        }
 
         public bool Equals(ObjectId other) => ReferenceEquals(Target, other.Target);
         public override bool Equals(object obj) => obj is ObjectId o && Equals(o);
@@ -124,7 +109,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class ObjectIdCollection : List<ObjectId>
     {
         public ObjectIdCollection() { }
-        public ObjectIdCollection(ObjectId[] ids) : base(ids) { }
     }
 
     public abstract class DBObject : GraphicsInterface.Drawable
@@ -143,15 +127,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Database Database => database;
         public ObjectId OwnerId => ownerId;
         public bool IsErased => erased;
-        public bool IsNewObject => database == null;
         public bool IsUndoing => false;
         public bool IsWriteEnabled => openMode == OpenMode.ForWrite;
-        public bool IsReadEnabled => true;
         public ObjectId ExtensionDictionary => extensionDictionary;
 
         public void UpgradeOpen() { openMode = OpenMode.ForWrite; }
-        public void DowngradeOpen() { openMode = OpenMode.ForRead; }
-        public void Close() { }
 
         public void Erase() => Erase(true);
 

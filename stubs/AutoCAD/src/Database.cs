@@ -20,7 +20,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal readonly Dictionary<long, DBObject> objects = new Dictionary<long, DBObject>();
         internal ObjectId namedObjectsDictionaryId, blockTableId, layerTableId, regAppTableId, textStyleTableId, linetypeTableId, dimStyleTableId;
 
-        public Database() : this(true, false) { }
 
         public Database(bool buildDefaultDrawing, bool noDocument)
         {
@@ -68,7 +67,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId RegAppTableId => regAppTableId;
         public ObjectId TextStyleTableId => textStyleTableId;
         public ObjectId LinetypeTableId => linetypeTableId;
-        public ObjectId DimStyleTableId => dimStyleTableId;
         public ObjectId CurrentSpaceId => ((BlockTable)blockTableId.Target)[BlockTableRecord.ModelSpace];
         public ObjectId Clayer { get; set; }
 
@@ -116,7 +114,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password) =>
             ReadDwgFile(fileName, FileShare.Read, allowCPConversion, password);
 
-        public void CloseInput(bool closeFile) { }
 
         public void SaveAs(string fileName, DwgVersion version)
         {
@@ -154,7 +151,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return tr;
         }
 
-        public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false);
 
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased)
         {
@@ -265,6 +261,5 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public class TransactionManager : DatabaseServices.TransactionManager
     {
         internal TransactionManager(DatabaseServices.Database database) : base(database) { }
-        public void EnableGraphicsFlush(bool doEnable) { }
     }
 }

@@ -14,8 +14,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public DBDictionaryEntry(string key, ObjectId value) { Key = key; Value = value; }
         public string Key { get; }
         public ObjectId Value { get; }
-        public string m_key => Key;
-        public ObjectId m_value => Value;
     }
 
     [DxfName("DICTIONARY")]
@@ -32,19 +30,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Live().Where(i => string.Equals(keys[i], key, StringComparison.OrdinalIgnoreCase)).DefaultIfEmpty(-1).First();
 
         public bool Contains(string key) => IndexOf(key) >= 0;
-        public bool Contains(ObjectId id) => Live().Any(i => values[i] == id);
 
         public ObjectId GetAt(string key)
         {
             int i = IndexOf(key);
             if (i < 0) throw new Exception(ErrorStatus.KeyNotFound);
             return values[i];
-        }
-
-        public string NameAt(ObjectId id)
-        {
-            foreach (var i in Live()) if (values[i] == id) return keys[i];
-            throw new Exception(ErrorStatus.KeyNotFound);
         }
 
         /// <summary>Adds or replaces an entry; a replaced object is erased. The object joins this dictionary's database.</summary>
@@ -100,7 +91,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set => data = value == null ? new List<TypedValue>() : value.AsArray().Select(v => v.Stored()).ToList();
         }
 
-        public bool XlateReferences { get; set; } = true;
     }
 
     /// <summary>A named set of entities, kept in the drawing's group dictionary.</summary>
@@ -108,16 +98,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Group : DBObject
     {
         private List<ObjectId> entityIds = new List<ObjectId>();
-        private string description;
-        private bool selectable;
 
-        public Group(string grpDesc, bool selectable)
-        {
-            description = grpDesc;
-            this.selectable = selectable;
-        }
-
-        public void Append(ObjectId id) => entityIds.Add(id);
         public ObjectId[] GetAllEntityIds() => entityIds.Where(id => !id.IsErased).ToArray();
     }
 }

@@ -29,8 +29,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public string GlobalName { get; }
         public string LocalName { get; }
         public string DisplayName { get; }
-        public bool Visible { get; set; } = true;
-        public bool Enabled { get; set; } = true;
     }
 
     public class KeywordCollection : IEnumerable<Keyword>
@@ -38,14 +36,7 @@ namespace Autodesk.AutoCAD.EditorInput
         private readonly List<Keyword> keywords = new List<Keyword>();
 
         public void Add(string globalName) => Add(globalName, globalName, globalName);
-        public void Add(string globalName, string localName) => Add(globalName, localName, localName);
         public void Add(string globalName, string localName, string displayName) => keywords.Add(new Keyword(globalName, localName, displayName));
-        public void Add(string globalName, string localName, string displayName, bool visible, bool enabled) =>
-            keywords.Add(new Keyword(globalName, localName, displayName) { Visible = visible, Enabled = enabled });
-        public void Clear() => keywords.Clear();
-        public int Count => keywords.Count;
-        public string Default { get; set; }
-        public Keyword this[int index] => keywords[index];
         public string GetDisplayString(bool showNoDefault) => keywords.Count == 0 ? "" : " [" + string.Join("/", keywords.Select(k => k.DisplayName)) + "]";
 
         /// <summary>The keyword a typed answer names: its local or global name, or the capital letters it starts with.</summary>
@@ -53,12 +44,12 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             if (string.IsNullOrEmpty(input)) return null;
             input = input.TrimStart('_');
-            return keywords.FirstOrDefault(k => k.Enabled && (string.Equals(k.LocalName, input, StringComparison.OrdinalIgnoreCase) ||
+            return keywords.FirstOrDefault(k => (string.Equals(k.LocalName, input, StringComparison.OrdinalIgnoreCase) ||
                                                               string.Equals(k.GlobalName, input, StringComparison.OrdinalIgnoreCase)))
-                ?? keywords.FirstOrDefault(k => k.Enabled && Abbreviation(k.LocalName).Length > 0 &&
+                ?? keywords.FirstOrDefault(k => Abbreviation(k.LocalName).Length > 0 &&
                                                 string.Equals(Abbreviation(k.LocalName), input, StringComparison.OrdinalIgnoreCase))
-                ?? (keywords.Count(k => k.Enabled && k.LocalName.StartsWith(input, StringComparison.OrdinalIgnoreCase)) == 1
-                    ? keywords.First(k => k.Enabled && k.LocalName.StartsWith(input, StringComparison.OrdinalIgnoreCase)) : null);
+                ?? (keywords.Count(k => k.LocalName.StartsWith(input, StringComparison.OrdinalIgnoreCase)) == 1
+                    ? keywords.First(k => k.LocalName.StartsWith(input, StringComparison.OrdinalIgnoreCase)) : null);
         }
 
         private static string Abbreviation(string name) => new string(name.TakeWhile(char.IsUpper).ToArray());
@@ -73,13 +64,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public string Message { get; set; }
         public KeywordCollection Keywords { get; } = new KeywordCollection();
         public bool AppendKeywordsToMessage { get; set; } = true;
-        public bool IsReadOnly => false;
-        public void SetMessageAndKeywords(string messageAndKeywords, string globalKeywords)
-        {
-            Message = messageAndKeywords;
-            Keywords.Clear();
-            foreach (var k in globalKeywords.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) Keywords.Add(k);
-        }
         internal string Prompt => (Message ?? "") + (AppendKeywordsToMessage ? Keywords.GetDisplayString(false) : "");
     }
 
@@ -92,17 +76,14 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         protected PromptCornerOptionsBase(string message) : base(message) { }
         public bool AllowNone { get; set; }
-        public bool AllowArbitraryInput { get; set; }
         public Point3d BasePoint { get; set; }
         public bool UseBasePoint { get; set; }
         public bool UseDashedLine { get; set; }
-        public bool LimitsChecked { get; set; }
     }
 
     public class PromptPointOptions : PromptCornerOptionsBase
     {
         public PromptPointOptions(string message) : base(message) { }
-        public PromptPointOptions(string messageAndKeywords, string globalKeywords) : base(messageAndKeywords) { SetMessageAndKeywords(messageAndKeywords, globalKeywords); }
     }
 
     public class PromptCornerOptions : PromptCornerOptionsBase
@@ -115,33 +96,12 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptStringOptions(string message) : base(message) { }
         public bool AllowSpaces { get; set; }
         public string DefaultValue { get; set; } = "";
-        public bool UseDefaultValue { get; set; }
-    }
-
-    public class PromptKeywordOptions : PromptEditorOptions
-    {
-        public PromptKeywordOptions(string message) : base(message) { }
-        public PromptKeywordOptions(string messageAndKeywords, string globalKeywords) : base(messageAndKeywords) { SetMessageAndKeywords(messageAndKeywords, globalKeywords); }
-        public bool AllowNone { get; set; }
-        public bool AllowArbitraryInput { get; set; }
     }
 
     public abstract class PromptNumericalOptions : PromptEditorOptions
     {
         protected PromptNumericalOptions(string message) : base(message) { }
         public bool AllowNone { get; set; }
-        public bool AllowZero { get; set; } = true;
-        public bool AllowNegative { get; set; } = true;
-        public bool AllowArbitraryInput { get; set; }
-        public bool UseDefaultValue { get; set; }
-    }
-
-    public class PromptIntegerOptions : PromptNumericalOptions
-    {
-        public PromptIntegerOptions(string message) : base(message) { }
-        public int DefaultValue { get; set; }
-        public int LowerLimit { get; set; } = int.MinValue;
-        public int UpperLimit { get; set; } = int.MaxValue;
     }
 
     public class PromptDoubleOptions : PromptNumericalOptions
@@ -150,27 +110,15 @@ namespace Autodesk.AutoCAD.EditorInput
         public double DefaultValue { get; set; }
     }
 
-    public class PromptDistanceOptions : PromptDoubleOptions
-    {
-        public PromptDistanceOptions(string message) : base(message) { }
-        public Point3d BasePoint { get; set; }
-        public bool UseBasePoint { get; set; }
-        public bool UseDashedLine { get; set; }
-        public bool Only2d { get; set; }
-    }
-
     public class PromptEntityOptions : PromptEditorOptions
     {
         private readonly List<KeyValuePair<Type, bool>> allowed = new List<KeyValuePair<Type, bool>>();
         private string rejectMessage = "\nInvalid selection.";
 
         public PromptEntityOptions(string message) : base(message) { }
-        public PromptEntityOptions(string messageAndKeywords, string globalKeywords) : base(messageAndKeywords) { SetMessageAndKeywords(messageAndKeywords, globalKeywords); }
         public bool AllowNone { get; set; }
-        public bool AllowObjectOnLockedLayer { get; set; }
         public void SetRejectMessage(string message) => rejectMessage = message;
         public void AddAllowedClass(Type type, bool exactMatch) => allowed.Add(new KeyValuePair<Type, bool>(type, exactMatch));
-        public void RemoveAllowedClass(Type type) => allowed.RemoveAll(a => a.Key == type);
 
         internal string RejectMessage => rejectMessage;
 
@@ -182,12 +130,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         public PromptSelectionOptions() : base("") { }
         public string MessageForAdding { get; set; }
-        public string MessageForRemoval { get; set; }
-        public bool SingleOnly { get; set; }
-        public bool SinglePickInSpace { get; set; }
-        public bool AllowDuplicates { get; set; }
-        public bool RejectObjectsOnLockedLayers { get; set; }
-        public bool RejectObjectsFromNonCurrentSpace { get; set; }
     }
 
     public class PromptResult
@@ -211,12 +153,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public Point3d PickedPoint { get; }
     }
 
-    public class PromptIntegerResult : PromptResult
-    {
-        internal PromptIntegerResult(PromptStatus status, string keyword, int value) : base(status, keyword) { Value = value; }
-        public int Value { get; }
-    }
-
     public class PromptDoubleResult : PromptResult
     {
         internal PromptDoubleResult(PromptStatus status, string keyword, double value) : base(status, keyword) { Value = value; }
@@ -230,27 +166,14 @@ namespace Autodesk.AutoCAD.EditorInput
         public SelectionSet Value { get; }
     }
 
-    public enum SelectionMethod { NonGraphical = 0, PickPoint = 1, Window = 2, Crossing = 3, Unavailable = -1 }
-
-    public class SelectedObject
-    {
-        public SelectedObject(ObjectId id, SelectionMethod method, IntPtr gsMarker) { ObjectId = id; SelectionMethod = method; }
-        public ObjectId ObjectId { get; }
-        public SelectionMethod SelectionMethod { get; }
-    }
-
-    public class SelectionSet : IEnumerable<SelectedObject>
+    public class SelectionSet
     {
         private readonly List<ObjectId> ids;
 
         internal SelectionSet(IEnumerable<ObjectId> ids) { this.ids = ids.ToList(); }
 
-        public static SelectionSet FromObjectIds(ObjectId[] ids) => new SelectionSet(ids);
         public int Count => ids.Count;
-        public SelectedObject this[int index] => new SelectedObject(ids[index], SelectionMethod.NonGraphical, IntPtr.Zero);
         public ObjectId[] GetObjectIds() => ids.ToArray();
-        public IEnumerator<SelectedObject> GetEnumerator() => ids.Select(i => new SelectedObject(i, SelectionMethod.NonGraphical, IntPtr.Zero)).GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     /// <summary>A selection filter as DXF group codes: 0 type, 8 layer, 62 colour, 1001 xdata application, -4 operators.</summary>
@@ -259,8 +182,6 @@ namespace Autodesk.AutoCAD.EditorInput
         private readonly TypedValue[] values;
 
         public SelectionFilter(TypedValue[] value) { values = value ?? new TypedValue[0]; }
-
-        public TypedValue[] GetFilter() => values;
 
         internal bool Matches(Entity e)
         {
@@ -328,8 +249,6 @@ namespace Autodesk.AutoCAD.EditorInput
 
         internal Editor(Document document) { this.document = document; }
 
-        public Document Document => document;
-
         public void WriteMessage(string message) => AcadStub.Host.Output.Write(message);
 
         public void WriteMessage(string message, params object[] parameter) =>
@@ -337,8 +256,6 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public void Regen() { }
         public void UpdateScreen() { }
-        public void UpdateTiledViewportsFromDatabase() { }
-        public void PostCommandPrompt() { }
         public Matrix3d CurrentUserCoordinateSystem { get; set; } = Matrix3d.Identity;
 
         private ViewTableRecord currentView = new ViewTableRecord();
@@ -394,36 +311,9 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             var line = Read(options.Prompt);
             if (line == null) return new PromptResult(PromptStatus.Cancel, null);
-            if (line.Length == 0 && options.UseDefaultValue) line = options.DefaultValue;
             var k = options.Keywords.Match(line);
             if (k != null) return new PromptResult(PromptStatus.Keyword, k.GlobalName);
             return new PromptResult(PromptStatus.OK, line);
-        }
-
-        public PromptResult GetKeywords(string message, params string[] globalKeywords)
-        {
-            var o = new PromptKeywordOptions(message);
-            foreach (var k in globalKeywords) o.Keywords.Add(k);
-            return GetKeywords(o);
-        }
-
-        public PromptResult GetKeywords(PromptKeywordOptions options)
-        {
-            while (true)
-            {
-                var line = Read(options.Prompt);
-                if (line == null) return new PromptResult(PromptStatus.Cancel, null);
-                if (line.Length == 0)
-                {
-                    if (options.Keywords.Default != null) return new PromptResult(PromptStatus.OK, options.Keywords.Default);
-                    if (options.AllowNone) return new PromptResult(PromptStatus.None, "");
-                    continue;
-                }
-                var k = options.Keywords.Match(line);
-                if (k != null) return new PromptResult(PromptStatus.OK, k.GlobalName);
-                if (options.AllowArbitraryInput) return new PromptResult(PromptStatus.OK, line);
-                WriteMessage("\nInvalid option keyword.");
-            }
         }
 
         public PromptPointResult GetPoint(string message) => GetPoint(new PromptPointOptions(message));
@@ -431,8 +321,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptPointResult GetPoint(PromptPointOptions options) => GetPointLike(options);
 
         public PromptPointResult GetCorner(PromptCornerOptions options) => GetPointLike(options);
-
-        public PromptPointResult GetCorner(string message, Point3d basePoint) => GetCorner(new PromptCornerOptions(message, basePoint));
 
         private PromptPointResult GetPointLike(PromptCornerOptionsBase options)
         {
@@ -452,7 +340,6 @@ namespace Autodesk.AutoCAD.EditorInput
                 }
                 var k = options.Keywords.Match(line);
                 if (k != null) return new PromptPointResult(PromptStatus.Keyword, k.GlobalName, Point3d.Origin);
-                if (options.AllowArbitraryInput) return new PromptPointResult(PromptStatus.Keyword, line, Point3d.Origin);
                 WriteMessage("\nPoint or option keyword required.");
             }
         }
@@ -470,31 +357,6 @@ namespace Autodesk.AutoCAD.EditorInput
             return true;
         }
 
-        public PromptIntegerResult GetInteger(string message) => GetInteger(new PromptIntegerOptions(message));
-
-        public PromptIntegerResult GetInteger(PromptIntegerOptions options)
-        {
-            while (true)
-            {
-                var line = Read(options.Prompt);
-                if (line == null) return new PromptIntegerResult(PromptStatus.Cancel, null, 0);
-                if (line.Length == 0)
-                {
-                    if (options.UseDefaultValue) return new PromptIntegerResult(PromptStatus.OK, null, options.DefaultValue);
-                    if (options.AllowNone) return new PromptIntegerResult(PromptStatus.None, "", 0);
-                    continue;
-                }
-                var k = options.Keywords.Match(line);
-                if (k != null) return new PromptIntegerResult(PromptStatus.Keyword, k.GlobalName, 0);
-                if (int.TryParse(line.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) &&
-                    (options.AllowZero || v != 0) && (options.AllowNegative || v >= 0) && v >= options.LowerLimit && v <= options.UpperLimit)
-                    return new PromptIntegerResult(PromptStatus.OK, null, v);
-                WriteMessage("\nRequires an integer value.");
-            }
-        }
-
-        public PromptDoubleResult GetDouble(string message) => GetDouble(new PromptDoubleOptions(message));
-
         public PromptDoubleResult GetDouble(PromptDoubleOptions options)
         {
             while (true)
@@ -503,20 +365,16 @@ namespace Autodesk.AutoCAD.EditorInput
                 if (line == null) return new PromptDoubleResult(PromptStatus.Cancel, null, 0);
                 if (line.Length == 0)
                 {
-                    if (options.UseDefaultValue) return new PromptDoubleResult(PromptStatus.OK, null, options.DefaultValue);
                     if (options.AllowNone) return new PromptDoubleResult(PromptStatus.None, "", 0);
                     continue;
                 }
                 var k = options.Keywords.Match(line);
                 if (k != null) return new PromptDoubleResult(PromptStatus.Keyword, k.GlobalName, 0);
-                if (double.TryParse(line.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var v) &&
-                    (options.AllowZero || v != 0) && (options.AllowNegative || v >= 0))
+                if (double.TryParse(line.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var v))
                     return new PromptDoubleResult(PromptStatus.OK, null, v);
                 WriteMessage("\nRequires numeric value.");
             }
         }
-
-        public PromptDoubleResult GetDistance(PromptDistanceOptions options) => GetDouble(options);
 
         public PromptEntityResult GetEntity(string message) => GetEntity(new PromptEntityOptions(message));
 
@@ -578,9 +436,8 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public PromptSelectionResult GetSelection() => GetSelection(new PromptSelectionOptions(), null);
         public PromptSelectionResult GetSelection(SelectionFilter filter) => GetSelection(new PromptSelectionOptions(), filter);
-        public PromptSelectionResult GetSelection(PromptSelectionOptions options) => GetSelection(options, null);
 
-        /// <summary>Reads lines of handles, points or ALL until an empty line (one line if SingleOnly); the filter drops what it does not match.</summary>
+        /// <summary>Reads lines of handles, points or ALL until an empty line ; the filter drops what it does not match.</summary>
         public PromptSelectionResult GetSelection(PromptSelectionOptions options, SelectionFilter filter)
         {
             var chosen = new List<Entity>();
@@ -599,7 +456,6 @@ namespace Autodesk.AutoCAD.EditorInput
                         else WriteMessage("\n0 found");
                     }
                 }
-                if (options.SingleOnly) break;
             }
             var result = chosen.Distinct().Where(e => filter == null || filter.Matches(e)).Select(e => e.ObjectId).ToList();
             return new PromptSelectionResult(result.Count == 0 ? PromptStatus.Error : PromptStatus.OK, new SelectionSet(result));
@@ -621,9 +477,6 @@ namespace Autodesk.AutoCAD.EditorInput
             implied = selectedObjects ?? new ObjectId[0];
             document.RaiseImpliedSelectionChanged();
         }
-
-        /// <summary>Runs a command with the given inputs, as (command ...) does.</summary>
-        public void Command(params object[] parameter) => RunCommand(parameter);
 
         private static void RunCommand(object[] parameter)
         {

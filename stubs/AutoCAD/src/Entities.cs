@@ -160,7 +160,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Point3d Location { get => location; set => location = value; }
         public string Contents { get => contents; set => contents = value ?? ""; }
-        public double Rotation { get => rotation; set => rotation = value; }
 
         public ObjectId TextStyleId
         {
@@ -444,8 +443,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private Point3d[] points = new Point3d[4];
 
         public Solid() { }
-        public Solid(Point3d pointer1, Point3d pointer2, Point3d pointer3) : this(pointer1, pointer2, pointer3, pointer3) { }
-        public Solid(Point3d pointer1, Point3d pointer2, Point3d pointer3, Point3d pointer4) { points = new[] { pointer1, pointer2, pointer3, pointer4 }; }
 
         public Point3d GetPointAt(short index)
         {

@@ -16,7 +16,7 @@ namespace Autodesk.AutoCAD.Geometry
 
         public double EqualVector { get; }
         public double EqualPoint { get; }
-        public static Tolerance Global { get; set; } = new Tolerance(1e-12, 1e-10);
+        public static Tolerance Global { get; } = new Tolerance(1e-12, 1e-10);
     }
 
     public struct Point2d : IEquatable<Point2d>
@@ -34,15 +34,8 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector2d GetVectorTo(Point2d p) => new Vector2d(p.X - X, p.Y - Y);
         public Vector2d GetAsVector() => new Vector2d(X, Y);
         public Point2d Add(Vector2d v) => this + v;
-        public Point2d Subtract(Vector2d v) => this - v;
-        public Point2d RotateBy(double angle, Point2d center)
-        {
-            double c = Math.Cos(angle), s = Math.Sin(angle), dx = X - center.X, dy = Y - center.Y;
-            return new Point2d(center.X + dx * c - dy * s, center.Y + dx * s + dy * c);
-        }
         public bool IsEqualTo(Point2d p) => IsEqualTo(p, Tolerance.Global);
         public bool IsEqualTo(Point2d p, Tolerance tol) => DistanceTo(p) <= tol.EqualPoint;
-        public double[] ToArray() => new[] { X, Y };
 
         public static Point2d operator +(Point2d p, Vector2d v) => new Point2d(p.X + v.X, p.Y + v.Y);
         public static Point2d operator -(Point2d p, Vector2d v) => new Point2d(p.X - v.X, p.Y - v.Y);
@@ -71,9 +64,7 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector3d GetVectorTo(Point3d p) => new Vector3d(p.X - X, p.Y - Y, p.Z - Z);
         public Vector3d GetAsVector() => new Vector3d(X, Y, Z);
         public Point3d Add(Vector3d v) => this + v;
-        public Point3d Subtract(Vector3d v) => this - v;
         public Point3d TransformBy(Matrix3d m) => m.Apply(this);
-        public Point3d RotateBy(double angle, Vector3d axis, Point3d center) => TransformBy(Matrix3d.Rotation(angle, axis, center));
         public Point2d Convert2d(Plane plane) => new Point2d(X, Y);
         public bool IsEqualTo(Point3d p) => IsEqualTo(p, Tolerance.Global);
         public bool IsEqualTo(Point3d p, Tolerance tol) => DistanceTo(p) <= tol.EqualPoint;
@@ -97,8 +88,6 @@ namespace Autodesk.AutoCAD.Geometry
 
         public double X { get; }
         public double Y { get; }
-        public static Vector2d XAxis => new Vector2d(1, 0);
-        public static Vector2d YAxis => new Vector2d(0, 1);
         public double Length => Math.Sqrt(X * X + Y * Y);
         /// <summary>Angle from the X axis, 0..2pi.</summary>
         public double Angle { get { var a = Math.Atan2(Y, X); return a < 0 ? a + 2 * Math.PI : a; } }
@@ -138,18 +127,10 @@ namespace Autodesk.AutoCAD.Geometry
         public double DotProduct(Vector3d v) => X * v.X + Y * v.Y + Z * v.Z;
         public Vector3d CrossProduct(Vector3d v) => new Vector3d(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);
         public double GetAngleTo(Vector3d v) => Math.Acos(Math.Max(-1, Math.Min(1, GetNormal().DotProduct(v.GetNormal()))));
-        /// <summary>Angle from this vector to v, counter-clockwise about the reference axis.</summary>
-        public double GetAngleTo(Vector3d v, Vector3d referenceVector)
-        {
-            var a = GetAngleTo(v);
-            return CrossProduct(v).DotProduct(referenceVector) < 0 ? 2 * Math.PI - a : a;
-        }
         public Vector3d GetPerpendicularVector() => Math.Abs(X) < 0.015625 && Math.Abs(Y) < 0.015625 ? new Vector3d(Z, 0, -X) : new Vector3d(-Y, X, 0);
         public Vector3d Negate() => new Vector3d(-X, -Y, -Z);
         public Vector3d TransformBy(Matrix3d m) => m.ApplyVector(this);
-        public Vector3d RotateBy(double angle, Vector3d axis) => TransformBy(Matrix3d.Rotation(angle, axis, Point3d.Origin));
         public bool IsParallelTo(Vector3d v) => CrossProduct(v).Length <= Tolerance.Global.EqualVector * Length * v.Length + 1e-12;
-        public bool IsEqualTo(Vector3d v) => (this - v).Length <= Tolerance.Global.EqualVector;
 
         public static Vector3d operator *(Vector3d v, double d) => new Vector3d(v.X * d, v.Y * d, v.Z * d);
         public static Vector3d operator *(double d, Vector3d v) => v * d;
@@ -171,14 +152,10 @@ namespace Autodesk.AutoCAD.Geometry
         public Matrix3d(double[] data) { m = (double[])data.Clone(); }
 
         private double[] M => m ?? new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 };
-        public double this[int row, int column] => M[row * 4 + column];
         public static Matrix3d Identity => new Matrix3d(new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 });
 
         public static Matrix3d Displacement(Vector3d v) =>
             new Matrix3d(new double[] { 1, 0, 0, v.X, 0, 1, 0, v.Y, 0, 0, 1, v.Z, 0, 0, 0, 1 });
-
-        public static Matrix3d Scaling(double s, Point3d center) =>
-            new Matrix3d(new double[] { s, 0, 0, center.X * (1 - s), 0, s, 0, center.Y * (1 - s), 0, 0, s, center.Z * (1 - s), 0, 0, 0, 1 });
 
         public static Matrix3d Rotation(double angle, Vector3d axis, Point3d center)
         {
@@ -205,9 +182,6 @@ namespace Autodesk.AutoCAD.Geometry
             return new Matrix3d(r);
         }
 
-        public Matrix3d PostMultiplyBy(Matrix3d right) => this * right;
-        public Matrix3d PreMultiplyBy(Matrix3d left) => left * this;
-
         internal Point3d Apply(Point3d p) => new Point3d(
             M[0] * p.X + M[1] * p.Y + M[2] * p.Z + M[3],
             M[4] * p.X + M[5] * p.Y + M[6] * p.Z + M[7],
@@ -221,10 +195,7 @@ namespace Autodesk.AutoCAD.Geometry
 
     public class Plane
     {
-        public Plane() : this(Point3d.Origin, Vector3d.ZAxis) { }
-        public Plane(Point3d origin, Vector3d normal) { PointOnPlane = origin; Normal = normal; }
-        public Point3d PointOnPlane { get; }
-        public Vector3d Normal { get; }
+        public Plane(Point3d origin, Vector3d normal) { }
     }
 
     public class Point3dCollection : List<Point3d>
@@ -236,6 +207,5 @@ namespace Autodesk.AutoCAD.Geometry
     public class Point2dCollection : List<Point2d>
     {
         public Point2dCollection() { }
-        public Point2dCollection(Point2d[] points) : base(points) { }
     }
 }

@@ -20,7 +20,6 @@ namespace Autodesk.AutoCAD.Geometry
     public class DoubleCollection : List<double>
     {
         public DoubleCollection() { }
-        public DoubleCollection(double[] values) : base(values) { }
     }
 
     public class LineSegment3d

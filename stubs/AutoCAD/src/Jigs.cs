@@ -36,7 +36,6 @@ namespace Autodesk.AutoCAD.EditorInput
     public class JigPromptPointOptions : PromptOptions
     {
         public JigPromptPointOptions() : base("") { }
-        public JigPromptPointOptions(string message) : base(message) { }
         public UserInputControls UserInputControls { get; set; }
         public Point3d BasePoint { get; set; }
         public bool UseBasePoint { get; set; }

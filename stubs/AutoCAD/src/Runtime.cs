@@ -28,16 +28,10 @@ namespace Autodesk.AutoCAD.Runtime
         public CommandMethodAttribute(string groupName, string globalName, CommandFlags flags) : this(groupName, globalName, null, flags) { }
         public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags)
         {
-            GroupName = groupName;
             GlobalName = globalName;
-            LocalizedNameId = localizedNameId;
-            Flags = flags;
         }
 
-        public string GroupName { get; }
         public string GlobalName { get; }
-        public string LocalizedNameId { get; }
-        public CommandFlags Flags { get; }
     }
 
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
@@ -117,7 +111,6 @@ namespace Autodesk.AutoCAD.Runtime
 
     public class Exception : System.Exception
     {
-        public Exception() : this(ErrorStatus.NotImplementedYet) { }
         public Exception(ErrorStatus errorStatus) : base(errorStatus.ToString()) { ErrorStatus = errorStatus; }
         public Exception(ErrorStatus errorStatus, string message) : base(message) { ErrorStatus = errorStatus; }
         public ErrorStatus ErrorStatus { get; }

@@ -71,9 +71,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private List<ObjectId> entities = new List<ObjectId>();
         public bool HasAttributeDefinitions => this.Cast<ObjectId>().Any(id => id.Target is AttributeDefinition);
 
-        public bool IsLayout => Name != null && Name.StartsWith("*", StringComparison.Ordinal) &&
-            (Name.StartsWith(ModelSpace, StringComparison.OrdinalIgnoreCase) || Name.StartsWith(PaperSpace, StringComparison.OrdinalIgnoreCase));
-
         public ObjectId AppendEntity(Entity entity)
         {
             if (database == null) throw new Exception(ErrorStatus.NotInDatabase);
@@ -115,9 +112,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     [DxfName("LAYER")]
     public class LayerTableRecord : SymbolTableRecord
     {
-        public bool IsOff { get; set; }
-        public bool IsFrozen { get; set; }
-        public bool IsLocked { get; set; }
         public string Description { get; set; } = "";
         public Colors.Color Color { get; set; } = Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, 7);
         public LineWeight LineWeight { get; set; } = LineWeight.ByLineWeightDefault;
@@ -198,7 +192,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Linetype { get; set; } = "ByLayer";
         public bool Visible { get; set; } = true;
 
-        public ObjectId BlockId => ownerId;
 
         /// <summary>A new entity lies on the current layer of the working drawing, as in the host.</summary>
         protected Entity() => SetDatabaseDefaults(HostApplicationServices.WorkingDatabase);
@@ -260,13 +253,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         /// <summary>Moves, turns or scales the entity in place.</summary>
         public virtual void TransformBy(Geometry.Matrix3d transform) => throw new Exception(ErrorStatus.NotApplicable);
-
-        public virtual Entity GetTransformedCopy(Geometry.Matrix3d transform)
-        {
-            var copy = (Entity)Clone();
-            copy.TransformBy(transform);
-            return copy;
-        }
 
         /// <summary>Breaks the entity into simpler ones, not in any database.</summary>
         public virtual void Explode(DBObjectCollection entitySet) => throw new Exception(ErrorStatus.NotApplicable);
