@@ -75,8 +75,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool Equals(Handle other) => Value == other.Value;
         public override bool Equals(object obj) => obj is Handle h && Equals(h);
         public override int GetHashCode() => Value.GetHashCode();
-        public static bool operator ==(Handle a, Handle b) => a.Value == b.Value;
-        public static bool operator !=(Handle a, Handle b) => a.Value != b.Value;
         public override string ToString() => Value.ToString("X");
     }
 
@@ -101,8 +99,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public int CompareTo(ObjectId other) => (Target?.handle ?? 0).CompareTo(other.Target?.handle ?? 0);
         public static bool operator ==(ObjectId a, ObjectId b) => a.Equals(b);
         public static bool operator !=(ObjectId a, ObjectId b) => !a.Equals(b);
-        public static bool operator <(ObjectId a, ObjectId b) => a.CompareTo(b) < 0;
-        public static bool operator >(ObjectId a, ObjectId b) => a.CompareTo(b) > 0;
         public override string ToString() => "(" + (Target?.handle ?? 0) + ")";
     }
 

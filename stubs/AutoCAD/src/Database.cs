@@ -23,7 +23,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Database(bool buildDefaultDrawing, bool noDocument)
         {
-            TransactionManager = new ApplicationServices.TransactionManager(this);
+            TransactionManager = new ApplicationServices.TransactionManager();
             if (buildDefaultDrawing) BuildDefaultDrawing();
         }
 
@@ -131,9 +131,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal readonly List<Transaction> active = new List<Transaction>();
 
-        internal TransactionManager(Database database) { Database = database; }
+        internal TransactionManager() { }
 
-        internal Database Database { get; }
         public Transaction TopTransaction => active.LastOrDefault();
         public int NumberOfActiveTransactions => active.Count;
 
@@ -260,6 +259,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
 {
     public class TransactionManager : DatabaseServices.TransactionManager
     {
-        internal TransactionManager(DatabaseServices.Database database) : base(database) { }
+        internal TransactionManager() { }
     }
 }

@@ -59,21 +59,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return id;
         }
 
-        public ObjectId Remove(string key)
-        {
-            int i = IndexOf(key);
-            if (i < 0) throw new Exception(ErrorStatus.KeyNotFound);
-            var id = values[i];
-            keys.RemoveAt(i);
-            values.RemoveAt(i);
-            return id;
-        }
-
-        public void Remove(ObjectId id)
-        {
-            foreach (var i in Live().ToList()) if (values[i] == id) Remove(keys[i]);
-        }
-
         public IEnumerator<DBDictionaryEntry> GetEnumerator() =>
             Live().Select(i => new DBDictionaryEntry(keys[i], values[i])).ToList().GetEnumerator();
 

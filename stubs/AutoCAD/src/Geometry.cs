@@ -22,12 +22,10 @@ namespace Autodesk.AutoCAD.Geometry
     public struct Point2d : IEquatable<Point2d>
     {
         public Point2d(double x, double y) { X = x; Y = y; }
-        public Point2d(double[] xy) : this(xy[0], xy[1]) { }
 
         public double X { get; }
         public double Y { get; }
         public static Point2d Origin => new Point2d(0, 0);
-        public double this[int i] => i == 0 ? X : Y;
 
         public double DistanceTo(Point2d p) => GetVectorTo(p).Length;
         public double GetDistanceTo(Point2d p) => DistanceTo(p);
@@ -40,8 +38,6 @@ namespace Autodesk.AutoCAD.Geometry
         public static Point2d operator +(Point2d p, Vector2d v) => new Point2d(p.X + v.X, p.Y + v.Y);
         public static Point2d operator -(Point2d p, Vector2d v) => new Point2d(p.X - v.X, p.Y - v.Y);
         public static Vector2d operator -(Point2d a, Point2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
-        public static bool operator ==(Point2d a, Point2d b) => a.Equals(b);
-        public static bool operator !=(Point2d a, Point2d b) => !a.Equals(b);
         public bool Equals(Point2d o) => X == o.X && Y == o.Y;
         public override bool Equals(object obj) => obj is Point2d o && Equals(o);
         public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 31);
@@ -58,7 +54,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double Y { get; }
         public double Z { get; }
         public static Point3d Origin => new Point3d(0, 0, 0);
-        public double this[int i] => i == 0 ? X : i == 1 ? Y : Z;
 
         public double DistanceTo(Point3d p) => GetVectorTo(p).Length;
         public Vector3d GetVectorTo(Point3d p) => new Vector3d(p.X - X, p.Y - Y, p.Z - Z);
@@ -73,7 +68,6 @@ namespace Autodesk.AutoCAD.Geometry
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
         public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        public static Point3d operator *(Matrix3d m, Point3d p) => m.Apply(p);
         public static bool operator ==(Point3d a, Point3d b) => a.Equals(b);
         public static bool operator !=(Point3d a, Point3d b) => !a.Equals(b);
         public bool Equals(Point3d o) => X == o.X && Y == o.Y && Z == o.Z;
@@ -100,10 +94,7 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector2d RotateBy(double angle) => new Vector2d(X * Math.Cos(angle) - Y * Math.Sin(angle), X * Math.Sin(angle) + Y * Math.Cos(angle));
 
         public static Vector2d operator *(Vector2d v, double d) => new Vector2d(v.X * d, v.Y * d);
-        public static Vector2d operator *(double d, Vector2d v) => v * d;
         public static Vector2d operator /(Vector2d v, double d) => new Vector2d(v.X / d, v.Y / d);
-        public static Vector2d operator +(Vector2d a, Vector2d b) => new Vector2d(a.X + b.X, a.Y + b.Y);
-        public static Vector2d operator -(Vector2d a, Vector2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
         public static Vector2d operator -(Vector2d a) => a.Negate();
         public bool Equals(Vector2d o) => X == o.X && Y == o.Y;
         public override bool Equals(object obj) => obj is Vector2d o && Equals(o);
@@ -133,11 +124,9 @@ namespace Autodesk.AutoCAD.Geometry
         public bool IsParallelTo(Vector3d v) => CrossProduct(v).Length <= Tolerance.Global.EqualVector * Length * v.Length + 1e-12;
 
         public static Vector3d operator *(Vector3d v, double d) => new Vector3d(v.X * d, v.Y * d, v.Z * d);
-        public static Vector3d operator *(double d, Vector3d v) => v * d;
         public static Vector3d operator /(Vector3d v, double d) => new Vector3d(v.X / d, v.Y / d, v.Z / d);
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        public static Vector3d operator -(Vector3d a) => a.Negate();
         public bool Equals(Vector3d o) => X == o.X && Y == o.Y && Z == o.Z;
         public override bool Equals(object obj) => obj is Vector3d o && Equals(o);
         public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 31) ^ (Z.GetHashCode() * 17);

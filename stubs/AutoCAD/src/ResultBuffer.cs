@@ -41,8 +41,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool Equals(TypedValue other) => TypeCode == other.TypeCode && Equals(Value, other.Value);
         public override bool Equals(object obj) => obj is TypedValue other && Equals(other);
         public override int GetHashCode() => TypeCode ^ (Value?.GetHashCode() ?? 0);
-        public static bool operator ==(TypedValue a, TypedValue b) => a.Equals(b);
-        public static bool operator !=(TypedValue a, TypedValue b) => !a.Equals(b);
 
         public override string ToString() =>
             "(" + TypeCode + "," + Convert.ToString(Value, CultureInfo.InvariantCulture) + ")";
@@ -73,7 +71,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void Add(TypedValue value) => values.Add(value);
 
-        public void Add(object value) => values.Add((TypedValue)value);
 
         public TypedValue[] AsArray() => values.ToArray();
 

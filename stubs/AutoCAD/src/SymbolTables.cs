@@ -20,7 +20,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Live.FirstOrDefault(r => string.Equals(((SymbolTableRecord)r.Target).Name, name, StringComparison.OrdinalIgnoreCase));
 
         public bool Has(string key) => !Find(key).IsNull;
-        public bool Has(ObjectId id) => Live.Contains(id);
 
         public ObjectId this[string key]
         {
@@ -190,7 +189,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Layer { get; set; } = "0";
         public int ColorIndex { get; set; } = 256;
         public string Linetype { get; set; } = "ByLayer";
-        public bool Visible { get; set; } = true;
 
 
         /// <summary>A new entity lies on the current layer of the working drawing, as in the host.</summary>
@@ -256,9 +254,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         /// <summary>Breaks the entity into simpler ones, not in any database.</summary>
         public virtual void Explode(DBObjectCollection entitySet) => throw new Exception(ErrorStatus.NotApplicable);
-
-        public void IntersectWith(Entity entityPointer, Intersect intersectType, Geometry.Point3dCollection points, IntPtr thisGraphicSystemMarker, IntPtr otherGraphicSystemMarker) =>
-            Intersections(entityPointer, intersectType, points, false);
 
         public void IntersectWith(Entity entityPointer, Intersect intersectType, Geometry.Plane projectionPlane, Geometry.Point3dCollection points, IntPtr thisGraphicSystemMarker, IntPtr otherGraphicSystemMarker) =>
             Intersections(entityPointer, intersectType, points, true);
