@@ -31,7 +31,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double GetDistanceTo(Point2d p) => DistanceTo(p);
         public Vector2d GetVectorTo(Point2d p) => new Vector2d(p.X - X, p.Y - Y);
         public Vector2d GetAsVector() => new Vector2d(X, Y);
-        public Point2d Add(Vector2d v) => this + v;
         public bool IsEqualTo(Point2d p) => IsEqualTo(p, Tolerance.Global);
         public bool IsEqualTo(Point2d p, Tolerance tol) => DistanceTo(p) <= tol.EqualPoint;
 
