@@ -1,18 +1,13 @@
-using System.Collections.Generic;
 using System.Data;
 
 namespace Cyvovo.Beldalio.SolteVel.Common
 {
 	/// <summary>
-	/// Where the library's messages go: shown at once, or kept silently until asked for.
+	/// Where the library's messages go.
 	/// </summary>
 	public interface IErrorHandler
 	{
 		void ShowMessage(string error);
-		void SilentMessage(string error);
-		void ClearSilentMessages();
-		List<string> GetSilentMessages();
-		List<string> GetSilentMessages(bool ClearSilentMessages);
 	}
 
 	/// <summary>

@@ -9,12 +9,10 @@ namespace RegulationEditor
     {
       Tables.Add(new VIDKASELIDataTable());
       Tables.Add(new VIDKATYPEDataTable());
-      Tables.Add(new VIDKADBVERDataTable());
     }
 
     public VIDKASELIDataTable VIDKASELI => (VIDKASELIDataTable)Tables["VIDKASELI"];
     public VIDKATYPEDataTable VIDKATYPE => (VIDKATYPEDataTable)Tables["VIDKATYPE"];
-    public VIDKADBVERDataTable VIDKADBVER => (VIDKADBVERDataTable)Tables["VIDKADBVER"];
 
     public class VIDKASELIDataTable : TypedDataTable<VIDKASELIRow>
     {

@@ -8,15 +8,6 @@ namespace RegulationEditor
   /// </summary>
   public class RegulationDs : DataSet
   {
-    public RegulationDs() : base("RegulationDs")
-    {
-      Tables.Add(new DataTable1DataTable());
-      Tables.Add(new NPAPREGDESCDataTable());
-      Tables.Add(new NPAPREGMAPTYPESDataTable());
-      Tables.Add(new NPAPREGLEGENDTYPESDataTable());
-      Tables.Add(new NPAPREGSETTINGSDataTable());
-    }
-
     public class DataTable1DataTable : TypedDataTable<DataTable1Row>
     {
       public DataTable1DataTable() : base("DataTable1", "REGCODE", "REGDESCROWNUM", typeof(decimal), "REGDESCROW", "REGDESCLANG", "REGTEXT", "REGSHORTCUT",
