@@ -181,6 +181,7 @@ namespace Autodesk.AutoCAD.Geometry
             M[8] * v.X + M[9] * v.Y + M[10] * v.Z);
     }
 
+    /// <summary>A projection plane for IntersectWith, which always projects onto XY.</summary>
     public class Plane
     {
         public Plane(Point3d origin, Vector3d normal) { }
