@@ -23,7 +23,10 @@ public class NationalSchemaTests : KuntaGmlSession
 
         var area = "ak-" + planId + "-BL840-" + Handle(d.Area);
         Assert.Equal("PlanObject", Feature(export, area).Name.LocalName);
-        Assert.Equal("10.000000000000 10.000000000000", Feature(export, area).Descendants(Gml + "pos").First().Value);
+        var ring = Feature(export, area).Descendants(Gml + "pos").Select(p => p.Value).ToList();
+        Assert.Equal("10.000000000000 10.000000000000", ring.First());
+        Assert.Equal(ring.First(), ring.Last());
+        Assert.Equal(5, ring.Count);
         var usage = Feature(export, "ak-" + planId + "-001-" + Handle(d.Usage));
         Assert.Equal("#" + area, (string)usage.Element(Plan + "target").Attribute(Xlink + "href"));
         Assert.EndsWith("RY_Kaavamaarayslaji_AK/code/0101", (string)usage.Element(Plan + "type").Attribute(Xlink + "href"));

@@ -46,6 +46,8 @@ public class DatabaseTests : IDisposable
             var output = session.Run("(vid_sql 0 '(\"1100 SELECT nimi FROM kaivo WHERE id = 1\") '(\"2000 UPDATE kaivo SET nimi = '#1' || '-2' WHERE id = 2\") '(\"1200 SELECT id, nimi, syvyys FROM kaivo ORDER BY id\"))");
             Assert.Contains("\n2000 UPDATE kaivo SET nimi = '#1' || '-2' WHERE id = 2\n", output);
             Assert.EndsWith("\n(((\"K1\")) ((1.0 \"K1\" 2.5) (2.0 \"K1-2\" \"\")))\n", output);
+            // Mode 8 gives numbers as text, as Oracle prints them.
+            Assert.EndsWith("\n(((\"1\" \"2.5\")))\n", session.Run("(vid_sql 8 '(\"1200 SELECT id, syvyys FROM kaivo WHERE id = 1\"))"));
 
             // An empty first query skips one statement ("1000 1 0"); "-2 1" skips one; "-1 text" ends all with the text.
             session.Run("(set_sql_dbg_off)");

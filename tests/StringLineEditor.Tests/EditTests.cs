@@ -221,7 +221,8 @@ public class EditTests : PluginSession
         var handles = string.Join(" ", sections.Select(s => s.Handle.ToString()));
 
         Assert.Contains("Piirrettiin 2 taiteviivaa 3 poikkileikkauksesta.", session.Run("MILEREXCombineCrossSections", handles, "", "E"));
-        Assert.Contains("Piirrettiin 3 taiteviivaa 3 poikkileikkauksesta.", session.Run("MILEREXCombineCrossSections", handles, "", "K"));
+        // Enter answers the default, K.
+        Assert.Contains("Piirrettiin 3 taiteviivaa 3 poikkileikkauksesta.", session.Run("MILEREXCombineCrossSections", handles, "", ""));
 
         var lines = All<Polyline3d>().Where(p => p.Layer != SectionLayer).ToList();
         Assert.Equal(new[] { "", "122", "name", "122_1" }, Info(lines[2]));

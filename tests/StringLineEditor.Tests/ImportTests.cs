@@ -66,7 +66,8 @@ public class ImportTests : PluginSession
         Assert.Contains("Virheellinen toleranssin arvo.", session.Run("MILEREXImportSurfaceWithCheck", path, "abc"));
         Assert.Empty(All<Face>());
 
-        var output = session.Run("MILEREXImportSurfaceWithCheck", path, "0.001");
+        // Enter takes the default tolerance, 0.001.
+        var output = session.Run("MILEREXImportSurfaceWithCheck", path, "");
 
         Assert.Contains("Hylättiin 1 virheellistä kolmiota.", output);
         Assert.Contains("Dulikaattipiste pintamallissa : 210.0003,110.0004,13.2 -- 210,110,13 ero = 0.2", output);

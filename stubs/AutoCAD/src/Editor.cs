@@ -64,7 +64,11 @@ namespace Autodesk.AutoCAD.EditorInput
         public string Message { get; set; }
         public KeywordCollection Keywords { get; } = new KeywordCollection();
         public bool AppendKeywordsToMessage { get; set; } = true;
-        internal string Prompt => (Message ?? "") + (AppendKeywordsToMessage ? Keywords.GetDisplayString(false) : "");
+        internal string Prompt => (Message ?? "") + (AppendKeywordsToMessage ? Keywords.GetDisplayString(false) : "") +
+                                  (ShownDefault != null ? " <" + ShownDefault + ">" : "");
+
+        /// <summary>The default an empty answer takes, as the prompt shows it; null where none was set.</summary>
+        internal virtual string ShownDefault => null;
     }
 
     public abstract class PromptEditorOptions : PromptOptions
@@ -94,8 +98,11 @@ namespace Autodesk.AutoCAD.EditorInput
     public class PromptStringOptions : PromptEditorOptions
     {
         public PromptStringOptions(string message) : base(message) { }
+        private string defaultValue;
+
         public bool AllowSpaces { get; set; }
-        public string DefaultValue { get; set; } = "";
+        public string DefaultValue { get => defaultValue ?? ""; set => defaultValue = value; }
+        internal override string ShownDefault => defaultValue;
     }
 
     public abstract class PromptNumericalOptions : PromptEditorOptions
@@ -106,8 +113,11 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class PromptDoubleOptions : PromptNumericalOptions
     {
+        private double? defaultValue;
+
         public PromptDoubleOptions(string message) : base(message) { }
-        public double DefaultValue { get; set; }
+        public double DefaultValue { get => defaultValue ?? 0; set => defaultValue = value; }
+        internal override string ShownDefault => defaultValue?.ToString(CultureInfo.InvariantCulture);
     }
 
     public class PromptEntityOptions : PromptEditorOptions
@@ -311,6 +321,7 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             var line = Read(options.Prompt);
             if (line == null) return new PromptResult(PromptStatus.Cancel, null);
+            if (line.Length == 0 && options.ShownDefault != null) return new PromptResult(PromptStatus.OK, options.DefaultValue);
             var k = options.Keywords.Match(line);
             if (k != null) return new PromptResult(PromptStatus.Keyword, k.GlobalName);
             return new PromptResult(PromptStatus.OK, line);
@@ -365,6 +376,7 @@ namespace Autodesk.AutoCAD.EditorInput
                 if (line == null) return new PromptDoubleResult(PromptStatus.Cancel, null, 0);
                 if (line.Length == 0)
                 {
+                    if (options.ShownDefault != null) return new PromptDoubleResult(PromptStatus.OK, null, options.DefaultValue);
                     if (options.AllowNone) return new PromptDoubleResult(PromptStatus.None, "", 0);
                     continue;
                 }

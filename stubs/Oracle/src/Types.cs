@@ -29,7 +29,8 @@ namespace Oracle.ManagedDataAccess.Types
         public OracleDecimal(decimal value) { this.value = value; }
 
         public bool IsNull => value == null;
-        public override string ToString() => value?.ToString(CultureInfo.InvariantCulture) ?? "null";
+        /// <summary>As Oracle prints a NUMBER: no trailing zeros, no trailing point.</summary>
+        public override string ToString() => value?.ToString("0." + new string('#', 28), CultureInfo.InvariantCulture) ?? "null";
     }
 
     /// <summary>An Oracle DATE: a date with its time of day.</summary>
