@@ -91,10 +91,8 @@ namespace AreaPlanningCommands {
                             return;
                         Point3d a = pline.GetPoint3dAt(0), b = pline.GetPoint3dAt(1);
                         Vector3d along = (b - a).GetNormal();
-                        drawn.Add(new DBText {
-                            TextString = text, Height = scale, Rotation = Math.Atan2(along.Y, along.X),
-                            Position = a + (b - a) / 2 + along.GetPerpendicularVector() * scale / 2
-                        });
+                        Point3d at = a + (b - a) / 2 + along.GetPerpendicularVector() * scale / 2;
+                        drawn.Add(CentredText(text, at, Math.Atan2(along.Y, along.X)));
                     }
                 } else {
                     string text = template.Contains("%s") ? FillTemplate(ed) : (value != "" ? value : template);
@@ -103,7 +101,7 @@ namespace AreaPlanningCommands {
                     PromptPointResult pt = ed.GetPoint("\nTekstin paikka : ");
                     if (pt.Status != PromptStatus.OK)
                         return;
-                    drawn.Add(new DBText { TextString = text, Height = scale, Position = pt.Value });
+                    drawn.Add(CentredText(text, pt.Value, 0));
                 }
                 foreach (Entity ent in drawn) {
                     ent.Layer = layer;
@@ -112,6 +110,14 @@ namespace AreaPlanningCommands {
                 }
                 tr.Commit();
             }
+        }
+
+        /// <summary>A text centred on its point: the plan's texts are read by their alignment point.</summary>
+        DBText CentredText(string text, Point3d at, double rotation) {
+            return new DBText {
+                TextString = text, Height = scale, Rotation = rotation, Position = at,
+                HorizontalMode = TextHorizontalMode.TextCenter, AlignmentPoint = at
+            };
         }
 
         /// <summary>Points until Enter; a line ending at its start point is closed.</summary>

@@ -116,3 +116,11 @@ INSERT INTO user_sdo_geom_metadata (table_name, column_name, srid)
   WHERE table_schema = 'public' AND udt_name IN ('sdo_geometry', 'sdo_point_type');
 INSERT INTO user_sdo_geom_metadata VALUES ('NPMJMAPS', 'GEOMETRY', 3067);
 RESET ROLE;
+
+-- The publishing accounts the commands name: appub (MILEREXApPublishPlanLegend) and mappub
+-- (-MILEREXApPublishMap), with the password the code gives them. Each works as the owner of the
+-- tables, as an Oracle user in its own schema.
+DO $$ BEGIN CREATE ROLE appub LOGIN PASSWORD '<password>' IN ROLE kaavoittaja; EXCEPTION WHEN duplicate_object THEN NULL; END $$;
+DO $$ BEGIN CREATE ROLE mappub LOGIN PASSWORD '<password>' IN ROLE kaavoittaja; EXCEPTION WHEN duplicate_object THEN NULL; END $$;
+ALTER ROLE appub SET role TO kaavoittaja;
+ALTER ROLE mappub SET role TO kaavoittaja;

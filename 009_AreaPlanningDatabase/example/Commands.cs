@@ -127,6 +127,8 @@ namespace AreaPlanningExample
         public void ManagePlans()
         {
             bool publish = Ask("Julkaistut kaavat");
+            if (!planDb.Logon(!planDb.LogonOk))
+                return;
             var plans = planDb.GetSavedPlans(publish);
             foreach (var plan in plans ?? new Dictionary<string, string>())
                 Tell(plan.Value, plan.Key);

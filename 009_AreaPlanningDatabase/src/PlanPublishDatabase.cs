@@ -439,6 +439,7 @@ namespace AreaPlanningDatabase
       planObjects.isVidPlan = isVidPlan;
       if(!planObjects.SelectLegend("\nValitse selitysosan kohteet : ", filterStr)) return false;
       
+      ReadDescriptionsFromRegulationFile("");
       cmd = oConnection.CreateCommand();
       OracleTransaction tr = oConnection.BeginTransaction();
       cmd.Transaction = tr;

@@ -117,11 +117,16 @@ public class CommandsTests : KuntaGmlSession
         Choose(tree, "Aluerajat", "Korttelin raja");
         Run("10,10", "90,10", "90,70", "10,70", "10,10", "");
         var drawn = Model().Select(id => Open<Entity>(id)).ToList();
-        Assert.Equal("AK", ((DBText)drawn.Single(e => e.Layer == "K00214T__A_001")).TextString);
+        // Texts are centred on their point: readers take it from the alignment point.
+        var usage = (DBText)drawn.Single(e => e.Layer == "K00214T__A_001");
+        Assert.Equal("AK", usage.TextString);
+        Assert.Equal(new Autodesk.AutoCAD.Geometry.Point3d(50, 50, 0), usage.AlignmentPoint);
         Assert.Equal(2, ((Polyline)drawn.Single(e => e.Layer == "K01201T__A_0101" && e is Polyline)).NumberOfVertices);
-        Assert.Equal("4 m", ((DBText)drawn.Single(e => e.Layer == "K01201T__A_0101" && e is DBText)).TextString);
+        var lineText = (DBText)drawn.Single(e => e.Layer == "K01201T__A_0101" && e is DBText);
+        Assert.Equal("4 m", lineText.TextString);
+        Assert.Equal(new Autodesk.AutoCAD.Geometry.Point3d(50, 21.25, 0), lineText.AlignmentPoint);
         Assert.Equal("1301", ((BlockReference)drawn.Single(e => e.Layer == "K01301T__A_0301")).Name);
-        Assert.True(((Polyline)drawn.Single(e => e.Layer == "K00260T__BL840")).Closed);
+        Assert.True(((Polyline)drawn.Single(e => e.Layer == "K00268T__BL840")).Closed);
 
         // The drawn objects are the regulations that the menu file gives back.
         var plan = new PlanDatabase();
@@ -244,6 +249,15 @@ public class CommandsTests : KuntaGmlSession
         Answer(Press("OK"));
         Run("MILEREXApPublishPlanLegend");
         Assert.StartsWith("Kirjautuminen epäonnistui: ", messages.Single());
+
+        // On a fresh login, its own account and database take it.
+        Execute("DELETE FROM npaplegendp", "devorac");
+        Text("K01900T__S_001", "Selitys", 320, 100);
+        Microsoft.Win32.Registry.CurrentUser.OpenSubKey(KeyPath, true).DeleteValue("LoginUserName", false);
+        Answer(LogOn("appub", "<password>", "devorac"), Press("OK"));
+        Run("MILEREXApPublishPlanLegend", Handle(d.Info), Handle(d.Border), "ALL", "");
+        Assert.Equal("Selitys", Rows("SELECT text FROM npaplegendp", "devorac").Single()[0]);
+        Assert.Single(messages);
     }
 
     [Fact]
@@ -280,6 +294,12 @@ public class CommandsTests : KuntaGmlSession
     {
         Pline("M01211", false, 0, 0, 100, 0);
         Text("M03800", "Keskuskatu", 50, 2);
+        // On a fresh login the command-line version logs in as its own account.
+        Microsoft.Win32.Registry.CurrentUser.OpenSubKey(KeyPath, true).DeleteValue("LoginUserName", false);
+        Answer(LogOn("mappub", "<password>", Database));
+        Run("-MILEREXApPublishMap");
+        Assert.Equal(2L, Scalar("SELECT (SELECT count(*) FROM npmjline) + (SELECT count(*) FROM npmjtext)"));
+
         Answer(LogOn(User, Password, Database), Press("OK"));
         Assert.Contains("Talletettavia karttakohteita ei löytynyt.", Run("MILEREXApPublishMap", ""));
         Assert.Equal("Kartan julkaisu: Karttaa ei talletettu.", messages.Single());

@@ -205,7 +205,10 @@ public class PlanTests : PlanningSession
     {
         var info = InfoBlock("91-127", 150, 100);
         var boundary = DrawPlan();
-        Answer(LogOn(User, Password, Database), Press("OK"));
+        // Before any logon the list asks for one.
+        Answer(LogOn(User, Password, Database), Press("Sulje"));
+        Assert.DoesNotContain("versio", Run("APDBPLANS", "K"));
+        Answer(Press("OK"));
         Run("APDBPUBLISHINFO", Handle(info), Handle(boundary));
         var planId = Scalar("SELECT planid FROM npapplanp");
         Answer(f =>
@@ -219,10 +222,6 @@ public class PlanTests : PlanningSession
         });
         Assert.Contains(planId + " : 91-127, versio 1 : Keskusta 91-127", Run("APDBPLANS", "K"));
         Assert.Empty(Rows("SELECT * FROM npapplanp"));
-
-        Run("APDBLOGOFF");
-        Answer(Press("OK"));
-        Run("APDBPLANS", "E");
-        Assert.Equal("Tietokantavirhe: Tietokanta ei käytettävissä.", messages.Single());
+        Assert.Empty(messages);
     }
 }

@@ -238,10 +238,10 @@ public abstract class PlanningSession : IDisposable
         return connection;
     }
 
-    protected static List<object[]> Rows(string sql)
+    protected static List<object[]> Rows(string sql, string database = "kaava")
     {
         var rows = new List<object[]>();
-        using (var connection = Connect())
+        using (var connection = Connect(database))
         using (var reader = new NpgsqlCommand(sql, connection).ExecuteReader())
         {
             while (reader.Read())
@@ -258,9 +258,9 @@ public abstract class PlanningSession : IDisposable
     protected static string Published(string table, string columns) =>
         string.Join(" | ", Rows("SELECT " + columns + " FROM " + table + " ORDER BY 1").Select(r => string.Join(" ", r)));
 
-    protected static void Execute(string sql)
+    protected static void Execute(string sql, string database = "kaava")
     {
-        using (var connection = Connect())
+        using (var connection = Connect(database))
             new NpgsqlCommand(sql, connection).ExecuteNonQuery();
     }
 

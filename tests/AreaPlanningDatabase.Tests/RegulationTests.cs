@@ -42,11 +42,11 @@ public class RegulationTests : PlanningSession
         Assert.Equal("|windowTitle=Määräykset ja käyttötarkoitukset", rows[0]);
         Assert.StartsWith("Tietokanta : " + Database + ",  tunnus : kaavoittaja|", rows[1]);
         Assert.StartsWith("Asemakaavamerkinnät ", rows[2]);
-        Assert.Contains("Aluerajat\\Korttelin raja|icon=0|mode=Kvartersgräns|command=(MILEREXApGetRegulationSettings \"BL840\" \"K00260\" 4 0 \"\" 0 0 0 \"\") MILEREXApDrawRegulation|tooltip=Korttelin raja", rows);
+        Assert.Contains("Aluerajat\\Korttelin raja|icon=0|mode=Kvartersgräns|command=(MILEREXApGetRegulationSettings \"BL840\" \"K00268\" 4 0 \"\" 0 0 0 \"\") MILEREXApDrawRegulation|tooltip=Korttelin raja", rows);
         Assert.Contains("Käyttötarkoitukset\\(AK) Asuinkerrostalojen korttelialue|icon=0|mode=Kvartersområde för flervåningsbostadshus|command=(MILEREXApGetRegulationSettings \"A_001\" \"K00214\" 0 5 \"AK\" 0 0 0 \"AK\") MILEREXApDrawRegulation|tooltip=Asuinkerrostalojen korttelialue", rows);
         Assert.Contains("Pikavalinnat\\(AK) Asuinkerrostalojen korttelialue|icon=0|mode=Kvartersområde för flervåningsbostadshus|command=(MILEREXApGetRegulationSettings \"A_001\" \"K00214\" 0 5 \"AK\" 0 0 0 \"AK\") MILEREXApDrawRegulation|tooltip=Asuinkerrostalojen korttelialue", rows);
         Assert.Contains("Määräykset\\(0101 X m) Rakennusalan raja ja sen etäisyys tontin rajasta|icon=0|mode=Byggnadsytans gräns|command=(MILEREXApGetRegulationSettings \"A_0101\" \"K01201\" 4 2.5 \"%s m\" 2 1 1 \"%s m\" 1) MILEREXApDrawRegulation|tooltip=Rakennusalan raja\\nja sen etäisyys tontin rajasta", rows);
-        Assert.Equal(5 + 7 + 1, rows.Length - 3);
+        Assert.Equal(6 + 7 + 1, rows.Length - 3);
     }
 
     [Fact]
@@ -58,13 +58,13 @@ public class RegulationTests : PlanningSession
         Assert.StartsWith("Tietokanta : " + ServiceAddress + ",  tunnus : " + ServiceUser + "|", rows[1]);
         Assert.Contains("Käyttötarkoitukset\\(AK) Asuinkerrostalojen korttelialue|icon=0|mode=Kvartersområde för flervåningsbostadshus|command=(MILEREXApGetRegulationSettings \"A_001\" \"K00214\" 0 5 \"AK\" 0 0 0 \"AK\") MILEREXApDrawRegulation|tooltip=Asuinkerrostalojen korttelialue", rows);
         Assert.Contains("Määräykset\\(0101 X m) Rakennusalan raja ja etäisyys|icon=0|mode=Byggnadsytans gräns och avstånd|command=(MILEREXApGetRegulationSettings \"A_0101\" \"K01201\" 4 2.5 \"%s m\" 2 1 1 \"%s m\" 1) MILEREXApDrawRegulation|tooltip=Rakennusalan raja ja etäisyys", rows);
-        Assert.Equal(5 + 6, rows.Length - 3);
+        Assert.Equal(6 + 6, rows.Length - 3);
         Assert.Empty(messages);
 
         Answer(LogOn(ServiceUser, Password, ServiceAddress), Library("Vanhat asemakaavamerkinnät (Esimerkkikunta)"), Press("OK"));
         Assert.Contains("WriteRegulationsFile : True", Run("APDBREGULATIONS", "E"));
         Assert.StartsWith("Virhe määräysten luvussa: Määräys 'Id: 9, Code: 090,", messages.Single());
-        Assert.Equal(5 + 1, MenuRows("ap").Length - 3);
+        Assert.Equal(6 + 1, MenuRows("ap").Length - 3);
     }
 
     [Fact]
@@ -72,7 +72,7 @@ public class RegulationTests : PlanningSession
     {
         Answer(LogOn(User, Password, "localhost:5432/kaava7"));
         Assert.Contains("WriteRegulationsFile : True", Run("APDBREGULATIONS", "E"));
-        var rows = MenuRows("ap").Skip(3 + 5).ToArray();
+        var rows = MenuRows("ap").Skip(3 + 6).ToArray();
         Assert.Equal(new[]
         {
             "Käyttötarkoitukset\\(AK) Asuinkerrostalojen korttelialue|icon=0|mode=Kvartersområde för flervåningsbostadshus|command=(MILEREXApGetRegulationSettings \"A_001\" \"K00214\" 0 5.0 \"AK\" 0 0 0 \"AK\") MILEREXApDrawRegulation|tooltip=Asuinkerrostalojen korttelialue",
@@ -138,7 +138,7 @@ public class RegulationTests : PlanningSession
         var output = Run("APDBREADREGULATIONS", "", "A_0101", "BL840", "A_999", "");
         Assert.Contains("ReadDescriptionsFromRegulationFile : True", output);
         Assert.Contains("A_0101 : Line K01201 1201 2.5 \"%s m\" 1 Rakennusalan raja\\nja sen etäisyys tontin rajasta / Byggnadsytans gräns", output);
-        Assert.Contains("BL840 : Line K00260 0260 0 \"\" 0 Korttelin raja / Kvartersgräns", output);
+        Assert.Contains("BL840 : Line K00268 0268 0 \"\" 0 Korttelin raja / Kvartersgräns", output);
         Assert.Contains("A_999 : ei löydy", output);
 
         var line = Pline("K01201T__A_0101", false, 0, 0, 100, 0);

@@ -91,7 +91,7 @@ public class NationalSchemaTests : KuntaGmlSession
         Assert.Equal(1.0, info.ScaleFactors.X);
         var border = drawn.OfType<Autodesk.AutoCAD.DatabaseServices.MPolygon>().Single(p => p.Layer == "K00260T__BL820");
         Assert.Equal(200 * 150, border.Area, 6);
-        var area = drawn.OfType<Autodesk.AutoCAD.DatabaseServices.MPolygon>().Single(p => p.Layer == "K00260T__BL840");
+        var area = drawn.OfType<Autodesk.AutoCAD.DatabaseServices.MPolygon>().Single(p => p.Layer == "K00268T__BL840");
         Assert.Equal("ak-k91-91-123-BL840-" + Handle(d.Area), XData(area.ObjectId)["gmlId"]);
         var usage = drawn.OfType<Autodesk.AutoCAD.DatabaseServices.DBText>().Single(t => t.Layer == "K00214T__A_001");
         Assert.Equal("AK", usage.TextString);
