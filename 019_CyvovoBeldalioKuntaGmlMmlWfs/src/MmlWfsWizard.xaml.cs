@@ -80,6 +80,7 @@ namespace Cyvovo.Beldalio.KuntaGml.MmlWfs
         {
             // Saved before the request so the name is remembered even when the request fails.
             SaveUser();
+            client.Pwd = passwordBox.Password;
             client.RequestCapabilities();
         }
 

@@ -239,9 +239,8 @@ namespace NetworkMap {
 		}
 
 		private void buttonOk_Click(object sender, EventArgs e) {
-			// Setting DialogResult to None cancels the OK button's close, so the dialog stays open
-			// while a key is invalid.
-			if (!ValidateKey()) DialogResult = DialogResult.None;
+			// The dialog closes only with valid keys, so it stays open while a key is invalid.
+			if (ValidateKey()) DialogResult = DialogResult.OK;
 		}
 
 		/// <summary>
@@ -372,7 +371,6 @@ namespace NetworkMap {
 			this.buttonOk.Text = "OK";
 			this.buttonOk.UseVisualStyleBackColor = true;
 			this.buttonOk.Click += new System.EventHandler(this.buttonOk_Click);
-			this.buttonOk.DialogResult = DialogResult.OK;
 			// 
 			// buttonCancel
 			// 

@@ -27,21 +27,24 @@ public class GridTests : IDisposable
             var grid = form.Controls.OfType<DataGridView>().Single();
             loaded = Row(grid, 0).Concat(Row(grid, 1)).ToArray();
 
-            // A duplicate id keeps the dialog open and marks the row.
+            // A duplicate id keeps the dialog open, once its click has run, and marks the row.
             grid[0, 1].Value = "101";
-            ((Button)form.AcceptButton).PerformClick();
-            openAfterDuplicate = form.DialogResult == DialogResult.None && grid.Rows[1].ErrorText == "Tunnus ei kelpaa";
-            grid[0, 1].Value = "102";
+            HostSession.Answer(open =>
+            {
+                openAfterDuplicate = open == form && grid.Rows[1].ErrorText == "Tunnus ei kelpaa";
+                grid[0, 1].Value = "102";
 
-            // A new row, given its defaults as the grid does when the user enters it (Mono's grid
-            // never raises DefaultValuesNeeded, so it is raised here).
-            var rows = (BindingSource)grid.DataSource;
-            rows.AddNew();
-            typeof(DataGridView).GetMethod("OnDefaultValuesNeeded", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(grid, new object[] { new DataGridViewRowEventArgs(grid.Rows[2]) });
-            added = Row(grid, 2);
-            rows.Position = 2;
-            rows.EndEdit();
+                // A new row, given its defaults as the grid does when the user enters it (Mono's grid
+                // never raises DefaultValuesNeeded, so it is raised here).
+                var rows = (BindingSource)grid.DataSource;
+                rows.AddNew();
+                typeof(DataGridView).GetMethod("OnDefaultValuesNeeded", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(grid, new object[] { new DataGridViewRowEventArgs(grid.Rows[2]) });
+                added = Row(grid, 2);
+                rows.Position = 2;
+                rows.EndEdit();
+                ((Button)form.AcceptButton).PerformClick();
+            });
             ((Button)form.AcceptButton).PerformClick();
         });
         var output = network.Run(Call);
