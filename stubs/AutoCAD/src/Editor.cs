@@ -97,9 +97,9 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class PromptStringOptions : PromptEditorOptions
     {
-        public PromptStringOptions(string message) : base(message) { }
         private string defaultValue;
 
+        public PromptStringOptions(string message) : base(message) { }
         public bool AllowSpaces { get; set; }
         public string DefaultValue { get => defaultValue ?? ""; set => defaultValue = value; }
         internal override string ShownDefault => defaultValue;
