@@ -251,6 +251,7 @@ namespace Cyvovo.Beldalio.GmlXmlToGarnotro {
       if (HasInteriors())
         tmp.AddInterior(interiors);
       tmp.SetAttributes(new Dictionary<string, string>(data));
+      tmp.SetPurpose(purpose);
       return tmp;
 
     }
@@ -376,7 +377,7 @@ namespace Cyvovo.Beldalio.GmlXmlToGarnotro {
       // text properties keep the base defaults.
       base.Rotation = t.Rotation;
       base.Justify = t.Justify;
-      base.AlignmentPoint = t.InsertionPoint;
+      base.AlignmentPoint = t.AlignmentPoint ?? t.InsertionPoint;
     }
 
     public Dictionary<string, string> GetAttributes() {
