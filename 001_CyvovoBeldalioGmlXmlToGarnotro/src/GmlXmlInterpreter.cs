@@ -449,9 +449,9 @@ namespace Cyvovo.Beldalio.GmlXmlToGarnotro
         public static Point3d StringToPoint3d(string pos)
         {
             NumberFormatInfo numFormat = NumberFormatInfo.InvariantInfo;
-            // Split() with no arguments splits on any whitespace, so a run of spaces or a newline
-            // creates empty parts, and parsing those fails.
-            string[] parts = pos.Split();
+            // Splits on any whitespace and drops empty parts, so a run of spaces or a newline
+            // separates values like a single space.
+            string[] parts = pos.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             try
             {
                 double x = 0.0;
@@ -482,7 +482,7 @@ namespace Cyvovo.Beldalio.GmlXmlToGarnotro
         {
             NumberFormatInfo numFormat = NumberFormatInfo.InvariantInfo;
 
-            string[] parts = pos.Split();
+            string[] parts = pos.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             List<Point3d> ret = new List<Point3d>();
             try
             {
@@ -513,12 +513,12 @@ namespace Cyvovo.Beldalio.GmlXmlToGarnotro
             PolyLine line = new PolyLine();
             XmlNode lowerCornerNode = bnode.SelectSingleNode("gml:Envelope/gml:lowerCorner", nm);
             XmlNode upperCornerNode = bnode.SelectSingleNode("gml:Envelope/gml:upperCorner", nm);
-            string lowerCornerString = lowerCornerNode.InnerText;
-            string upperCornerString = upperCornerNode.InnerText;
-            line.Append(new Point3d(Convert.ToDouble(lowerCornerString.Split()[0], numFormat), Convert.ToDouble(lowerCornerString.Split()[1], numFormat), 0.0));
-            line.Append(new Point3d(Convert.ToDouble(upperCornerString.Split()[0], numFormat), Convert.ToDouble(lowerCornerString.Split()[1], numFormat), 0.0));
-            line.Append(new Point3d(Convert.ToDouble(upperCornerString.Split()[0], numFormat), Convert.ToDouble(upperCornerString.Split()[1], numFormat), 0.0));
-            line.Append(new Point3d(Convert.ToDouble(lowerCornerString.Split()[0], numFormat), Convert.ToDouble(upperCornerString.Split()[1], numFormat), 0.0));
+            string[] lower = lowerCornerNode.InnerText.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            string[] upper = upperCornerNode.InnerText.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            line.Append(new Point3d(Convert.ToDouble(lower[0], numFormat), Convert.ToDouble(lower[1], numFormat), 0.0));
+            line.Append(new Point3d(Convert.ToDouble(upper[0], numFormat), Convert.ToDouble(lower[1], numFormat), 0.0));
+            line.Append(new Point3d(Convert.ToDouble(upper[0], numFormat), Convert.ToDouble(upper[1], numFormat), 0.0));
+            line.Append(new Point3d(Convert.ToDouble(lower[0], numFormat), Convert.ToDouble(upper[1], numFormat), 0.0));
             line.MakeClosed();
             return line;
         }
