@@ -193,7 +193,7 @@ namespace Cyvovo.Beldalio.KuntaGml.Common
                     string str2 = GetExp(nextNode, defaultPrefix);
                     if (str2 != string.Empty)
                     {
-                        if (nextNode != node.FirstChild)
+                        if (expStr != string.Empty)
                         {
                             expStr = expStr + ((node.Name == "ogc:And") ? " and " : " or ");
                         }
@@ -309,7 +309,7 @@ namespace Cyvovo.Beldalio.KuntaGml.Common
                     string str2 = XpathToWhereQueryPart(nextNode);
                     if (str2 != string.Empty)
                     {
-                        if (nextNode != node.FirstChild)
+                        if (expStr != string.Empty)
                         {
                             expStr = expStr + ((node.Name == "ogc:And") ? " and " : " or ");
                         }
