@@ -45,6 +45,10 @@ namespace Cyvovo.Beldalio.SolteVel.Common
             {
                 return false;
             }
+            catch (OverflowException)
+            {
+                return false;
+            }
         }
 
         public static double StringToDouble(string n, bool quiet)
