@@ -94,10 +94,9 @@ namespace Cyvovo.Beldalio.ImportExport.InfraModel
             var unknownInfraCodes = new HashSet<string>();
             int emptyCodeCnt      = 0;
 
-            // Roadways is looked up without the namespace, so it matches only when the document
-            // has no default namespace; each child of a Roadways element is itself treated as a
-            // parent of plan features.
-            foreach (var roadsNode in root.Elements("Roadways"))
+            // Roadways is looked up in the document's default namespace; each child of a Roadways
+            // element is itself treated as a parent of plan features.
+            foreach (var roadsNode in root.Elements(_ns + "Roadways"))
             {
                 foreach (var childNode in roadsNode.Elements())
                 {

@@ -52,6 +52,24 @@ public class InfraModelReaderTests
     }
 
     [Fact]
+    public void PlanFeaturesUnderRoadwaysAreRead()
+    {
+        string file = Path.Combine(Path.GetTempPath(), "roadways-" + Guid.NewGuid().ToString("N") + ".xml");
+        File.WriteAllText(file, "<LandXML xmlns=\"http://www.inframodel.fi/inframodel\"><Roadways><Roadway name=\"R1\">" +
+            "<PlanFeature name=\"rw1\"><Location>6700000 25500000 1</Location></PlanFeature></Roadway></Roadways></LandXML>");
+        try
+        {
+            string output = Run(file);
+            Assert.Contains("  1002284 LandXmlFeaturePoint point (25500000 6700000 1)", output);
+            Assert.Contains("1 features", output);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
     public void OtherXmlGivesNoFeature()
     {
         string file = Path.Combine(Path.GetTempPath(), "other-" + Guid.NewGuid().ToString("N") + ".xml");
