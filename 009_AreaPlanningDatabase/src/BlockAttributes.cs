@@ -82,7 +82,7 @@ namespace AreaPlanningDatabase
         /// <summary>
         /// Tags whose attribute text is an index into a fixed value list rather than free text.
         /// </summary>
-        private Dictionary<string, string[]> indexedAttributes = new Dictionary<string, string[]>
+        private Dictionary<string, string[]> indexedAttributes = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
         {
             { "kaavatyyppi", PlanDatabase.planTypes },
             { "kieli1", PlanDatabase.languageValues },
