@@ -88,6 +88,13 @@ namespace AreaPlanningDatabase
                     // The closing vertex of a part gets bulge 0, so any arc that starts at this
                     // vertex is drawn only in the following part.
                     newLine.AddVertexAt(j, pLine.GetPoint2dAt(i), 0, 0, 0);
+                    // For a closed polyline the last part also carries the closing segment back to
+                    // the first vertex.
+                    if (i == numOfVertices - 1 && pLine.Closed)
+                    {
+                        newLine.SetBulgeAt(j, pLine.GetBulgeAt(i));
+                        newLine.AddVertexAt(j + 1, pLine.GetPoint2dAt(0), 0, 0, 0);
+                    }
 
                     newLine.SetDatabaseDefaults();
                     newLine.Layer = layer;
@@ -1006,8 +1013,8 @@ namespace AreaPlanningDatabase
 
                     if (isVidPlan)
                     {
-                        // Substring(0, 6) throws if the layer name has fewer than six characters.
-                        var testLayer = ent.Layer.Substring(0, 6);
+                        // Layer names shorter than six characters are compared whole.
+                        var testLayer = ent.Layer.Length < 6 ? ent.Layer : ent.Layer.Substring(0, 6);
                         if ((testLayer == "K00162" && ent.Layer != "K00162TPUI" && ent.Layer != "K00167TPUI" &&
                             ent.Layer != "K00162TLUONNOSTPUI")
                             || testLayer == "K00163" || testLayer == "K00166" || testLayer == "K00167"
@@ -1063,7 +1070,7 @@ namespace AreaPlanningDatabase
                                             SelectedBorders.Add(splitLineId);
                                         }
                                     }
-                                    else if (pline.Layer.Substring(0, 6) != "K00267") //disposal lines
+                                    else if (!pline.Layer.StartsWith("K00267", StringComparison.Ordinal)) //disposal lines
                                     {
                                         SelectedLines.Add(splitLineId);
                                     }
@@ -1072,11 +1079,11 @@ namespace AreaPlanningDatabase
                                 {
                                     SelectedDecoLines.Add(splitLineId);
                                 }
-                                else if (pline.Layer.Substring(9, 2) == "BP")
+                                else if (pline.Layer.Length > 10 && pline.Layer.Substring(9, 2) == "BP")
                                 {
                                     SelectedBoundaries.Add(splitLineId);
                                 }
-                                else if (pline.Layer.Substring(9, 2) == "BL")
+                                else if (pline.Layer.Length > 10 && pline.Layer.Substring(9, 2) == "BL")
                                 {
                                     SelectedBorders.Add(splitLineId);
                                 }
@@ -1084,7 +1091,7 @@ namespace AreaPlanningDatabase
                                 {
                                     SelectedGuideLines.Add(splitLineId);
                                 }
-                                else if (pline.Layer.Substring(9, 2) == "BD")
+                                else if (pline.Layer.Length > 10 && pline.Layer.Substring(9, 2) == "BD")
                                 {
                                     SelectedDecoLines.Add(splitLineId);
                                 }
@@ -1160,11 +1167,15 @@ namespace AreaPlanningDatabase
                     else if (ent is DBText)
                     {
                         var text = ent as DBText;
-                        // Texts are tested by their alignment point, not their insertion point.
-                        pLine.Add(new Point2d(text.AlignmentPoint.X, text.AlignmentPoint.Y));
+                        // Left-justified base texts are tested by their insertion point, other texts
+                        // by their alignment point.
+                        var testPt = text.HorizontalMode == TextHorizontalMode.TextLeft &&
+                            text.VerticalMode == TextVerticalMode.TextBase
+                            ? text.Position : text.AlignmentPoint;
+                        pLine.Add(new Point2d(testPt.X, testPt.Y));
                         if (planAreaArea.IsInside(pLine))
                         {
-                            if (ent.Layer.ToUpper().Substring(0, 6) == "K00214")
+                            if (ent.Layer.ToUpper().StartsWith("K00214", StringComparison.Ordinal))
                             {
                                 SelectedUsageTexts.Add(objId);
                             }

@@ -613,7 +613,9 @@ namespace AreaPlanningDatabase
               if(isPublish) textSize *= 1.4;
               columnData["USAGETEXT"] = dbText.TextString; 
               columnData["USAGETEXTSIZE"] = sql.DoubleToString(textSize); 
-              columnData["USAGEPT"] = sql.PointToString(dbText.AlignmentPoint);
+              Point3d usagePt = dbText.AlignmentPoint;
+              if(usagePt.IsEqualTo(new Point3d(0,0,0))) usagePt = dbText.Position;
+              columnData["USAGEPT"] = sql.PointToString(usagePt);
             }
             else if(tableName == "NPAPBOUNDARYP")
             {
