@@ -129,6 +129,7 @@ namespace AreaPlanningDatabase
       catch (Exception ex)
       {
         MessageBox.Show("ReadLibrayList error : " + ex.Message);
+        return false;
       }
 
       return true;
@@ -312,7 +313,7 @@ namespace AreaPlanningDatabase
     {
       FindGARNOTROInstallSettings();
       // Logon calls RestoreLogin right after this, so the per-user saved value replaces this
-      // default. When nothing is saved, the default is replaced by an empty string.
+      // default. When nothing is saved, Logon puts the default back.
       DatabaseName = DefaultDatabaseName;
 
       return true;
@@ -353,6 +354,8 @@ namespace AreaPlanningDatabase
       FindGARNOTROSettings();
 
       RestoreLogin();
+      if (DatabaseName == "" && !string.IsNullOrEmpty(DefaultDatabaseName))
+        DatabaseName = DefaultDatabaseName;
 
       // The dialog also opens when no user name was saved, since neither service nor Oracle logon
       // can proceed without one.
@@ -373,7 +376,10 @@ namespace AreaPlanningDatabase
         if (userName != pLogon.userName ||
             passWord != pLogon.passWord ||
             DatabaseName != pLogon.databaseName)
+        {
           authToken = null;
+          ServiceClient = null;
+        }
 
         userName = pLogon.userName;
         passWord = pLogon.passWord;
