@@ -48,7 +48,11 @@ namespace AreaPlanningDatabase
             FileInfo fi = new FileInfo(Application.DocumentManager.MdiActiveDocument.Name);
            batchId = fi.Name;
             // Luetaan tasokuvausohjaustiedosto 'MapPublishLayerMappings.swp'
-            ReadLayerMappings();
+            if (!ReadLayerMappings())
+            {
+                mapObjects.DeleteTemporaryObjects();
+                return false;
+            }
             // Luetaan tietokantataulujen nimet
             GetMapTableNames();
             cmd = oConnection.CreateCommand();
@@ -167,7 +171,7 @@ namespace AreaPlanningDatabase
             // Viimeisten mohikaanien pyyhkiminen
             foreach (string tableName in publishMapDataTables)
             {
-                if (!handleTables.Contains(tableName))
+                if (ok && !handleTables.Contains(tableName))
                 {
                     int existing = existingRowCounts[tableName];
                     int inserted;
@@ -222,7 +226,7 @@ namespace AreaPlanningDatabase
             }
             tr.Dispose();
 
-            return true;
+            return ok;
 
         } //PublishMap(
 

@@ -48,6 +48,18 @@ public class MapTests : PlanningSession
     }
 
     [Fact]
+    public void WithoutItsLayerMappingsTheBaseMapIsNotPublishedAndTheOldRowsStay()
+    {
+        DrawMap();
+        Answer(LogOn(User, Password, Database));
+        Assert.Contains("PublishMap : True", Run("-APDBPUBLISHMAP"));
+        using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(KeyPath))
+            key.SetValue("RootDirectory", session.Home);
+        Assert.Contains("PublishMap : False", Run("-APDBPUBLISHMAP"));
+        Assert.Equal(2, Rows("SELECT * FROM npmjline").Count);
+    }
+
+    [Fact]
     public void ADrawingWithoutMapObjectsIsNotPublished()
     {
         Pline("K00211TGL", false, 0, 0, 5, 5);
