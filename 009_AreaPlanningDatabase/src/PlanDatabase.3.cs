@@ -179,8 +179,8 @@ namespace AreaPlanningDatabase
 
                     string regulationCode = GetDbRegulationCode(textEntity.Layer);
                     // A text whose layer is too short gives a null code, and TryGetValue throws on
-                    // a null key, so such a text aborts the whole pass.
-                    if (layerLineTexts.TryGetValue(regulationCode, out texts)) {
+                    // a null key, so such a text stays among the ordinary texts.
+                    if (regulationCode != null && layerLineTexts.TryGetValue(regulationCode, out texts)) {
                         // Texts claimed by a line code leave the plain text set, so each text is
                         // either a line label or an ordinary text, never both.
                         removedTextIds.Add(id);
