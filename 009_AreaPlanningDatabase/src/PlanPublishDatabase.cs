@@ -553,7 +553,7 @@ namespace AreaPlanningDatabase
             {
               columnData["REGLIBID"] = "0";
               columnData["REGCODE"] = regCode;
-              if(isPublish && tableName != "NPAPLEGENDTP") columnData["REGNAME"] =  reg.Description;
+              if(isPublish && tableName != "NPAPLEGENDTP") columnData["REGNAME"] = reg == null ? null : reg.Description;
             }
             
             if(isBorders)

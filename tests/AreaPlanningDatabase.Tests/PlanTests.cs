@@ -120,18 +120,17 @@ public class PlanTests : PlanningSession
     }
 
     [Fact]
-    public void AnObjectWithoutARegulationInTheMenuFileRollsThePublishingBack()
+    public void AnObjectWithoutARegulationInTheMenuFileIsPublishedWithoutARegulationName()
     {
         WriteRegulations();
         var info = InfoBlock("91-123", 150, 100);
         var boundary = DrawPlan();
         Pline("K01201T__A_9999", false, 20, 30, 80, 30);
-        Answer(LogOn(User, Password, Database), Press("OK"), Press("OK"));
+        Answer(LogOn(User, Password, Database), Press("OK"));
         var output = Run("APDBPUBLISHPLAN", "E", "E", Handle(info), Handle(boundary), "ALL", "");
-        Assert.StartsWith("Tietokantatalletus epäonnistui.: System.NullReferenceException", messages.Single());
-        Assert.Single(Rows("SELECT * FROM npapplanp"));
-        Assert.Empty(Rows("SELECT * FROM npaplinep"));
-        Assert.Empty(Rows("SELECT * FROM npapboundaryp"));
+        Assert.Contains("PublishPlanDesign : True", output);
+        Assert.Empty(messages);
+        Assert.Contains(Rows("SELECT regcode, regname FROM npaplinep"), r => (string)r[0] == "A_9999" && r[1] is System.DBNull);
     }
 
     [Fact]
