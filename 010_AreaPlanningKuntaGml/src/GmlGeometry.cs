@@ -196,7 +196,7 @@ namespace AreaPlanningKuntaGml
 
       internal static string[] ReadCoords(System.Xml.Linq.XElement posElement)
       {
-         return posElement.Value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+         return posElement.Value.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
       }
 
       internal static double? ReadDouble(string str)
@@ -369,13 +369,14 @@ namespace AreaPlanningKuntaGml
             var bulge = pline.GetBulgeAt(0);
             // The bulge stored at vertex i describes the segment from i to i+1, so the bulge is
             // read one step behind the end point.
-            for (int i = 1; i < pline.NumberOfVertices; i++)
+            int segmentEnd = pline.Closed ? pline.NumberOfVertices + 1 : pline.NumberOfVertices;
+            for (int i = 1; i < segmentEnd; i++)
             {
-               var endPt = pline.GetPoint2dAt(i);
+               var endPt = pline.GetPoint2dAt(i % pline.NumberOfVertices);
                if (GmlDocument.IsArc(bulge))
                {
                   var distStart = pline.GetDistAtPoint(startPt.AsPoint3d());
-                  var distEnd = pline.GetDistAtPoint(endPt.AsPoint3d());
+                  var distEnd = (i == pline.NumberOfVertices) ? pline.GetDistanceAtParameter(pline.EndParam) : pline.GetDistAtPoint(endPt.AsPoint3d());
                   // The arc midpoint is taken at half the path length between the two vertices,
                   // which lies on the arc itself.
                   var midPt = pline.GetPointAtDist((distStart + distEnd) / 2);
@@ -386,7 +387,7 @@ namespace AreaPlanningKuntaGml
                   AddLineString(segmentsElement, startPt, endPt, true);
                }
                startPt = endPt;
-               bulge = pline.GetBulgeAt(i);
+               bulge = pline.GetBulgeAt(i % pline.NumberOfVertices);
             }
             return curveElement;
          }
@@ -485,8 +486,10 @@ namespace AreaPlanningKuntaGml
             {
                vertices.Add(new BulgeVertex(pline.GetPoint2dAt(i), pline.GetBulgeAt(i)));
             }
-            // The bulge of the last vertex is never used, so the closing segment back to the first
-            // vertex is not written here.
+            // For a closed polyline the first point is repeated so the bulge of the last vertex
+            // writes the closing segment back to the first vertex.
+            if (pline.Closed)
+               vertices.Add(new BulgeVertex(pline.GetPoint2dAt(0), 0));
             AddCurveSegments(ringElement, vertices);
          }
          else
@@ -647,9 +650,9 @@ namespace AreaPlanningKuntaGml
             return AddPoint(pointParentElement, (ent as DBPoint).Position);
          if (ent is BlockReference blockReference)
             return AddPoint(pointParentElement, (ent as BlockReference).Position);
-         // Text uses AlignmentPoint, which for left-justified text is not the insertion position.
+         // Text uses AlignmentPoint, except left-justified text, where the insertion position is used.
          if (ent is DBText text)
-            return AddPoint(pointParentElement, (ent as DBText).AlignmentPoint);
+            return AddPoint(pointParentElement, text.HorizontalMode == TextHorizontalMode.TextLeft && text.VerticalMode == TextVerticalMode.TextBase ? text.Position : text.AlignmentPoint);
          // A polyline is represented by its start point alone.
          if (ent is Polyline polyline)
             return AddPoint(pointParentElement, (ent as Polyline).StartPoint);
