@@ -105,8 +105,9 @@ namespace AreaPlanningKuntaGml
             }
             catch (System.Exception ex)
             {
-                // Unexpected errors are only logged and the method still returns true.
+                // Unexpected errors are logged and the method returns false.
                 Drawing.WriteLine("Error in export : {0}", ex.ToString());
+                return false;
             }
 
             return true;
