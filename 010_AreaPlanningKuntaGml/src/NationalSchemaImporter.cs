@@ -105,7 +105,7 @@ namespace AreaPlanningKuntaGml
                     var planOrderIds = new List<string>();
                     double planMarkingAngle = 0;
                     // These orders are not drawn here; their member ids are only collected and
-                    // their existing object is added to extents and count.
+                    // their object, if one exists, is added to extents and count.
                     foreach (var planOrderGroup in doc2.GetPlanOrderGroups(planObject2))
                     {
                         PlanOrder planOrder = new PlanOrder(planOrderGroup, _isGeneralPlan);
@@ -113,6 +113,8 @@ namespace AreaPlanningKuntaGml
                         {
                             planOrderIds.Add(member);
                         }
+                        if (planOrder.ObjId.IsNull)
+                            continue;
                         AddToExtents(tr, planOrder.ObjId);
                         count++;
                     }
