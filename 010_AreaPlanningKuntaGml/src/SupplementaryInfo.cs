@@ -45,9 +45,9 @@ namespace AreaPlanningKuntaGml
       var regHref = typeElem?.Attribute(NationalSchemaDocument.nsXlink + "href")?.Value;
       if (regHref != null)
       {
-        // Takes the last two characters of the href prefixed with "20"; an href shorter than two
+        // Takes the last two characters of the href; an href shorter than two
         // characters throws.
-        Code = "20" + regHref.Substring(regHref.Length - 2);
+        Code = regHref.Substring(regHref.Length - 2);
       }
       var valueElem = suppInfoElem?.Element(NationalSchemaDocument.nsPlan + "value");
       if (valueElem != null)
