@@ -78,7 +78,7 @@ namespace DorviVoStartup
                     }
                     // The system variables are set whether or not the dictionary write succeeded,
                     // but the dictionary changes are kept only when the record was written.
-                    Application.SetSystemVariable("USERR1", scale);
+                    Application.SetSystemVariable("USERR1", (double)scale);
                     // The scale is divided by 1000, so 1:500 gives 0.5 for linetype, dimension and
                     // hatch scales.
                     double ltsc = scale / 1000.0;
