@@ -88,7 +88,8 @@ namespace DorviVoStartup
             }
 
             // Insert the VpDir directory after np_acad directory
-            parts.Insert(npPos, vpDir);
+            if (!parts.Any(p => string.Equals(p, vpDir, StringComparison.OrdinalIgnoreCase)))
+                parts.Insert(npPos, vpDir);
 
             // Remove Ixsato Systems Startup directory if found
             if (toBeRemoved != null)
