@@ -266,7 +266,7 @@ namespace BurialServiceReader
 
             // Null only when the section fetch reported an error; a match that finds nothing
             // returns a dataset with an empty table.
-            if (this.currentSectionGraves == null)
+            if (this.currentSectionGraves == null || this.currentSectionGraves.Tables.Count == 0)
                 return null;
 
             DataSet haettuDS = new DataSet();
@@ -303,7 +303,7 @@ namespace BurialServiceReader
                 this.GetTreatments("", cemetery, section);
             }
 
-            if (this.currentSectionTreatments == null)
+            if (this.currentSectionTreatments == null || this.currentSectionTreatments.Tables.Count == 0)
                 return null;
 
             DataSet haettuDS = new DataSet();
@@ -336,7 +336,7 @@ namespace BurialServiceReader
                 this.GetDeceased("", cemetery, section);
             }
 
-            if (this.currentSectionDeceased == null)
+            if (this.currentSectionDeceased == null || this.currentSectionDeceased.Tables.Count == 0)
                 return null;
 
             DataSet haettuDS = new DataSet();
@@ -529,6 +529,8 @@ namespace BurialServiceReader
         public DataSet GetTreatments(string orderfield, string cemetary, string section)
         {
             currentSectionTreatments = new DataSet();
+            currentTreatmentsCemetery = "";
+            currentTreatmentsSection = "";
 
             hash = laskeHashArvo(username + "-" + passwor + "-" + maxvalue.ToString() +
                                  "-" + orderfield + "-" + srk + "-" + cemetary + "-" + section);
@@ -571,6 +573,8 @@ namespace BurialServiceReader
         public DataSet GetDeceased(string orderfield, string cemetary, string section)
         {
             currentSectionDeceased = new DataSet();
+            currentDeceasedCemetery = "";
+            currentDeceasedSection = "";
 
             hash = laskeHashArvo(username + "-" + passwor + "-" + maxvalue.ToString() +
                                  "-" + orderfield + "-" + srk + "-" + cemetary + "-" + section);
@@ -661,6 +665,9 @@ namespace BurialServiceReader
             var Param = new[] { "" };
             // Values are split on commas, so a value that itself contains a comma shifts every
             // later value against its name.
+            string alku = username + "," + passwor + ",";
+            if (parametriarvot.StartsWith(alku, StringComparison.Ordinal))
+                parametriarvot = username + ",****," + parametriarvot.Substring(alku.Length);
             Param = parametriarvot.Split(',');
 
             //Kutsun nimi.
