@@ -159,6 +159,7 @@ namespace GARNOTRO.Base
                     {
                         return 0;
                     }
+                    passw = string.Empty;
                 }
                 else
                 {
