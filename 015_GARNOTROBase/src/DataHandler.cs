@@ -328,9 +328,9 @@ namespace GARNOTRO.Base
             string separator = datapoint.category.Separator;
             string[] names = datapoint.category.Fields;
             bool[] optional = datapoint.category.Optional;
-            // ToCharArray makes every character of the separator a separator on its own. For ", "
-            // a line splits on commas and on spaces alike.
-            string[] data = datapoint.raw.Split(separator.ToCharArray());
+            // The whole separator string splits the line. For ", " a line splits only where a
+            // comma is followed by a space.
+            string[] data = datapoint.raw.Split(new string[] { separator }, StringSplitOptions.None);
 
             for (int i = 0; i < names.Length; i++)
             {
