@@ -476,6 +476,7 @@ namespace GARNOTRO.Base
                     if (System.IO.File.Exists(_symbolsFolder + item.dwg + ".dwg"))
                     {
                         item.dwgPath = _symbolsFolder + item.dwg + ".dwg";
+                        item.dwgMissing = false;
                     }
                     else
                     {
