@@ -85,8 +85,13 @@ namespace GARNOTRO.Base
 
         private Table CreateNewTableWith(List<string> fieldNames) {
             // The name is the base plus the current table count, e.g. with three tables the new
-            // one is "ObjectDataTable3".
-            string tableName = TABLENAMEBASE + _objectDataTables.TablesCount.ToString();
+            // one is "ObjectDataTable3"; the number is raised until the name is not in use.
+            int suffix = _objectDataTables.TablesCount;
+            string tableName = TABLENAMEBASE + suffix.ToString();
+            while (_tables.ContainsKey(tableName)) {
+                suffix++;
+                tableName = TABLENAMEBASE + suffix.ToString();
+            }
             string tableDescription = tableName;
             var names = new string[fieldNames.Count];
             using(var fieldDefinitions = _project.MapUtility.NewODFieldDefinitions()) {
