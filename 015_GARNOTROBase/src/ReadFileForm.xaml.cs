@@ -368,8 +368,11 @@ namespace GARNOTRO.Base
                     }
                     Log("Tasomäärittelyä muokattiin.");
                     // Reparses the source file against the edited layers so the info boxes and
-                    // preview reflect the change. This assumes _filePath is set.
-                    FileChanged();
+                    // preview reflect the change, once a source file has been accepted.
+                    if (!_filePathError)
+                    {
+                        FileChanged();
+                    }
                     CreateLayersTable();
                 }
             }
@@ -427,7 +430,10 @@ namespace GARNOTRO.Base
                 _layerDefinition.AddDataPoint(row);
                 _layerDefinitionNotSaved = true;
                 SetLayers();
-                FileChanged();
+                if (!_filePathError)
+                {
+                    FileChanged();
+                }
                 CreateLayersTable();
                 if (LayersDataGrid.Items.Count > 0)
                 {
@@ -966,6 +972,10 @@ namespace GARNOTRO.Base
         /// </summary>
         void CreateLayersTable()
         {
+            if (_layerDefinition == null)
+            {
+                return;
+            }
             // Clears the cached automation children before the grid's items are replaced.
             AutomationPeer peer = UIElementAutomationPeer.FromElement(LayersDataGrid);
             if (peer != null)
