@@ -118,12 +118,12 @@ namespace GARNOTRO.Base
                 Row row = entry.Value;
                 string line = index.ToString() + " :: ";
                 // Fields and values are paired by position; a row with fewer values than field
-                // names makes row.Values[i] throw.
+                // names prints an empty value for each missing one.
                 List<string> fields = (row.Category.Fields ?? new string[0]).ToList();
                 fields.AddRange(row.AdditionalFields);
                 for (int i = 0; i < fields.Count; i++)
                 {
-                    line = line + fields[i] + ":" + row.Values[i];
+                    line = line + fields[i] + ":" + (i < row.Values.Count ? row.Values[i] : "");
                     if (i + 1 < fields.Count)
                     {
                         line += ", ";
@@ -145,10 +145,15 @@ namespace GARNOTRO.Base
                 {
                     int index = entry.Key;
                     Row row = entry.Value;
-                    if (row.Category.Name == "note")
+                    int target = index - 1;
+                    while (merged.Contains(target))
+                    {
+                        target--;
+                    }
+                    if (row.Category.Name == "note" && target >= 0)
                     {
                         string note = row.Values[0].Substring(2);
-                        _rows[index - 1].AddField(row.Category.Fields[0], note);
+                        _rows[target].AddField(row.Category.Fields[0], note);
                         merged.Add(index);
                     }
                 }
@@ -223,9 +228,9 @@ namespace GARNOTRO.Base
             public void Split()
             {
                 string separator = _category.Separator;
-                // Each character of the separator acts as its own delimiter, and empty entries are
-                // kept, so ";;" gives an empty field.
-                _values = _original.Split(separator.ToCharArray()).ToList();
+                // The whole separator string splits the row, and empty entries are kept, so ";;"
+                // gives an empty field.
+                _values = _original.Split(new string[] { separator }, StringSplitOptions.None).ToList();
             }
 
             public void Keep()
@@ -235,6 +240,8 @@ namespace GARNOTRO.Base
 
             public void AddField(string fieldName, string value)
             {
+                // A row short of its category's fields is padded, so the added field keeps its own name.
+                while (_values.Count < (_category.Fields?.Length ?? 0)) _values.Add("");
                 _additionalFields.Add(fieldName);
                 _values.Add(value);
             }
