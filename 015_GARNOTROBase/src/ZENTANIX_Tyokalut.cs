@@ -287,7 +287,10 @@ namespace GARNOTRO.Base
 
             // The picked entity's layer is selected only if it already exists in the list. If the
             // pick is cancelled or no item matches, the current selection is left as it is.
+            // The window is hidden while the object is picked, so the drawing can be reached.
+            Hide();
             PromptEntityResult sel = editor.GetEntity("\nOsoita objekti, jonka taso valitaan pinnaksi");
+            Show();
             doc.Editor.WriteMessage("\n");
 
             if (sel.Status == PromptStatus.OK)
