@@ -38,7 +38,7 @@ namespace Garnotro.Base.Drawing.Extensions
         public static string GetEpsgNumber(string epsg)
         {
             // Strips the known prefixes. A string with none of them is returned unchanged.
-            return epsg.Replace("EPSG:", "").Replace("http://www.opengis.net/gml/srs/epsg.xml#", "").Replace("urn:EPSG:geographicCRC:", "");
+            return epsg.Replace("urn:EPSG:geographicCRC:", "").Replace("EPSG:", "").Replace("http://www.opengis.net/gml/srs/epsg.xml#", "");
         }
 
         /// <summary>
