@@ -1367,6 +1367,7 @@ namespace Cyvovo.Beldalio.KuntaGml.LayerMappingEditor
 		/// </summary>
 		private void buttonDeleteAttribute_Click(object sender, EventArgs e)
 		{
+			if (treeViewSub.SelectedNode.Parent == null) return;
 			XmlNode xn = (XmlNode)treeViewSub.SelectedNode.Tag;
 			xn.ParentNode.RemoveChild(xn);
 			treeViewMain_AfterSelect(treeViewMain, null);
@@ -1395,6 +1396,7 @@ namespace Cyvovo.Beldalio.KuntaGml.LayerMappingEditor
 					((CheckBox)sender).Checked = false;
 				return;
 			}
+			if (treeViewSub.SelectedNode.Text == "mapping:AttributeSet") return;
 			XmlNode xn = (XmlNode)treeViewSub.SelectedNode.Tag;
 			SetAttribute(sender, xn);
 		}
@@ -1418,8 +1420,11 @@ namespace Cyvovo.Beldalio.KuntaGml.LayerMappingEditor
 			{
 				string[] trans1and2 = blockTranslationString.Split(';');
 				string[] trans1 = trans1and2[0].Split(',');
-				textBoxBlockTranslationKuntaGml1.Text = trans1[0];
-				textBoxBlockTranslationBeldalio1.Text = trans1[1];
+				if (trans1.Length > 1)
+				{
+					textBoxBlockTranslationKuntaGml1.Text = trans1[0];
+					textBoxBlockTranslationBeldalio1.Text = trans1[1];
+				}
 				if (trans1and2.Length > 1)
 				{
 					string[] trans2 = trans1and2[1].Split(',');
@@ -1469,7 +1474,7 @@ namespace Cyvovo.Beldalio.KuntaGml.LayerMappingEditor
 		{
 			if (e.Button == MouseButtons.Right && (ModifierKeys & Keys.Control) == Keys.Control)
 			{
-				if (treeViewMain.SelectedNode == null) return;
+				if (treeViewMain.SelectedNode == null || treeViewMain.SelectedNode.Parent == null) return;
                 if (MessageBox.Show("Delete " + treeViewMain.SelectedNode.Text + "?", "", MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
                     XmlNode xn = (XmlNode)treeViewMain.SelectedNode.Tag;
