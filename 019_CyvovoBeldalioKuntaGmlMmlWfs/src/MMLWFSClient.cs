@@ -647,7 +647,7 @@ namespace Cyvovo.Beldalio.KuntaGml.MmlWfs
                 // Error handling runs before feature parsing. An exception report contains no
                 // feature members, so the feature handlers find nothing in it.
                 HandleErrorResponse?.Invoke(doc);
-                var numOfGeometries = 0;
+                var numOfGeometries = doc.SelectNodes("/wfs:FeatureCollection/gml:featureMember", nm).Count;
                 if (numOfGeometries == MaxFeatures)
                 {
                     return numOfGeometries;
@@ -655,10 +655,11 @@ namespace Cyvovo.Beldalio.KuntaGml.MmlWfs
                 HandleResponseWithProgress?.Invoke(doc, currentGeomBuffer);
                 ret = numOfGeometries;
             }
-            catch (Exception)
+            catch (Exception e)
             {
                 // Any network or XML failure returns -1. This never equals MaxFeatures, so a
-                // failed tile is not subdivided.
+                // failed tile is not subdivided. The failure is shown where WPF can show it.
+                try { ShowMessage(e.Message); } catch (Exception) { }
                 ret = -1;
             }
             return ret;
