@@ -29,8 +29,8 @@ namespace NetworkMap
     internal string ZFormat { get; private set; }
     internal Dictionary<int, string> m_messages = new Dictionary<int, string>();
     /// <summary>
-    /// Static, so raw key/value pairs from a previous read stay here unless that key is
-    /// overwritten.
+    /// Static; raw key/value pairs are cleared at the start of each ReadCfg so that
+    /// only the current file's keys remain.
     /// </summary>
     private static Dictionary<string, string> m_cfg = new Dictionary<string, string>();
     internal string DatabaseName { get; set; }
@@ -102,6 +102,7 @@ namespace NetworkMap
     {
       // Resets all settings so that values from a previously read file do not leak into this read.
       SetDefaults();
+      m_cfg.Clear();
       //First search for file with current drawing name
       string fileName = null;
 Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -439,7 +440,7 @@ if(fileName == null) {
       {
         MessageBox.Show(e.Message, "Error opening file " + fileName + ".");
         if (stream != null) stream.Close();
-        return null;
+        return new List<string>();
       }
       List<string> lines = new List<string>();
       // Uses the system ANSI code page, so the configuration files must be saved in it.
