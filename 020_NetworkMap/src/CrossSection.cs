@@ -153,7 +153,8 @@ namespace NetworkMap
                 }
             }
             else return false;
-            // If no pipe has a position, the list is empty and Min throws.
+            // If no pipe has a position, the list is empty and there is no span.
+            if (xCoordinates.Count == 0) return false;
             left = xCoordinates.Min();
             right = xCoordinates.Max();
             return true;
