@@ -77,7 +77,7 @@ namespace NetworkMap
                 {
                     ObjectId ObjectId = XData.GetObjectId(data[i].Value.ToString());
                     if (j < 5) boxObjectIds.Add(ObjectId);
-                    else if (j == 6) OutlineObjectId = ObjectId;
+                    else if (j == 5) OutlineObjectId = ObjectId;
                     else CoverObjectIds.Add(ObjectId);
                     j++;
                 }
@@ -95,7 +95,7 @@ namespace NetworkMap
             // erased before the record is written again.
             if (handles.Count > 1)
             {
-                foreach (string handle in handles)
+                foreach (string handle in handles.Skip(1))
                 {
                     Erase(tr, XData.GetObjectId(handle));
                 }
