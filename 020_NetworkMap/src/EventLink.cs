@@ -26,6 +26,11 @@ namespace NetworkMap
             if (data == null) return false;
             DbId = data[1].Value.ToString();
             refLineObjectId = ObjectId.Null;
+            if (data.Length < 5)
+            {
+                invLineObjectId = ObjectId.Null;
+                return true;
+            }
             // Indices 3 and 4 follow the layout Attach writes: list start, id, inner list start,
             // reference line, inverse line.
             TypedValue tv = data[3];
