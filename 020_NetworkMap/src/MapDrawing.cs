@@ -900,8 +900,8 @@ namespace NetworkMap
           string network    = pipe.Network;
           string diameter   = pipe.Diameter;
 
-          // Pipes of type "I" are not required to have connection nodes. For them, pipeNodes keeps
-          // the list from the previous iteration.
+          // Pipes of type "I" are not required to have connection nodes. For them, a missing
+          // entry gives an empty node list.
           if (pipe.Type != "I")
           {
             if (!pipeConnections.TryGetValue(pipeId, out pipeNodes))
@@ -910,6 +910,8 @@ namespace NetworkMap
               continue; // No nodes in the pipe  
             }
           }
+          else if (!pipeConnections.TryGetValue(pipeId, out pipeNodes))
+            pipeNodes = new List<PipeNode>();
 
           pipeNodePts.Clear();
           pipeNodePts3d.Clear();
