@@ -136,10 +136,10 @@ namespace NetworkMap
                         // Distance is only added when this node has a point, so a node without
                         // coordinates adds nothing.
                         length += p.GetDistanceTo(pt);
+                        // The previous point is only replaced when parsing succeeded, so after a node
+                        // without coordinates the next segment is measured from the last valid point.
+                        pt = p;
                     }
-                    // The previous point is replaced even when parsing failed, so after a node
-                    // without coordinates the next segment is measured from the origin.
-                    pt = p;
                 }
                 return length;
             }
@@ -151,7 +151,7 @@ namespace NetworkMap
         /// <param name="offsetAtStart">De verschuiving loodrecht ten opzichte van de leidingnode bij het begin van de leiding. Relatieve afstand 0.</param>
         /// <param name="offsetAtEnd">De verschuiving loodrecht ten opzichte van de leidingnode bij het einde van de leiding. Relatieve afstand 1.</param>
         internal List<Point2d> GetOffsetPts(double offsetAtStart, double offsetAtEnd)
-            => GetOffsetPts(new Vector2d(offsetAtStart, 0.0), new Vector2d(offsetAtEnd, 0.0), false).Select(p => new Point2d(p.X, p.Y)).ToList();
+            => GetOffsetPts(new Vector2d(offsetAtStart, 0.0), new Vector2d(offsetAtEnd, 0.0), false)?.Select(p => new Point2d(p.X, p.Y)).ToList();
 
         /// <summary>
         /// Ga één geometrische meter langs het pad en meet het gedeelte ERVOOR. Deze lengte dan ook als relatieve afstand nemen. Op die afstand het interpoleerde punt bepalen. Dan de offset van pad tot leidingpunt. Het is een loodrechte afstand en een hoogteverschil.
