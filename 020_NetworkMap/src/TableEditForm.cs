@@ -124,9 +124,9 @@ namespace NetworkMap {
 				comboBoxDataTable.Columns.Add(new DataColumn(valueMemberName, typeof(string)));
 				comboBoxDataTable.Columns.Add(new DataColumn(displayMemberName, typeof(string)));
 
-				// Pairs are read two at a time, so an odd count of trailing items would index past
-				// the end. With 7 items, j takes 3 and 5, which gives two dropdown rows.
-				for (var j = 3; j < columnData.Count; j += 2)
+				// Pairs are read two at a time, so a trailing item without a partner is ignored.
+				// With 7 items, j takes 3 and 5, which gives two dropdown rows.
+				for (var j = 3; j + 1 < columnData.Count; j += 2)
 					comboBoxDataTable.Rows.Add(columnData[j], columnData[j + 1]);
 
 				var comboColumn = new DataGridViewComboBoxColumn();
@@ -180,10 +180,13 @@ namespace NetworkMap {
 			if (!String.IsNullOrEmpty(UserColumnName))
 				e.Row.Cells[UserColumnName].Value = Environment.UserName;
 
-			// Every combo column defaults to its first value, which is item 3 of its entry. Unlike
-			// InitComboColumns, this loop does not skip short or null entries.
-			foreach (var columnData in ComboBoxColumnData)
+			// Every combo column defaults to its first value, which is item 3 of its entry. As in
+			// InitComboColumns, short or null entries are skipped.
+			foreach (var columnData in ComboBoxColumnData) {
+				if (columnData == null || columnData.Count < 5)
+					continue;
 				e.Row.Cells[columnData[0]].Value = columnData[3];
+			}
 
 			// This runs after the defaults are set, so a defaulted Type can already trigger the
 			// ERP id fill.
