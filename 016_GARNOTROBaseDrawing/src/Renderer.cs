@@ -76,7 +76,8 @@ namespace GARNOTRO.Base.Drawing
                 {
                     if (!apps.Has(app.Key))
                     {
-                        apps.UpgradeOpen();
+                        if (!apps.IsWriteEnabled)
+                            apps.UpgradeOpen();
                         var record = new RegAppTableRecord();
                         record.Name = app.Key;
                         apps.Add(record);

@@ -58,7 +58,8 @@ namespace NetworkMap
 					// name is actually missing.
 					if (!rt.Has(regAppName))
 					{
-						rt.UpgradeOpen();
+						if (!rt.IsWriteEnabled)
+							rt.UpgradeOpen();
 						RegAppTableRecord rtr = new RegAppTableRecord()
 						                        {
 							                        Name = regAppName
