@@ -1332,6 +1332,7 @@ namespace Cyvovo.Beldalio.SolteVel
                         }
                         else
                         {
+                            if (j == spList.Count - 1)
                             {
                                 if (pohjavpinta > -999)
                                 {
