@@ -64,6 +64,7 @@ namespace Cyvovo.Beldalio.SolteVel
 		private void InitializeValidation()
 		{
 			validator = new InputValidator(this);
+			validator.AddTextBox(textBoxHorizontalScale, InputValidator.ValidationType.iNumeric, "Invalid integer value");
 			validator.AddTextBox(textBoxVerticalScale, InputValidator.ValidationType.iNumeric, "Invalid integer value");
 			validator.AddTextBox(textBoxMarkingScale, InputValidator.ValidationType.iNumeric, "Invalid integer value");
 		}
