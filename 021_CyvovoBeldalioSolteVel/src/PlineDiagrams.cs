@@ -225,7 +225,11 @@ namespace Cyvovo.Beldalio.SolteVel
             GetFields();
             RenderSettings rs = new RenderSettings();
             Point3d p;
-            PolyArc pline = Soundings.SCad.GetPolyArc("\nOsoita murtoviiva kuvasta: ", out p);
+            PolyArc pline;
+            using (new WindowHideHelper(this))
+            {
+                pline = Soundings.SCad.GetPolyArc("\nOsoita murtoviiva kuvasta: ", out p);
+            }
             if (pline != null)
             {
                 Arc arc = pline.NearestArc(p);

@@ -117,7 +117,11 @@ namespace Cyvovo.Beldalio.SolteVel
         private void buttonMapPolyline_Click(object sender, EventArgs e)
         {
             GARNOTRO.Base.Drawing.RenderSettings renderSettings = new GARNOTRO.Base.Drawing.RenderSettings();
-            PolyArc polyArc = ((GARNOTRO.Base.Drawing.DrawingInterface)Soundings.SCad.aci).Utility.GetPolyArc(ref renderSettings, "\nOsoita kairauksia rajaava murtoviiva:");
+            PolyArc polyArc;
+            using (new WindowHideHelper(this))
+            {
+                polyArc = ((GARNOTRO.Base.Drawing.DrawingInterface)Soundings.SCad.aci).Utility.GetPolyArc(ref renderSettings, "\nOsoita kairauksia rajaava murtoviiva:");
+            }
             if (polyArc != null)
             {
                 Soundings.GBL.MapAreaPolyArc = polyArc;

@@ -415,7 +415,11 @@ using Cyvovo.Beldalio.SolteVel.Common;
         private void SetMapPline()
         {
             var ppr = new RenderSettings();
-            PolyArc tmpArc = Soundings.SCad.aci.Utility.GetPolyArc(ref ppr, "\nOsoita kairauksia rajaava murtoviiva:");
+            PolyArc tmpArc;
+            using (new WindowHideHelper(this))
+            {
+                tmpArc = Soundings.SCad.aci.Utility.GetPolyArc(ref ppr, "\nOsoita kairauksia rajaava murtoviiva:");
+            }
             if (tmpArc != null)
             {
                 Soundings.GBL.MapAreaPolyArc = tmpArc;
