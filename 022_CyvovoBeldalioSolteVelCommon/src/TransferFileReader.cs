@@ -119,6 +119,7 @@ namespace Cyvovo.Beldalio.SolteVel.Common
 		{
 			r = new StringReader(s);
 			this.defaultDate = defaultDate;
+			date = defaultDate;
 			ty_nro = defaultTy;
 			this.showErrorMode = TransferFileReader.GetShowErrorMode((Convert.ToInt32(showErrorMode)));
 			this.sts = sts;
@@ -1058,6 +1059,9 @@ namespace Cyvovo.Beldalio.SolteVel.Common
 			gr_ohjelmoija = null;
 			gl_tekstirivit.Clear();
 			at_tekstirivit.Clear();
+			tx_tekstirivit.Clear();
+			date = defaultDate;
+			waitForNextMetering = false;
 			kk_suuntakulma = double.NaN;
 			kk_pystykulma = double.NaN;
 			kk_halkaisija = null;

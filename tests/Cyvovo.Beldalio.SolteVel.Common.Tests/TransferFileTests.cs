@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Cyvovo.Beldalio.SolteVel.Common;
 using GARNOTRO.Soundings.InfraFileReader;
@@ -130,6 +131,17 @@ public class TransferFileTests : IDisposable
         Assert.Contains("duplikaatti syvyys. Virheet:\n0.20 1.0 15 -", db.Tables["SO_LOCATION"].Rows[0].RowError);
         // The lines after the rejected depth belong to it and are skipped.
         Assert.True(db.Tables["PA_SOUNDING"].Rows[0].IsNull("POHJAVPINTA"));
+    }
+
+    [Fact]
+    public void TextLinesStayWithTheirOwnSounding()
+    {
+        int steps;
+        InternalDatabase db = Read(Soundings.Replace("TT PA 1 P101 - -", "TX eka\nTT PA 1 P101 - -") +
+            "TX toka\nTT PA 1 P102 - -\nXY 6677010.00 385000.00 12.00 01.06.2020\n0.20 1.0 10 Sa\n-1 KA\n", out steps);
+
+        Assert.Equal(new[] { "eka", "toka" },
+            db.Tables["SO_ALLCOMMON2"].Rows.Cast<DataRow>().Where(r => (string)r[1] == "TX").Select(r => (string)r[2]));
     }
 
     [Fact]
