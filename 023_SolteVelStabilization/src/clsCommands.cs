@@ -63,9 +63,8 @@ namespace SolteVel.Stabilization
             }
             catch (System.Exception ex)
             {
-                // The catch also writes to the active document's editor, so a missing document
-                // throws here as well and is not caught.
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("NOTE:" + ex.Message);
+                // The catch writes to the active document's editor only when a document exists.
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Editor.WriteMessage("NOTE:" + ex.Message);
                 _sLoadstatus = ex.Message;
             }
             // Add event for doc createdtoberemoved etc.
@@ -78,9 +77,17 @@ namespace SolteVel.Stabilization
                 _documentCollection.DocumentToBeDeactivated += _documentCollection_DocumentToBeDeactivated;
             }
             // A document that is already open at load time raises no DocumentActivated event, so
-            // the activation steps run here once. This call does not hook the document and
-            // database events.
-            doAfterDocActivated(Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument);
+            // the document and database events are hooked and the activation steps run here once.
+            Document activeDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            if (activeDoc != null)
+            {
+                activeDoc.ImpliedSelectionChanged += Document_ImpliedSelectionChanged;
+                nDocumentEventsHooked++;
+                activeDoc.CommandWillStart += Document_CommandWillStart;
+                activeDoc.CommandEnded += Document_CommandEnded;
+                this.addEraseHandler(activeDoc);
+            }
+            doAfterDocActivated(activeDoc);
             
         }
         private void _documentCollection_DocumentCreated(object sender, DocumentCollectionEventArgs e)
@@ -299,13 +306,13 @@ namespace SolteVel.Stabilization
                 {
                     return;
                 }
-                if (dbo is Line || dbo is Polyline || dbo is Circle)
+                if (dbo is Line || dbo is Polyline || dbo is Circle || dbo is MText)
                 {
                     using (clsTransaction tr = new clsTransaction(e.DBObject.Database))
                     {
                         bool bCommit = false;
                         // The xdata is read from the erased object itself.
-                        clsXdataList x = clsXdata.XDataGet(tr, dbo.ObjectId);
+                        clsXdataList x = clsXdata.XDataGet(tr, dbo);
                         if (x == null)
                         {
                             return;
@@ -320,23 +327,26 @@ namespace SolteVel.Stabilization
                         {
                             string sOwner = sHandleOwner as string;
                             Polyline polyArea = tr.GetObject(sOwner, OpenMode.ForWrite, false, true) as Polyline;
-                            if (polyArea != null)
+                            clsXdataList xOwner = polyArea != null ? clsXdata.XDataGet(tr, polyArea) : null;
+                            if (xOwner != null)
                             {
                                 // The Line is direction of the area and should be removed.
                                 if (dbo is Line)
                                 {
                                     // When the erased object is a Line whose owner resolves to an
-                                    // area Polyline, HANDLEDIR is set to an empty string in that
-                                    // xdata list.
-                                    x.addKeyValuePair(clsConst.HANDLEDIR, "");
+                                    // area Polyline, HANDLEDIR is set to an empty string in the
+                                    // polyline's xdata list.
+                                    xOwner.addKeyValuePair(clsConst.HANDLEDIR, "");
                                     bCommit = true;
                                 }
                                 // Areacode is Mtext.
                                 else if (dbo is MText)
                                 {
-                                    x.addKeyValuePair(clsConst.HANDLE_AREACODE_MTEXT, "");
+                                    xOwner.addKeyValuePair(clsConst.HANDLE_AREACODE_MTEXT, "");
                                     bCommit = true;
                                 }
+                                if (bCommit)
+                                    clsXdata.XDataAdd(tr, polyArea.ObjectId, xOwner);
                             }
                         }
                         // If some xdat is changed by program and commit is caused by "UNDO" command.
