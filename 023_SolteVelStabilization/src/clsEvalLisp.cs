@@ -229,8 +229,8 @@ namespace SolteVel.Stabilization
                 ResultBuffer args = new ResultBuffer();
                 int status = 0;
                 args.Add(new TypedValue((int)LispDataType.Text, "geo_interpolatepoint"));
-                args.Add(new TypedValue((int)LispDataType.Text, nOne));
-                args.Add(new TypedValue((int)LispDataType.Text, nTwo));
+                args.Add(new TypedValue((int)LispDataType.Int32, nOne));
+                args.Add(new TypedValue((int)LispDataType.Int32, nTwo));
                 args.Add(new TypedValue((int)LispDataType.Point3d, point));
                 ResultBuffer rb;
                 rb = InvokeLisp(args, ref status);
