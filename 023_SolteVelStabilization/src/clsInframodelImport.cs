@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using System.Windows.Forms;
@@ -13,6 +14,8 @@ namespace SolteVel.Stabilization
     {
         private Document curDoc;
         private ucAreaStabilization control;
+        // Maps each surface name to the layer name that was actually created for it.
+        private Dictionary<string, string> createdLayerNames = new Dictionary<string, string>();
 
         public clsInframodelImport(Document _curDoc, ucAreaStabilization _control)
         {
@@ -145,6 +148,8 @@ namespace SolteVel.Stabilization
             string[] manualPileOIDsArray = manualPileOIDs != null ? manualPileOIDs.Split(' ') : new string[] { };
             #endregion
 
+            int createdLayersCount = createdLayers.Count;
+
             try
             {
                 // Every coordinate list in the file is stored north first, then east (Y X Y X
@@ -275,6 +280,7 @@ namespace SolteVel.Stabilization
             }
             catch
             {
+                createdLayers.RemoveRange(createdLayersCount, createdLayers.Count - createdLayersCount);
                 return false;
             }
             return true;
@@ -282,8 +288,8 @@ namespace SolteVel.Stabilization
 
         /// <summary>
         /// Returns null for null input or for any token that double.Parse rejects. Runs of spaces
-        /// are skipped, so "1  2 3" gives three values. Parsing follows the current culture's
-        /// number format.
+        /// are skipped, so "1  2 3" gives three values. Parsing uses the invariant number format,
+        /// with a dot as the decimal separator.
         /// </summary>
         private List<double> ParseDoubleListFromString(string doubleListString)
         {
@@ -295,7 +301,7 @@ namespace SolteVel.Stabilization
             {
                 return doubleListString.Split(' ')
                     .Where(x => !string.IsNullOrWhiteSpace(x))
-                    .Select(x => double.Parse(x)).ToList();
+                    .Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToList();
             }
             catch
             {
@@ -385,7 +391,11 @@ namespace SolteVel.Stabilization
                 return null;
             }))
             {
-                IEnumerable<Point3d?> point3ds = valueIndexes.Select(x => surfacePoints[x]);
+                if (valueIndexes == null)
+                {
+                    continue;
+                }
+                IEnumerable<Point3d?> point3ds = valueIndexes.Select(x => surfacePoints.ContainsKey(x) ? surfacePoints[x] : null);
 
                 if (point3ds.All(x => x.HasValue))
                 {
@@ -475,7 +485,8 @@ namespace SolteVel.Stabilization
 
                 // The entry is added under the name the caller passes in, and later lookups by
                 // that name use it.
-                createdLayers.Add(actualLayerName);
+                createdLayers.Add(layerName);
+                createdLayerNames[layerName] = actualLayerName;
                 createdNewLayer = true;
                 
                 return tr.AddLayer(actualLayerName);
@@ -483,7 +494,7 @@ namespace SolteVel.Stabilization
             createdNewLayer = false;
             // This lookup assumes the name is already a layer, which holds for names this import
             // created.
-            return tr.getLayerByName(actualLayerName).Id;
+            return tr.getLayerByName(createdLayerNames[layerName]).Id;
         }
 
         /// <summary>
