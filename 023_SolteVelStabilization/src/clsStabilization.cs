@@ -458,7 +458,8 @@ namespace SolteVel.Stabilization
             Line oLine;
             using (var tr = new clsTransaction())
             {
-                oLine = tr.GetObject(_idDirectionLine, OpenMode.ForRead) as Line;
+                var oOpened = tr.GetObject(_idDirectionLine, OpenMode.ForRead) as Line;
+                oLine = oOpened == null ? null : (Line)oOpened.Clone();
             }
             return oLine;
         }
@@ -640,7 +641,7 @@ namespace SolteVel.Stabilization
                     var oData = clsXdata.XDataGet(tr, this._idAreaPolyline);
                     if (oData != null)
                     {
-                        oData.addKeyValuePair("HANDLE_AREACODE", newMtext.ObjectId.ToString());
+                        oData.addKeyValuePair("HANDLE_AREACODE", newMtext.ObjectId.Handle.ToString());
                         clsXdata.XDataAdd(tr, this._idAreaPolyline, oData);
                     }
                 }
