@@ -478,7 +478,7 @@ namespace SolteVel.Stabilization
             {
                 // Make sure that the created layers do not already exist. If they do, append a number.
                 int appendedNumber = 1;
-                while (tr.layerNames().Contains(actualLayerName))
+                while (tr.layerNames().Contains(actualLayerName, StringComparer.OrdinalIgnoreCase))
                 {
                     actualLayerName = layerName + "_" + appendedNumber++;
                 }

@@ -542,11 +542,10 @@ namespace SolteVel.Stabilization
         /// </summary>
         public LayerTableRecord getLayerByName(string sLayerName, Color color, bool bCreatIfDoesNotExits)
         {
-            // Name comparison is case-sensitive, so "layer1" does not find "Layer1"; a case-only
-            // difference then leads to Add with a name the table may reject.
+            // Name comparison ignores case, as the layer table does, so "layer1" finds "Layer1".
             foreach (LayerTableRecord layer in layerTableRecords())
             {
-                if (layer.Name == sLayerName)
+                if (string.Equals(layer.Name, sLayerName, System.StringComparison.OrdinalIgnoreCase))
                 {
                     return layer;
                 }
