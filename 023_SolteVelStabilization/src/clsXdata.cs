@@ -54,9 +54,9 @@ namespace SolteVel.Stabilization
                     }
                     else if (kvp.Value is float)
                     {
-                        // A float is boxed as float, not double, and it is passed as it is to a
-                        // 1040 slot.
-                        rb.Add(new TypedValue((int)typeCodes.floating, kvp.Value));
+                        // A float is boxed as float, not double, so it is widened to double for
+                        // the 1040 slot.
+                        rb.Add(new TypedValue((int)typeCodes.floating, (double)(float)kvp.Value));
                     }
                     else if (kvp.Value is string)
                     {
@@ -105,13 +105,13 @@ namespace SolteVel.Stabilization
         }
         /// <summary>
         /// Rebuilds the key/value pairs from the XData. Only items at brace depth 1 count.
-        /// FillDataToken pairs them up, alternating key, value, key, value. All registered
-        /// applications are read, because the name tag is ignored.
+        /// FillDataToken pairs them up, alternating key, value, key, value. Only the XData
+        /// registered under this application name is read.
         /// </summary>
         public static clsXdataList XDataGet(clsTransaction tr, DBObject dbObject)
         {
             clsXdataList list = new clsXdataList();
-            ResultBuffer rb = dbObject.XData;
+            ResultBuffer rb = dbObject.GetXDataForApplication(cRegAppName);
             if (rb == null)
             {
                 return list;
