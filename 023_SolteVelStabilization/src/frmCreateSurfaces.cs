@@ -100,9 +100,8 @@ namespace SolteVel.Stabilization
                 using (clsTransaction tr = new clsTransaction())
                 {
 
-                    // User-defined surfaces use indices 25000 to 25099, read in order. The first
-                    // index with no stored handle or an invalid layer id ends the scan, so entries
-                    // after a gap are not shown.
+                    // User-defined surfaces use indices 25000 to 25099, read in order. An index
+                    // with no stored handle or an invalid layer id is skipped, and the scan goes on.
                     Handle? handleLayer = tr.readSettingFromDictionaryHandle(
                                                     "MILEREX_MODELING_GEO_DICT\\SURFACE_INDEX_LAYER_MAPPINGS\\" + nKey.ToString() , "HANDLE");
 
@@ -110,10 +109,10 @@ namespace SolteVel.Stabilization
                         "MILEREX_MODELING_GEO_DICT\\SURFACE_INDEX_LAYER_MAPPINGS\\" + nKey.ToString(), "DESCRIPTION");
 
 
-                    if (handleLayer == null) { break; }
+                    if (handleLayer == null) { continue; }
 
                     ObjectId layerId = tr.GetObjectId(handleLayer.ToString());
-                    if (!layerId.IsValid) { break; }
+                    if (!layerId.IsValid) { continue; }
                     string sLayerName = tr.getLayerNameById(layerId);
 
                     int nRowNr = dgSurfaces.Rows.Add();
