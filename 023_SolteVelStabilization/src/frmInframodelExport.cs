@@ -292,7 +292,7 @@ namespace SolteVel.Stabilization
 						{
 							// Face record vertex indices start from 1
 							short faceVertexIndex = face.GetVertexAt(index);
-							Point3d position = vertices[faceVertexIndex - 1];
+							Point3d position = vertices[Math.Abs(faceVertexIndex) - 1];
 							if (surface.Points.ContainsKey(position))
 							{
 								pointIds[index] = surface.Points[position];
