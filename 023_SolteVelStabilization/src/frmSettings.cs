@@ -193,13 +193,14 @@ namespace SolteVel.Stabilization
                 return;
 
             double? testValue = clsValidateInput.getDoubleFromString(txtMaxHeight.Text);
-            // Empty or unparsable text falls back to 21. Writing that value back replaces what was
-            // typed, so "abc" turns into "21".
+            // Empty or unparsable text falls back to 21. While the user is typing, the box text is
+            // left as typed.
             if (testValue == null) { testValue = 21; } // Force to Default if Null/Non-parsable
             _clsSettings.MaxHeight = (double)testValue;
-            // The box is rewritten in double.ToString form, so it always shows the value actually
-            // stored in the settings.
-            txtMaxHeight.Text = ((double)testValue).ToString();
+            // When the box is not being edited, it is rewritten in double.ToString form, so it
+            // shows the value actually stored in the settings.
+            if (!txtMaxHeight.Focused)
+                txtMaxHeight.Text = ((double)testValue).ToString();
             _inEvent = false;
         }
 
@@ -212,11 +213,12 @@ namespace SolteVel.Stabilization
                 return;
 
             double? testValue = clsValidateInput.getDoubleFromString(txtLowHeight.Text);
-            // Empty or unparsable text falls back to 1. Writing that value back replaces what was
-            // typed, so "" becomes "1".
+            // Empty or unparsable text falls back to 1. While the user is typing, the box text is
+            // left as typed.
             if (testValue == null) { testValue = 1; } // Force to Default if Null/Non-parsable
             _clsSettings.LowHeight = (double)testValue;
-            txtLowHeight.Text = ((double)testValue).ToString();
+            if (!txtLowHeight.Focused)
+                txtLowHeight.Text = ((double)testValue).ToString();
             _inEvent = false;
         }
 
