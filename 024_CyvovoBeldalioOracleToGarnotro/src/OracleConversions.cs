@@ -122,7 +122,7 @@ namespace Cyvovo.Beldalio.OracleToGarnotro
             string closed = pa.IsClosed ? "3" : "2";
             string str = "MDSYS.SDO_GEOMETRY(" + dim.ToString() + "00" + closed + "," + defs.OracleSrId + ",NULL,";
             str += "MDSYS.SDO_ELEM_INFO_ARRAY(1,";
-            str += "4,";
+            str += pa.IsClosed ? "1005," : "4,";
             int count = 0;
             string infoArray = "";
             string ordinateArray = "MDSYS.SDO_ORDINATE_ARRAY(";
@@ -135,7 +135,7 @@ namespace Cyvovo.Beldalio.OracleToGarnotro
                 {
                     count++;
                     bentType = GetBentType(pa.IsBent(index));
-                    infoArray += "," + ordinateOffset + "," + closed + "," + bentType;
+                    infoArray += "," + ordinateOffset + ",2," + bentType;
                 }              
                 if (pa.IsBent(index))
                 {

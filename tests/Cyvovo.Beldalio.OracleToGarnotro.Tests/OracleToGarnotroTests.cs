@@ -215,7 +215,7 @@ public class OracleToGarnotroTests
         ring.Append(new Point3d(0, 0, 0));
         ring.Append(new Point3d(2, 0, 0));
         ring.Merge(new Arc(new Line(new Point3d(2, 0, 0), new Point3d(0, 0, 0)), new Point3d(1, 1, 0)), true);
-        Assert.Equal("MDSYS.SDO_GEOMETRY(3003,NULL,NULL,MDSYS.SDO_ELEM_INFO_ARRAY(1,4,2,1,3,1,4,3,2),MDSYS.SDO_ORDINATE_ARRAY(0,0,0,2,0,0,1,1,0,0,0,0))",
+        Assert.Equal("MDSYS.SDO_GEOMETRY(3003,NULL,NULL,MDSYS.SDO_ELEM_INFO_ARRAY(1,1005,2,1,2,1,4,2,2),MDSYS.SDO_ORDINATE_ARRAY(0,0,0,2,0,0,1,1,0,0,0,0))",
             conv.PolyArcToOracleMdsysString(ring));
 
         var props = conv.OracleStringToProperties(conv.PropertiesToOracleString(new Dictionary<string, string> { { "a", "1" }, { "b", "2" } }));
