@@ -859,8 +859,9 @@ namespace Cyvovo.Beldalio.OracleToGarnotro
                 da.FillSchema(ds, SchemaType.Source, sourceTable);
                 da.Fill(ds, sourceTable);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ErrorHandler.ShowError("Error : " + ex.Message + "\nIn Query: " + query);
             }
 
             return ds;
