@@ -65,6 +65,7 @@ namespace Cyvovo.Beldalio.OracleToGarnotro
             set
             {
                 defs = value;
+                conv = new OracleConversions( defs );
             }
         }
 
@@ -387,7 +388,7 @@ namespace Cyvovo.Beldalio.OracleToGarnotro
         {
             string removePrevious =
                 "delete from " + defs.OracleTableLocation +
-                " where " + defs.OracleColumnBatchName + " like '" + EscapeLiteral(BatchName) + "'";
+                " where " + defs.OracleColumnBatchName + " = '" + EscapeLiteral(BatchName) + "'";
             List<string> insertions = BuildInsertQueries(geometries);
             insertions.Insert( 0, removePrevious );
             OracleLinkSingleTransactionObject trans = new OracleLinkSingleTransactionObject( ref ol );
@@ -402,7 +403,7 @@ namespace Cyvovo.Beldalio.OracleToGarnotro
         {
             string removePrevious =
                 "delete from " + defs.OracleTableLocation +
-                " where " + defs.OracleColumnBatchName + " like '" + EscapeLiteral(BatchName) + "'";
+                " where " + defs.OracleColumnBatchName + " = '" + EscapeLiteral(BatchName) + "'";
             List<string> insertions = BuildInsertQueries(geometries);
             insertions.Insert( 0, removePrevious );
             var trans = new OracleLinkSingleTransactionObject( ref ol );

@@ -142,6 +142,10 @@ public class OracleToGarnotroTests
         Assert.Equal(new object[] { 3, false, true }, new object[] { arc.Count, arc.IsBent(0), arc.IsBent(1) });
         Assert.Equal(6673010, arc.ArcAt(1).Interpolate(0.5).Y, 6);
         Assert.Equal(2, ((PolyArc)back.Single(p => p.RenderSettings.Layer == "VIIVAT").Geometry).Count);
+        // A batch whose name holds a LIKE wildcard replaces only its own rows.
+        link.BatchName = "tes_i";
+        Assert.True(link.WriteObjects(packets));
+        Assert.Equal(4, link.ReadObjects("testi").Count);
 
         link.BatchName = "testi-kuvattu";
         var mapped = new MappedGeometryPacket(packets[0], "kanta:Testikaivo", new Dictionary<string, string> { { "tunnus", "T1" } });
