@@ -794,17 +794,13 @@ namespace RegulationEditor
 
                     showtextsv_str = showtext_str;
 
-                    // This appends the Swedish row with the same row number again. The all-rows
-                    // query above already included it, so the update depends on how svensktext_str
-                    // carries over between codes.
+                    // The all-rows query above already included the Swedish row with the same row
+                    // number, so the joined Swedish text is kept as it is.
                     foreach (RegulationDs.NPAPREGDESCRow mycol2 in GetSvenskText(oConnection, lang_str, "SWE", myrow.REGDESCROWNUM, library))
                     {
                         if (myrow.REGDESCROWNUM > 1)
                         {
-                            if (!mycol2.IsREGDESCROWNull())
-                                svensk_str = svensktext_str + " " + mycol2.REGDESCROW;
-                            else
-                                svensk_str = svensktext_str + " ";
+                            svensk_str = svensktext_str;
 
                             regus[k].sweSelite = svensk_str;
                         }
