@@ -170,7 +170,11 @@ namespace RegulationEditor
           // Save xml file into hard drive
           xd.Save(saveFileDialogXml.FileName);
         }
-        catch { }
+        catch (Exception ex)
+        {
+          MessageBox.Show("Tiedoston tallennus ei onnistunut.\n\n" + ex.Message, "Tietokannan tallennus");
+          return false;
+        }
         return true;
       }
       return false;
@@ -1057,7 +1061,7 @@ namespace RegulationEditor
           oldRows[i].Delete();
         }
 
-        StatsModifiedRegulation(oldRows[0].KOODI);
+        StatsModifiedRegulation(code);
       }
       // Selecting again realigns the arrays. Added rows now appear, and deleted rows drop out,
       // because Select returns current rows only. After this both arrays have the same length, so
@@ -1492,7 +1496,7 @@ namespace RegulationEditor
         {
           try
           {
-            descTA.UpdateNpapregdesc(row.REGDESCROW, row.REGLIBID, row.REGCODE, row.REGDESCLANG, row.REGDESCROWNUM);
+            descTA.UpdateNpapregdesc(row.REGDESCROW, row.REGLIBID, row.REGCODE, row.REGDESCLANG, (decimal)row["REGDESCROWNUM", DataRowVersion.Original]);
           }
           catch
           {
@@ -1632,6 +1636,10 @@ namespace RegulationEditor
           if (!CheckForeignKeysValid(xmlRow, yleiskaavaDs))
           {
             // Don't add this regulation since it has invalid foreign keys
+            foreach (DataRow descRow in yleiskaavaDs.NPAPREGDESC.Select("REGCODE = '" + xmlRow.REGCODE + "'"))
+            {
+              if (descRow.RowState == DataRowState.Added) descRow.Delete();
+            }
             statsNewRegulations.Remove(xmlRow.REGCODE);
             continue;
           }

@@ -594,6 +594,19 @@ public class EditorTests
 	}
 
 	[Fact]
+	public void ImportNewAndChangedDropsTheRowsOfALanguageTheFileLacks()
+	{
+		if (RunInProgramProcess()) return;
+		Open();
+		string file = Export();
+		EditFile(file, "/*/VidkaSeli[koodi='A_0301' and lang='SWE']", null);
+		Answer(OK, ChooseFile(file), OK);
+		Menu("menuIteToolsTransImportNewAndChanged");
+		Assert.Empty(Rows("SELECT RIVI FROM VIDKASELI WHERE KOODI = 'A_0301' AND LANG = 'SWE'"));
+		AllAnswered();
+	}
+
+	[Fact]
 	public void ListExportWritesTheRegulationsInWindows1252AndReportsAFileItCannotWrite()
 	{
 		if (RunInProgramProcess()) return;
