@@ -240,9 +240,9 @@ namespace RegulationEditor
                 }
                 else
                 {
-                    // The check runs on the prefixed code, but the prefix itself contains none of
-                    // the rejected characters, so only the typed part can fail.
-                    if (!CheckString(uusikoodi))
+                    // The check runs on the typed part, since the prefix contains none of the
+                    // rejected characters and would make the code never empty.
+                    if (!CheckString(txtEditUusiNro.Text))
                     {
                         virhe = "Antamasi määräysnumero sisältää erikoismerkkejä, jotka eivät ole sallittuja.";
                         return false;
@@ -339,6 +339,7 @@ namespace RegulationEditor
                     }
                     else
                     {
+                        uusikoodi = null;
                         MessageBox.Show(virhe, "Virhe määräyksen tiedoissa");
                         return;
                     }
@@ -350,6 +351,7 @@ namespace RegulationEditor
                     }
                     else
                     {
+                        uusikoodi = null;
                         MessageBox.Show(virhe, "Virhe määräyksen tiedoissa");
                         return;
                     }
