@@ -3288,6 +3288,8 @@ namespace RegulationEditor
         #region MenuDeleteRemoveRegulation_Click
         private void menuItemDeleteRemoveRegulation_Click(object sender, System.EventArgs e)
         {
+            if (tvRegulations.SelectedNode == null)
+                return;
             // The '$' suffix is removed first, otherwise the protected-code check would never
             // match.
             if (selreg.koodi.IndexOf('$') >= 0)
@@ -3788,8 +3790,8 @@ namespace RegulationEditor
 
         private void comboBoxEditMainClass_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // SelectedText is the highlighted part of the editor text, not the selected item.
-            InitializeCmbSubClass(comboBoxEditMainClass.SelectedText);
+            // The selected item is used, not the highlighted part of the editor text.
+            InitializeCmbSubClass(comboBoxEditMainClass.SelectedItem as string);
         }
 
         private void checkEditTreeClassified_CheckedChanged(object sender, EventArgs e)
