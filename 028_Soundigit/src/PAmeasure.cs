@@ -1104,7 +1104,7 @@ namespace Soundigit
           while (reDraw)
           {
             Point3d pnt = new Point3d();
-            if (!ac1.PickDepthPoint("<U>ndo, <L>yönti tai e<X>it", "UuXxLl", first, pPrev, ref pnt, ref trend, false)) return;
+            if (!ac1.PickDepthPoint("<U>ndo, <L>yönti tai e<X>it", "UuXxLl", first, pPrev, ref pnt, ref trend, false)) break;
             if (trend == "U")
             {
               // Undo keeps at least one row and redraws the whole table from scratch.
@@ -1231,7 +1231,7 @@ namespace Soundigit
           while (reDraw)
           {
             Point3d pnt = new Point3d();
-            if (!ac1.PickDepthPoint("<U>ndo, tai e<X>it", "UuXx", first, pPrev, ref pnt, ref trend, false)) return;
+            if (!ac1.PickDepthPoint("<U>ndo, tai e<X>it", "UuXx", first, pPrev, ref pnt, ref trend, false)) break;
             if (trend == "U")
             {
               if (dtHE.Rows.Count > 1)
@@ -1344,7 +1344,7 @@ namespace Soundigit
           while (reDraw)
           {
             Point3d pnt = new Point3d();
-            if (!ac1.PickDepthPoint("<U>ndo, tai e<X>it", "UuXx", first, pPrev, ref pnt, ref trend, true)) return;
+            if (!ac1.PickDepthPoint("<U>ndo, tai e<X>it", "UuXx", first, pPrev, ref pnt, ref trend, true)) break;
             if (trend == "U")
             {
               if (dtPO.Rows.Count > 1)
@@ -1465,7 +1465,7 @@ namespace Soundigit
             Point3d pnt = new Point3d();
             if (first) ac1.WriteMessage("\nAlkukairaus osoitetaan putken sisältä.");
             ppo = ac1.doPromptPointOptions("\nOsoita seuraava maalajin raja, <U>ndo, tai e<X>it: ", "UuXx", false, pPrev, true);
-            if (!ac1.PickPoint(ppo, ref pnt, ref trend)) return;
+            if (!ac1.PickPoint(ppo, ref pnt, ref trend)) break;
             if (trend == "U")
             {
               if (dtVR.Rows.Count > 1)
@@ -1581,7 +1581,7 @@ namespace Soundigit
           {
             Point3d pnt = new Point3d();
             ppo = ac1.doPromptPointOptions("\nOsoita seuraavan syvyys, <U>ndo, tai e<X>it: ", "UuXx", false, pPrev, true);
-            if (!ac1.PickPoint(ppo, ref pnt, ref trend)) return;
+            if (!ac1.PickPoint(ppo, ref pnt, ref trend)) break;
             if (trend == "U")
             {
               if (dtTR.Rows.Count > 1)
@@ -1704,8 +1704,7 @@ namespace Soundigit
             Point3d pnt = new Point3d();
             ppo = ac1.doPromptPointOptions("\n" + "Osoita häiriintynyt leikkauslujuus asteikolta, <U>ndo, tai e<X>it: ",
               "UuXx", false, pPrev, true);
-            // Unlike the other methods, a failed pick here breaks out of the loop, so rows picked
-            // so far are still saved.
+            // A failed pick breaks out of the loop, so rows picked so far are still saved.
             if (!ac1.PickPoint(ppo, ref pnt, ref trend)) break;
             if (trend == "U")
             {
@@ -1893,7 +1892,7 @@ namespace Soundigit
       double syv2 = 0;
 
       Autodesk.AutoCAD.ApplicationServices.Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-      DocumentLock tmpDocLock = doc.LockDocument();
+      DocumentLock tmpDocLock;
 
       double AL_syv = double.Parse(textBoxTTALSyv.Text.Replace(',', '.'), DigitMain.NfiAcad);
       switch (TT)
@@ -1906,7 +1905,7 @@ namespace Soundigit
             prepareForDraw();
             // The lock is disposed after this draw, so a fresh lock is taken again below for the
             // erase.
-            using (tmpDocLock) drawPaTable(dtPA, "DigitPaLayer", ref a, ref syv2);
+            using (tmpDocLock = doc.LockDocument()) drawPaTable(dtPA, "DigitPaLayer", ref a, ref syv2);
             DigitMain.writeToNpinf("PA");
           }
           // The measurement rows and identifier are cleared after writing, ready for the next
@@ -1920,7 +1919,7 @@ namespace Soundigit
           if (db.HEmeasure.Rows.Count > 0)
           {
             prepareForDraw();
-            using (tmpDocLock) drawHeTable(dtHE, "DigitHeLayer", ref a, ref syv2);
+            using (tmpDocLock = doc.LockDocument()) drawHeTable(dtHE, "DigitHeLayer", ref a, ref syv2);
             DigitMain.writeToNpinf("HE");
           }
           db.HEmeasure.Clear();
@@ -1932,7 +1931,7 @@ namespace Soundigit
           if (db.POmeasure.Rows.Count > 0)
           {
             prepareForDraw();
-            using (tmpDocLock) drawPoTable(dtPO, "DigitPoLayer", ref a, ref syv2);
+            using (tmpDocLock = doc.LockDocument()) drawPoTable(dtPO, "DigitPoLayer", ref a, ref syv2);
             DigitMain.writeToNpinf("PO");
           }
           db.POmeasure.Clear();
@@ -1944,7 +1943,7 @@ namespace Soundigit
           if (db.VRmeasure.Rows.Count > 0)
           {
             prepareForDraw();
-            using (tmpDocLock) drawVrTable(dtVR, "DigitVrLayer", ref a, ref syv2);
+            using (tmpDocLock = doc.LockDocument()) drawVrTable(dtVR, "DigitVrLayer", ref a, ref syv2);
             DigitMain.writeToNpinf("VR");
           }
           db.VRmeasure.Clear();
@@ -1956,7 +1955,7 @@ namespace Soundigit
           if (db.TRmeasure.Rows.Count > 0)
           {
             prepareForDraw();
-            using (tmpDocLock) drawTRTable(dtTR, "DigitTrLayer", ref a, ref syv2);
+            using (tmpDocLock = doc.LockDocument()) drawTRTable(dtTR, "DigitTrLayer", ref a, ref syv2);
             DigitMain.writeToNpinf("TR");
           }
           db.TRmeasure.Clear();
@@ -1966,7 +1965,7 @@ namespace Soundigit
           if (db.SImeasure.Rows.Count > 0)
           {
             prepareForDraw();
-            using (tmpDocLock) drawSITable(dtSI, "DigitSiLayer", ref a, ref b, ref syv2);
+            using (tmpDocLock = doc.LockDocument()) drawSITable(dtSI, "DigitSiLayer", ref a, ref b, ref syv2);
             DigitMain.writeToNpinf("SI");
           }
           db.SImeasure.Clear();
