@@ -3434,7 +3434,7 @@ namespace NetworkMap
           // The block definition is copied from its file only when the drawing has no non-erased
           // record of that name.
           btrId = GetNonErasedTableRecordId(tr, bTable.Id, blkName);
-          if (btrId.IsNull)
+          if (btrId.IsNull || btrId.IsErased)
           { // The block is not in the current dwg, so copy it from the block dwg.
             string path = blkPath;
             if (string.IsNullOrEmpty(blkDir))

@@ -29,7 +29,8 @@ namespace StringLineEditor
 
             BlockTable bt = tr.GetObject(doc.Database.BlockTableId, OpenMode.ForRead) as BlockTable;
 
-            if (GetNonErasedTableRecordId(tr, bt.Id, symbolName).IsNull)
+            ObjectId existingId = GetNonErasedTableRecordId(tr, bt.Id, symbolName);
+            if (existingId.IsNull || existingId.IsErased)
             {
                 string path = Path.Combine(symbolPath, symbolName + ".dwg");
 
@@ -98,7 +99,6 @@ namespace StringLineEditor
                         return null;
 
                     acBlkRef = new BlockReference(insertPt, blockTableRecordId);
-                    CreateAttributesFromBlockDefinition(tr, blockTableRecordId, acBlkRef);
                 }
             }
             return acBlkRef;
@@ -215,7 +215,7 @@ namespace StringLineEditor
 
             foreach (ObjectId attId in blkRef.AttributeCollection)
             {
-                AttributeReference attRef = tr.GetObject(attId, OpenMode.ForWrite) as AttributeReference;
+                AttributeReference attRef = tr.GetObject(attId, OpenMode.ForRead) as AttributeReference;
                 foreach (var att in attributes)
                 {
                     if (String.Equals(att.Key, attRef.Tag, StringComparison.OrdinalIgnoreCase))
@@ -306,6 +306,9 @@ namespace StringLineEditor
 
             ObjectId id = block.AppendEntity(ent);
             tr.AddNewlyCreatedDBObject(ent, true);
+            // A block reference gets its attributes once it is in the database.
+            if (ent is BlockReference blkRef)
+                CreateAttributesFromBlockDefinition(tr, blkRef.BlockTableRecord, blkRef);
 
             return id;
         }
@@ -337,9 +340,9 @@ namespace StringLineEditor
         /// <param name="defaultValue">Oletusarvo</param>
         internal static double? PromptForValue(string prompt, double defaultValue)
         {
-            // The default is shown in invariant culture. The answer goes through double.TryParse
+            // The default is shown in the current culture. The answer goes through double.TryParse
             // with the current culture, and null is returned on cancel or unparseable text.
-            string defValStr = defaultValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string defValStr = defaultValue.ToString(System.Globalization.CultureInfo.CurrentCulture);
 
             double value;
             if (!double.TryParse(PromptForValue(prompt, defValStr), out value))
