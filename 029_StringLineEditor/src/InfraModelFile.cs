@@ -166,8 +166,8 @@ namespace StringLineEditor
         }
 
         /// <summary>
-        /// Names are taken from Alignments group elements, not from the Alignment children. A name
-        /// is listed only if that group node also parses as an alignment.
+        /// Names are taken from the Alignment elements inside each Alignments group. A name is
+        /// listed only if that Alignment element also parses as an alignment.
         /// </summary>
         internal List<string> ReadAlignmentNames()
         {
@@ -176,7 +176,7 @@ namespace StringLineEditor
             {
                 return text;
             }
-            var bounds = doc.DocumentElement.SelectNodes("lx:Alignments", nsmgr);
+            var bounds = doc.DocumentElement.SelectNodes("lx:Alignments/lx:Alignment", nsmgr);
             foreach (XmlNode xmlNode in bounds)
             {
                 if (xmlNode.HasChildNodes)
@@ -1099,9 +1099,9 @@ namespace StringLineEditor
                         AddAttribute(xmlElement, "id", keyValuePair.Key.ToString(), false);
                         var value = keyValuePair.Value;
                         // Points are written Y then X then Z, which is the northing-first order
-                        // the file uses. The F6 format follows the current culture, unlike elevMin
-                        // and elevMax, which use the invariant culture.
-                        xmlElement.InnerText = string.Format("{0:F6} {1:F6} {2:F6}", value.Y, value.X, value.Z);
+                        // the file uses. The F6 format uses the invariant culture, like elevMin
+                        // and elevMax.
+                        xmlElement.InnerText = string.Format(CultureInfo.InvariantCulture, "{0:F6} {1:F6} {2:F6}", value.Y, value.X, value.Z);
                         parent.AppendChild(xmlElement);
                         if (value.Z < num)
                         {
@@ -1259,9 +1259,17 @@ namespace StringLineEditor
             var expr = "lx:Alignments";
             var xmlNode = doc.DocumentElement.SelectSingleNode(expr, nsmgr);
             var expr2 = "lx:Alignment/lx:CoordGeom/lx:IrregularLine";
+            var toRemove = new List<XmlNode>();
             foreach (XmlNode xmlNode2 in xmlNode.SelectNodes(expr2, nsmgr))
             {
                 var parentNode = xmlNode2.ParentNode.ParentNode;
+                if (!toRemove.Contains(parentNode))
+                {
+                    toRemove.Add(parentNode);
+                }
+            }
+            foreach (var parentNode in toRemove)
+            {
                 xmlNode.RemoveChild(parentNode);
             }
             var xmlNode3 = FindInfraModelFeature(xmlNode, "IM_stringlineLayers", nsmgr);
