@@ -167,8 +167,8 @@ namespace StringLineEditor
         {
             // The order is Y X Z, three decimals, which puts northing before easting as the file
             // expects. For example, Point3d(100, 200, 5) is written as "200.000 100.000 5.000".
-            // The string uses the current culture, so the decimal separator may not be a dot.
-            return $"{pt.Y:F3} {pt.X:F3} {pt.Z:F3}";
+            // The string uses the invariant culture, so the decimal separator is always a dot.
+            return string.Format(CultureInfo.InvariantCulture, "{0:F3} {1:F3} {2:F3}", pt.Y, pt.X, pt.Z);
         }
 
         protected static Point3d? ReadPt(string value)
