@@ -321,8 +321,7 @@ namespace StringLineEditor
                     if(feature.Id != null)
                     {
                         PlanFeature existingFeature;
-                        // Sign de-duplication looks up Id in mfNames; features are only entered
-                        // into planFeatures by Name.
+                        // Plates of one pole share its Id (the pole's position); only the first is kept.
                         if (mfNames.TryGetValue(feature.Id, out existingFeature))
                             continue;
                     }
@@ -333,6 +332,8 @@ namespace StringLineEditor
                         feature.Name += "x"; // must be unique
 
                     planFeatures[feature.Name] = feature;
+                    if (feature.Id != null)
+                        mfNames[feature.Id] = feature;
                 }
                 tr.Commit();
             }
