@@ -143,7 +143,7 @@ namespace StringLineEditor
         {
             // Same field order as the file-row constructor reads, so the output can be parsed back
             // in.
-            return string.Format("{0}|{1:0.000}|{2:0.00}|{3:0}", lineId, station, surface, layerId);
+            return string.Format(CultureInfo.InvariantCulture, "{0}|{1:0.000}|{2:0.00}|{3:0}", lineId, station, surface, layerId);
         }
 
         public void Dump()
