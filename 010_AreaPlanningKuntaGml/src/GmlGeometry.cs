@@ -652,7 +652,8 @@ namespace AreaPlanningKuntaGml
             return AddPoint(pointParentElement, (ent as BlockReference).Position);
          // Text uses AlignmentPoint, except left-justified text, where the insertion position is used.
          if (ent is DBText text)
-            return AddPoint(pointParentElement, text.HorizontalMode == TextHorizontalMode.TextLeft && text.VerticalMode == TextVerticalMode.TextBase ? text.Position : text.AlignmentPoint);
+            return AddPoint(pointParentElement, text.HorizontalMode == TextHorizontalMode.TextLeft &&
+               text.VerticalMode == TextVerticalMode.TextBase ? text.Position : text.AlignmentPoint);
          // A polyline is represented by its start point alone.
          if (ent is Polyline polyline)
             return AddPoint(pointParentElement, (ent as Polyline).StartPoint);
