@@ -147,8 +147,8 @@ namespace AreaPlanningKuntaGml
                 if (IsPolygonBoundary || Is3DArea)
                 {
                     CentroidObjId = id;
-                    // Get linked attachment object
-                    Entity centroid = tr.GetObject(id, OpenMode.ForRead, false, true) as Entity;
+                    // Get linked attachment object; a centroid no longer in the drawing has none.
+                    Entity centroid = id.IsNull ? null : tr.GetObject(id, OpenMode.ForRead, false, true) as Entity;
                     Dictionary<string, string> centroidXData = DwgSelection.GetXData(centroid);
                     if (centroidXData.TryGetValue("centroidHandle", out attValue))
                         AttachedAreaCentroidObjId = GetObjectId(ent.Database, attValue);
@@ -198,7 +198,7 @@ namespace AreaPlanningKuntaGml
                 int start, end = MarkingText.Length;
                 start = markingTextTemplate.IndexOf(insertToken);
                 int afterValue = start + insertToken.Length;
-                if (markingTextTemplate.Length > afterValue)
+                if (markingTextTemplate.Length > afterValue && start <= MarkingText.Length)
                 {
                     string after = markingTextTemplate.Substring(afterValue);
                     int nextTokenI = markingTextTemplate.IndexOf(insertToken, afterValue);

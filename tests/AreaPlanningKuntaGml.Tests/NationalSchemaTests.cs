@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Xml.Linq;
 using AreaPlanningDatabase;
 using Xunit;
@@ -102,5 +103,23 @@ public class NationalSchemaTests : KuntaGmlSession
         Assert.Equal(Handle(info.ObjectId), XData(street.ObjectId)["centroidHandle"]);
 
         Assert.Contains("Peruutus", Run("APKGIMPORT", "E"));
+    }
+
+    [Fact]
+    public void ATextShorterThanItsTemplateAndAnAreaWhoseCentroidIsGoneAreExported()
+    {
+        var d = DrawPlan();
+        // The building line's template puts its value after a word that its text "4 m" lacks.
+        var menu = MenuFile("ap");
+        File.WriteAllText(menu, File.ReadAllText(menu, Encoding.Default).Replace("\"%s m\"", "\"Raja %s m\""), Encoding.Default);
+
+        Assert.Contains("Export : True", Run("APKGEXPORT", "E", "e"));
+        Assert.Empty(Feature(XDocument.Load(ExportFile), "ak-k91-91-123-0101-" + Handle(d.Line)).Descendants(Plan + "NumericValue"));
+
+        // The area's centroid is no longer in the drawing: the area is left out.
+        SetXData(d.Area, "centroidHandle", "FFFF0");
+        var output = Run("APKGEXPORT", "E", "e");
+        Assert.Contains("Alueviittauksen kohdetta ei ollut enää kuvassa.", output);
+        Assert.Contains("Export : True", output);
     }
 }
