@@ -48,13 +48,13 @@ namespace Cyvovo.Beldalio.SolteVel.Common
 
 
         /// <summary>
-        /// Throws if nothing was dropped yet, since it reads the last entry. The line is
+        /// Records the line when nothing was dropped yet or the last entry differs. The line is
         /// whitespace-collapsed before comparing, so a stored raw line may fail to match and be
         /// added again.
         /// </summary>
         public void CheckLastErrorLine(string line)
         {
-            if (droppedLines[droppedLines.Count - 1].Line != TransferFileChecker.RemoveMultipleWhitespaces(line))
+            if (droppedLines.Count == 0 || droppedLines[droppedLines.Count - 1].Line != TransferFileChecker.RemoveMultipleWhitespaces(line))
             {
                 this.AddLine(line, "Virheellinen rivi poistettiin tuntemattomasta syystä" ,"Virhe");
                

@@ -180,5 +180,10 @@ public class TransferFileTests : IDisposable
         Assert.Equal(new object[] { 0, "QQ x", "Tuntematon rivin tunnus QQ", "Virhe" }, table.Rows[0].ItemArray);
         Assert.Equal("Virheellinen rivi poistettiin tuntemattomasta syystä", table.Rows[1]["Reason"]);
         Assert.Null(handler.droppedLines[0].Number);
+
+        // With nothing dropped yet, the line is recorded.
+        var empty = new TransferFileDroppedLineHandler();
+        empty.CheckLastErrorLine("ZZ y");
+        Assert.Equal(1, empty.Count);
     }
 }

@@ -29,13 +29,13 @@ namespace Cyvovo.Beldalio.SolteVel.Common
         }
 
         /// <summary>
-        /// Throws if nothing has been dropped yet. The last dropped line is compared after
-        /// whitespace collapsing, so this input is normalized the same way before comparison; any
-        /// mismatch records the line again with a generic error.
+        /// Records the line when nothing has been dropped yet. The last dropped line is compared
+        /// after whitespace collapsing, so this input is normalized the same way before comparison;
+        /// any mismatch records the line again with a generic error.
         /// </summary>
         public void CheckLastErrorLine(string line)
         {
-            if (droppedLines[droppedLines.Count - 1].Line != TransferFileChecker.RemoveMultipleWhitespaces(line))
+            if (droppedLines.Count == 0 || droppedLines[droppedLines.Count - 1].Line != TransferFileChecker.RemoveMultipleWhitespaces(line))
             {
                 AddLine(line, "Virheellinen rivi poistettiin tuntemattomasta syystä", "Virhe");
             }
