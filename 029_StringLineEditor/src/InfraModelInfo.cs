@@ -247,10 +247,10 @@ namespace StringLineEditor
                 Type = GetType(typeName);
             if (!string.IsNullOrWhiteSpace(infraCode))
                 InfraCode = infraCode;
-            if (!string.IsNullOrWhiteSpace(name))
-                Name = name;
             else if (InfraModelFile.ImMappingsOut.TryGetValue(ent.Layer, out var _infraCode)) // 拡張データに情報が書かれていなくてレイヤーにあるもの。
                 InfraCode = _infraCode;
+            if (!string.IsNullOrWhiteSpace(name))
+                Name = name;
         }
         /// <summary>
         /// 属性値をセットします。

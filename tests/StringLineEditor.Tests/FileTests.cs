@@ -118,6 +118,35 @@ public class FileTests : PluginSession
     }
 
     [Fact]
+    public void ExportStringsKeepsTheStoredCodeOfALineWithoutANameOnAMappedLayer()
+    {
+        session.Run("MILEREXImportStrings", Write("road.xml", SampleFile));
+        var line = All<Polyline3d>()[1];
+        using (var tr = Db.TransactionManager.StartTransaction())
+        {
+            var layers = (LayerTable)tr.GetObject(Db.LayerTableId, OpenMode.ForWrite);
+            var layer = new LayerTableRecord { Name = "M21100" };
+            layers.Add(layer);
+            tr.AddNewlyCreatedDBObject(layer, true);
+            var entity = (Entity)tr.GetObject(line.ObjectId, OpenMode.ForWrite);
+            entity.Layer = "M21100";
+            entity.XData = XData("MILEREXInfraModelInfo", "", "122", "name", "");
+            tr.Commit();
+        }
+        OnDialog<ExportOptionsForm>(form =>
+        {
+            form.WriteNewFile = true;
+            form.IsSourceData = true;
+            Press(form, System.Windows.Forms.DialogResult.OK);
+        });
+        var output = Path.Combine(session.Home, "new.xml");
+
+        session.Run("MILEREXExportStrings", output, line.Handle.ToString(), "", "");
+
+        Assert.Equal("122", Property(XDocument.Load(output).Descendants(im + "Breakline").Single(), "IM_coding", "infraCoding"));
+    }
+
+    [Fact]
     public void MergeFilesAddsTheCollectionsOfTheOtherFilesToACopyOfTheBaseFile()
     {
         var basePath = Write("road.xml", SampleFile);
