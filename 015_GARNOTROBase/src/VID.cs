@@ -1480,7 +1480,7 @@ Mode bits:
                 Autodesk.AutoCAD.DatabaseServices.TransactionManager tm = database.TransactionManager;
                 using (Transaction tr = tm.StartTransaction())
                 {
-                    ent2 = (Entity)tr.GetObject(objId2, OpenMode.ForRead);
+                    ent2 = (Entity)tr.GetObject(objId2, OpenMode.ForRead).Clone();
                     if (ent2.GetType().Name == "Line")
                     {
                         secondIsLine = true;
@@ -1495,8 +1495,8 @@ Mode bits:
                 Autodesk.AutoCAD.DatabaseServices.TransactionManager tm = database.TransactionManager;
                 using (Transaction tr = tm.StartTransaction())
                 {
-                    ent1 = (Entity)tr.GetObject(objId1, OpenMode.ForRead);
-                    ent2 = (Entity)tr.GetObject(objId2, OpenMode.ForRead);
+                    ent1 = (Entity)tr.GetObject(objId1, OpenMode.ForRead).Clone();
+                    ent2 = (Entity)tr.GetObject(objId2, OpenMode.ForRead).Clone();
                     if (ent1.GetType().Name == "Line")
                     {
                         firstIsLine = true;
