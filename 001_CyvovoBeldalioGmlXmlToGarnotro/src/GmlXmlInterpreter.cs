@@ -263,9 +263,9 @@ namespace Cyvovo.Beldalio.GmlXmlToGarnotro
         }
 
         /// <summary>
-        /// The dimension test is the reverse of the one in segments. Here only srsDimension="2" is
-        /// read as a pair list, and everything else as one 3D position per child. Returns null when
-        /// the element is not a LinearRing.
+        /// The dimension test is the reverse of the one in segments. Here only srsDimension="2", or
+        /// a posList without srsDimension, is read as a pair list, and everything else as one 3D
+        /// position per child. Returns null when the element is not a LinearRing.
         /// </summary>
         private static GmlPolyArc GetLinearRing(XmlElement ring, string purpose)
         {
@@ -274,7 +274,7 @@ namespace Cyvovo.Beldalio.GmlXmlToGarnotro
                 GmlPolyArc gml = new GmlPolyArc();
                 foreach (XmlElement e in ring.ChildNodes)
                 {
-                    if (e.Attributes.GetNamedItem(XmlTagDimensions) != null && e.Attributes[XmlTagDimensions].Value == "2")
+                    if (e.Attributes.GetNamedItem(XmlTagDimensions) != null ? e.Attributes[XmlTagDimensions].Value == "2" : e.LocalName == "posList")
                     {
                         List<Point3d> l = GmlXmlInterpreter.StringToPoint3d2dList(e.InnerText);
                         foreach (Point3d p in l)

@@ -42,6 +42,10 @@ public class GmlTests
             "</gml:PolygonPatch></gml:patches></gml:Surface>"), "alue").Single();
         Assert.Equal(5, surface.Exterior.Count);
         Assert.Equal(4, surface.Interiors.Single().Count);
+        // A ring's posList without srsDimension holds pairs, as a segment's does.
+        var polygon = (GmlPolygon)GmlXmlInterpreter.GetPolygon(Gml("<gml:Polygon><gml:exterior><gml:LinearRing>" +
+            "<gml:posList>0 0 10 0 10 10 0 10</gml:posList></gml:LinearRing></gml:exterior></gml:Polygon>"), "alue").Single();
+        Assert.Equal(5, polygon.Exterior.Count);
 
         var box = GmlXmlInterpreter.GetBoundedByAsPolyline(Gml("<gml:boundedBy><gml:Envelope><gml:lowerCorner>0 0</gml:lowerCorner><gml:upperCorner>10 5</gml:upperCorner></gml:Envelope></gml:boundedBy>"),
             Cyvovo.Beldalio.KuntaGml.Common.XmlHelper.NamespaceManager);
