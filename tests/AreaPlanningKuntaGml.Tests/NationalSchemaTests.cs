@@ -121,5 +121,6 @@ public class NationalSchemaTests : KuntaGmlSession
         var output = Run("APKGEXPORT", "E", "e");
         Assert.Contains("Alueviittauksen kohdetta ei ollut enää kuvassa.", output);
         Assert.Contains("Export : True", output);
+        Assert.DoesNotContain("BL840-" + Handle(d.Area), File.ReadAllText(ExportFile));
     }
 }
